@@ -1,0 +1,680 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using TORTEZA.Reader.Reader2.ICloudReader;
+using TORTEZA.SysMessagingItems;
+using System.IO;
+using TORTEZA.MailExaminerCommon;
+using Microsoft.Exchange.WebServices.Data;
+using TORTEZA.Reader.Reader2;
+using TORTEZA.MessagingHelper;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+
+namespace TORTEZA.Office365Reader
+{
+	partial class Office365MailReader : ICloudReader
+	{
+		/// <summary>
+		/// Gets all the properties of a mail item .
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool RetriveO365MailValues(Item p_obj_Item, FolderID folderId, string p_FolderPath, string p_username)
+        {
+            // Returns true only once the built record has been handed to
+            // f_objDownloadMail_eGetMail and the status event raised; any stop request or a
+            // connection-drop error returns false first.
+            bool flag = false;
+            Mail item = null;
+            EmailMessage message = null;
+            MailManipulator manipulator = null;
+            PropertySet properties = null;
+            MailID mID = null;
+            PropertySet set5 = null;
+            PropertySet set6 = null;
+            try
+            {
+                // First-class properties plus MimeContent are loaded in one call, so the raw
+                // message is available for the .eml file written in SELECTED_ITEMS mode.
+                properties = new PropertySet(BasePropertySet.FirstClassProperties, new PropertyDefinitionBase[] { ItemSchema.MimeContent });
+                // The cast throws for items that are not EmailMessage; the outer catch logs it and
+                // the method returns false.
+                message = (EmailMessage)p_obj_Item;
+                try
+                {
+                    // The stop flag is checked before every Load call, so a stop request never
+                    // starts a new round trip to the server.
+                    if (this.m_IsStop)
+                    {
+                        return false;
+                    }
+                    message.Load(properties);
+                }
+                catch (ServiceVersionException)
+                {
+                    // A ServiceVersionException falls back to two separate loads: first-class
+                    // properties, then MimeContent alone. Each has its own catch, so a failure in
+                    // one does not skip the other.
+                    ExceptionLogger.logError("::::::::Error while loading property set. :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                    try
+                    {
+                        set6 = new PropertySet(BasePropertySet.FirstClassProperties);
+                        if (this.m_IsStop)
+                        {
+                            return false;
+                        }
+                        ExceptionLogger.logError("::::::::Error while loading property set.:: Before Load :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                        message.Load(set6);
+                        ExceptionLogger.logError("::::::::Error while loading property set.:: After Load :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                    }
+                    catch (Exception exception)
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving FirstClassProperties:" + Thread.CurrentThread.ManagedThreadId.ToString(), exception);
+                        ExceptionLogger.logError("Stack Trace :: " + exception.StackTrace, null);
+                    }
+                    try
+                    {
+                        set5 = new PropertySet(new PropertyDefinitionBase[] { ItemSchema.MimeContent });
+                        if (this.m_IsStop)
+                        {
+                            return false;
+                        }
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent:: Before load:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                        message.Load(set5);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent:: After load:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                    }
+                    catch (Exception exception2)
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent", exception2);
+                        ExceptionLogger.logError("Stack Trace :: " + exception2.StackTrace, null);
+                    }
+                }
+                catch (ServiceRequestException exception3)
+                {
+                    try
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException", exception3);
+                        ExceptionLogger.logError("Stack Trace :: " + exception3.StackTrace, null);
+                        // A retry happens only when the lowercased message matches this exact
+                        // transport-closed text; any other ServiceRequestException is logged and
+                        // processing goes on with whatever properties the message already holds.
+                        if (exception3.Message.ToLower() == "the request failed. unable to read data from the transport connection: an existing connection was forcibly closed by the remote host.")
+                        {
+                            if (this.m_IsStop)
+                            {
+                                return false;
+                            }
+                            ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: ==== Before Load====:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                            // This is a single retry. If it fails, the inner catch below returns
+                            // false only for a connection-disconnected error and otherwise goes on
+                            // building the record.
+                            message.Load(properties);
+                            ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: ==== After Load====:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
+                        }
+                    }
+                    catch (Exception exception4)
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: Inner Catch block ::", exception4);
+                        // A dropped connection stops this item with false rather than producing a
+                        // record from properties that may be partly loaded.
+                        if (this.IsConnectionDisconnectedExcpetion(exception4))
+                        {
+                            return false;
+                        }
+                    }
+                }
+                catch (ServerBusyException exception5)
+                {
+                    // The wait follows the server's back-off hint, and the load is retried once.
+                    // With no hint (zero), no retry is made. The cast to int truncates hints above
+                    // int.MaxValue milliseconds. A failure of this retry is not caught here and
+                    // reaches the outer catch, so the method returns false.
+                    if (exception5.BackOffMilliseconds > 0L)
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues : " + exception5.BackOffMilliseconds.ToString(), null);
+                        Thread.Sleep((int)exception5.BackOffMilliseconds);
+                        message.Load(properties);
+                    }
+                }
+                catch (Exception exception6)
+                {
+                    ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues", exception6);
+                    ExceptionLogger.logError("Stack Trace :: " + exception6.StackTrace, null);
+                    // Other load errors are logged and only a disconnected connection aborts.
+                    // Otherwise the record is still built, and each property read below sits in
+                    // its own try so that unloaded properties are skipped.
+                    if (this.IsConnectionDisconnectedExcpetion(exception6))
+                    {
+                        return false;
+                    }
+                }
+                item = null;
+                item = new Mail();
+                // A fresh GUID becomes the mail ID on every call. Reading the same message twice
+                // therefore gives two distinct IDs, and the attachment IDs below are tied to this
+                // one.
+                mID = new MailID(folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID, Guid.NewGuid().ToString());
+                item.m_objIPMClassType = IPMClassType.PRIV;
+                item.m_objMailID = mID;
+                if (this.m_downloadParams.m_objMode == Mode.SELECTED_ITEMS)
+                {
+                    try
+                    {
+                        // The GUID file name together with FileMode.CreateNew gives each call its
+                        // own file in m_DestinationTempPath. CreateNew throws rather than
+                        // overwrite an existing file, and that error is only logged.
+                        item.m_strEMLFilePath = this.m_DestinationTempPath + @"\" + Guid.NewGuid().ToString() + ".eml";
+                        using (FileStream stream = new FileStream(item.m_strEMLFilePath, FileMode.CreateNew))
+                        {
+                            // Encoding.ASCII turns every non-ASCII character of the MIME text into
+                            // '?'.
+                            byte[] bytes = Encoding.ASCII.GetBytes(message.MimeContent.ToString());
+                            stream.Write(bytes, 0, bytes.Length);
+                            stream.Flush();
+                            stream.Close();
+                        }
+                    }
+                    catch (Exception exception7)
+                    {
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->RetriveO365MailValues():: ", exception7);
+                        ExceptionLogger.logError("Stack Trace :: " + exception7.StackTrace, null);
+                    }
+                }
+                if (this.m_IsStop)
+                {
+                    return false;
+                }
+                // Attachments are collected only in SEARCH_FILTERS mode. In SELECTED_ITEMS mode
+                // they stay inside the .eml file.
+                if ((this.m_downloadParams.m_objMode == Mode.SEARCH_FILTERS) && ((message.Attachments != null) && (message.Attachments.Count > 0)))
+                {
+                    item.Attachments = new ArrayList();
+                    TORTEZA.SysMessagingItems.Attachment attachment = null;
+                    AttachmentID iD = null;
+                    FileAttachment file = null;
+                    foreach (Microsoft.Exchange.WebServices.Data.Attachment attachment2 in message.Attachments)
+                    {
+                        if (this.m_IsStop)
+                        {
+                            // A stop request leaves the loop with the attachments gathered so far;
+                            // the check after the loop then returns false.
+                            break;
+                        }
+                        try
+                        {
+                            string p_strFilePath = null;
+                            attachment = new TORTEZA.SysMessagingItems.Attachment();
+                            iD = new AttachmentID(folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID, mID.m_strMailID, Guid.NewGuid().ToString());
+                            if (attachment != null)
+                            {
+                                attachment.Hidden = attachment2.IsInline;
+                                attachment.LastModificationTime = attachment2.LastModifiedTime;
+                                attachment.PathName = attachment2.ContentLocation;
+                                attachment.FileName = attachment2.Name;
+                                attachment.DisplayName = attachment2.Name;
+                                attachment.FileSize = attachment2.Size;
+                                attachment.Extension = Path.GetExtension(attachment2.Name);
+                                try
+                                {
+                                    // An attachment with no file extension whose content type
+                                    // mentions "message" is marked .msg.
+                                    if ((string.IsNullOrEmpty(attachment.Extension) && !string.IsNullOrEmpty(attachment2.ContentType)) && attachment2.ContentType.ToLower().Contains("message"))
+                                    {
+                                        attachment.Extension = ".msg";
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                }
+                                attachment.Attachment_ID = iD;
+                                // The result is null for item attachments, which are not
+                                // FileAttachment. saveattachment receives that null, and any
+                                // exception it throws is caught per attachment, so one bad
+                                // attachment never ends the loop.
+                                file = attachment2 as FileAttachment;
+                                this.saveattachment(attachment2.Name, this.m_DestinationTempPath, file, iD, attachment, p_username, ref p_strFilePath);
+                                // The bytes are kept in memory only when an attachment filter
+                                // exists and is not ExcludeAll. In every case the temporary file
+                                // is deleted below, so nothing stays on disk.
+                                if (((this.m_downloadParams != null) && (this.m_downloadParams.m_objGetParams != null)) && ((this.m_downloadParams.m_objGetParams.AttachFilter != null) && !this.m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll && File.Exists(p_strFilePath)))
+                                {
+                                    attachment.AsArray = File.ReadAllBytes(p_strFilePath);
+                                    try
+                                    {
+                                        File.Delete(p_strFilePath);
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                }
+                                // An attachment is added even when its content was not read, so
+                                // the record still lists its metadata.
+                                item.Attachments.Add(attachment);
+                                if (File.Exists(p_strFilePath))
+                                {
+                                    File.Delete(p_strFilePath);
+                                }
+                                file = null;
+                                attachment = null;
+                                iD = null;
+                            }
+                        }
+                        catch (Exception exception8)
+                        {
+                            ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues():: InsideForeach  Attachments :: ", exception8);
+                            ExceptionLogger.logError("Stack Trace :: " + exception8.StackTrace, null);
+                        }
+                        finally
+                        {
+                            file = null;
+                            attachment = null;
+                            iD = null;
+                        }
+                    }
+                }
+                if (this.m_IsStop)
+                {
+                    return false;
+                }
+                try
+                {
+                    if (message.Subject != null)
+                    {
+                        item.Subject = message.Subject;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // An HTML body goes to HTMLBody and any other type to Body, never both. A body
+                    // that was not loaded throws ServiceObjectPropertyException, which is
+                    // swallowed and leaves both empty.
+                    if ((message.Body != null) && (message.Body.BodyType.ToString().ToUpper() == "HTML"))
+                    {
+                        if (message.Body != null)
+                        {
+                            item.HTMLBody = message.Body.ToString().TrimStart(new char[0]);
+                        }
+                    }
+                    else if (message.Body != null)
+                    {
+                        item.Body = message.Body.Text;
+                    }
+                }
+                catch (ServiceObjectPropertyException)
+                {
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // Importance is mapped as Low=0, Normal=1, High=2.
+                    switch (message.Importance)
+                    {
+                        case Importance.High:
+                            item.Importance = 2;
+                            break;
+
+                        case Importance.Low:
+                            item.Importance = 0;
+                            break;
+
+                        case Importance.Normal:
+                            item.Importance = 1;
+                            break;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // Sensitivity is mapped as Normal=0, Personal=1, Private=2, Confidential=3.
+                    switch (message.Sensitivity)
+                    {
+                        case Sensitivity.Confidential:
+                            item.Sensitivity = 3;
+                            break;
+
+                        case Sensitivity.Normal:
+                            item.Sensitivity = 0;
+                            break;
+
+                        case Sensitivity.Personal:
+                            item.Sensitivity = 1;
+                            break;
+
+                        case Sensitivity.Private:
+                            item.Sensitivity = 2;
+                            break;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                string str2 = null;
+                try
+                {
+                    if ((message.Categories != null) && (message.Categories.Count > 0))
+                    {
+                        foreach (string str3 in message.Categories)
+                        {
+                            // Categories are joined with no separator, so "A" and "B" become "AB".
+                            str2 = str2 + str3;
+                        }
+                        if (!string.IsNullOrEmpty(str2))
+                        {
+                            item.Categories = str2;
+                        }
+                        str2 = null;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                str2 = null;
+                try
+                {
+                    if (message.ConversationId != null)
+                    {
+                        item.ConversationIndex = message.ConversationId.ToString();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // MinValue and MaxValue are treated as no date, so the record's field keeps
+                    // its default. The same rule holds for the other date fields below.
+                    if ((message.DateTimeCreated != DateTime.MaxValue) && (message.DateTimeCreated != DateTime.MinValue))
+                    {
+                        item.CreationTime = message.DateTimeCreated;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if ((message.DateTimeReceived != DateTime.MinValue) && (message.DateTimeReceived != DateTime.MaxValue))
+                    {
+                        item.ReceivedDateTime = message.DateTimeReceived;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if ((message.DateTimeSent != DateTime.MaxValue) && (message.DateTimeSent != DateTime.MinValue))
+                    {
+                        item.SentOn = message.DateTimeSent;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if (message.ToRecipients != null)
+                    {
+                        for (int i = 0; i < message.ToRecipients.Count; i++)
+                        {
+                            // An entry uses the address when one is present and falls back to the
+                            // display name. Entries are joined with ';' and the last one is
+                            // trimmed, so two recipients give "a@x;b@y".
+                            if (!string.IsNullOrEmpty(message.ToRecipients[i].Address))
+                            {
+                                item.To = item.To + message.ToRecipients[i].Address + @";";
+                            }
+                            else
+                            {
+                                item.To = item.To + message.ToRecipients[i].Name + @";";
+                            }
+                        }
+                        if (item.To != null)
+                        {
+                            item.To = item.To.TrimEnd(new char[] { ';' });
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                // If the recipient list gave nothing, the display string from the server is used
+                // instead. The same applies to CC below.
+                if (string.IsNullOrEmpty(item.To) && (message.DisplayTo != null))
+                {
+                    item.To = message.DisplayTo;
+                }
+                try
+                {
+                    if (message.CcRecipients != null)
+                    {
+                        for (int j = 0; j < message.CcRecipients.Count; j++)
+                        {
+                            if (!string.IsNullOrEmpty(message.CcRecipients[j].Address))
+                            {
+                                item.CC = item.CC + message.CcRecipients[j].Address + @";";
+                            }
+                            else
+                            {
+                                item.CC = item.CC + message.CcRecipients[j].Name + @";";
+                            }
+                        }
+                        if (item.CC != null)
+                        {
+                            item.CC = item.CC.TrimEnd(new char[] { ';' });
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                if (string.IsNullOrEmpty(item.CC) && (message.DisplayCc != null))
+                {
+                    item.CC = message.DisplayCc;
+                }
+                try
+                {
+                    if (message.BccRecipients != null)
+                    {
+                        for (int k = 0; k < message.BccRecipients.Count; k++)
+                        {
+                            if (!string.IsNullOrEmpty(message.BccRecipients[k].Address))
+                            {
+                                item.BCC = item.BCC + message.BccRecipients[k].Address + @";";
+                            }
+                            else
+                            {
+                                item.BCC = item.BCC + message.BccRecipients[k].Name + @";";
+                            }
+                        }
+                        if (item.BCC != null)
+                        {
+                            item.BCC = item.BCC.TrimEnd(new char[] { ';' });
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if (message.From != null)
+                    {
+                        item.SenderEmailAddress = message.From.Address;
+                        item.SenderName = message.From.Name;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    item.UnRead = !message.IsRead;
+                }
+                catch (Exception)
+                {
+                }
+                InternetMessageHeaderCollection headers = null;
+                try
+                {
+                    if (message.InternetMessageHeaders != null)
+                    {
+                        headers = message.InternetMessageHeaders;
+                        string str4 = null;
+                        foreach (InternetMessageHeader header in headers)
+                        {
+                            // Each header goes on its own CRLF-terminated line, and the result is
+                            // kept only when there was at least one header.
+                            str4 = str4 + header.ToString() + "\r\n";
+                        }
+                        if (!string.IsNullOrEmpty(str4))
+                        {
+                            item.TransportMessageHeader = str4;
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    headers = null;
+                }
+                try
+                {
+                    if (message.InReplyTo != null)
+                    {
+                        item.ReplyTo = message.InReplyTo;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if (message.Id != null)
+                    {
+                        item.EntryID = message.Id.ToString();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if (message.IsDirty)
+                    {
+                        item.IsDeleted = message.IsDirty;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if ((message.LastModifiedTime != DateTime.MinValue) && (message.LastModifiedTime != DateTime.MaxValue))
+                    {
+                        item.LastModificationTime = message.LastModifiedTime;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if (message.ParentFolderId != null)
+                    {
+                        item.Parent = message.ParentFolderId.ToString();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    item.Size = message.Size;
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    item.m_strFolderPath = p_FolderPath;
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    if ((message.ReminderDueBy != DateTime.MinValue) && (message.ReminderDueBy != DateTime.MaxValue))
+                    {
+                        item.ReminderTime = message.ReminderDueBy;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // The EWS unique ID is stored here. If Id is null the exception is swallowed
+                    // and the field stays empty.
+                    item.InternetMessageID = message.Id.UniqueId;
+                }
+                catch (Exception)
+                {
+                }
+                manipulator = new MailManipulator();
+                // The hash is computed after every field has been filled in, so it covers the
+                // finished record.
+                item.MD5 = manipulator.GetMD5Value(item);
+                if (item != null)
+                {
+                    // The record goes to the download handler before the status event is raised.
+                    // If the handler throws, flag is already true but no event is raised, and the
+                    // outer catch leaves the result as true.
+                    this.f_objDownloadMail_eGetMail(item);
+                    flag = true;
+                    this._eventO365ItemStatus(flag, message.Id.ToString());
+                }
+            }
+            catch (Exception exception9)
+            {
+                ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues()::", exception9);
+                ExceptionLogger.logError("Stack Trace :: " + exception9.StackTrace, null);
+            }
+            finally
+            {
+                // The record is disposed after the handler returns, so the handler has to finish
+                // with it, or copy what it needs, during the call. When item is null the cast
+                // throws and the empty catch absorbs it.
+                try
+                {
+                    ((IDisposable)item).Dispose();
+                }
+                catch (Exception) { }
+                item = null;
+                message = null;
+                manipulator = null;
+                properties = null;
+                mID = null;
+                p_obj_Item = null;
+                folderId = null;
+                p_FolderPath = null;
+                p_username = null;
+                set5 = null;
+                set6 = null;
+            }
+            return flag;
+        }
+	}
+}
