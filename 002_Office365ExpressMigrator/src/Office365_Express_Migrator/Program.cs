@@ -27,6 +27,7 @@ namespace Office365_Express_Migrator
                     }
                     else
                     {
+                        log4net.Config.XmlConfigurator.Configure();
                         Application.EnableVisualStyles();
                         Application.SetCompatibleTextRenderingDefault(false);
                         Application.Run(new MainForm(sourceType, targetType));

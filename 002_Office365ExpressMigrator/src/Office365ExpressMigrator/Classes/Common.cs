@@ -3,7 +3,7 @@ using SYSLocalLibrary;
 
 namespace Office365ExpressMigrator.Classes
 {
-    internal class Common
+    namespace Common
     {
 
         #region Objects
