@@ -343,6 +343,7 @@ namespace TORTEZA.MessagingHelper
                 // instance the caller gets back.
                 p_MetaDataProperties = new JpegImageProperties();
                 this.ReadBasicFileMetaData(p_Filepath, ref p_MetaDataProperties);
+                p_MetaDataProperties.AttchmentType = FileType.JPEGImageFile;
 
                 ExifTagCollection ExifTagCollection = new ExifTagCollection(p_Filepath);
 
@@ -366,7 +367,7 @@ namespace TORTEZA.MessagingHelper
                        {
                            p_Property.SetValue(p_MetaDataProperties, this.ConvertStringRawToDateTime(ExifTag.Value), null);
                        }
-                       else if (p_Property.GetType().Equals(typeof(DateTime)))
+                       else if (p_Property.PropertyType.Equals(typeof(DateTime)))
                        {
                            p_Property.SetValue(p_MetaDataProperties, Convert.ToDateTime(ExifTag.Value), null);
 
@@ -579,10 +580,8 @@ namespace TORTEZA.MessagingHelper
                 {
                     if (!p_OfficeFileData.m_ExtraProperty.ContainsKey(prop.Name))
                     {
-                        // Assumes every custom property with a known type can be cast to string. A
-                        // non-string value throws here, and the caller's per-attribute catch
-                        // swallows the error.
-                        v = (string)prop.Value;
+                        // Numbers, dates and flags are stored as their text.
+                        v = Convert.ToString(prop.Value);
                         p_OfficeFileData.m_ExtraProperty.Add(prop.Name, v);
                     }
                 }
