@@ -72,9 +72,22 @@ namespace Microsoft.Exchange.WebServices.Data
         /// <summary>The endpoint that autodiscover hands out; nothing contacts it.</summary>
         internal static readonly Uri EWS_URL = new Uri("https://localhost/EWS/Exchange.asmx");
 
+        /// <summary>Set for a service that acts on a mailbox directly, as the store's administrator does.</summary>
+        private string m_storeMailbox;
+
         public ExchangeService(ExchangeVersion requestedServerVersion)
         {
             RequestedServerVersion = requestedServerVersion;
+        }
+
+        /// <summary>A service acting on a mailbox without signing in, for the administrator's command (MailStoreAdmin).</summary>
+        internal static ExchangeService ForMailbox(string p_mailbox)
+        {
+            if (!MailStore.Exists(p_mailbox))
+            {
+                throw new ServiceRemoteException("The SMTP address has no mailbox associated with it.");
+            }
+            return new ExchangeService(ExchangeVersion.Exchange2013) { m_storeMailbox = MailStore.Normalize(p_mailbox), Url = EWS_URL };
         }
 
         internal ExchangeVersion RequestedServerVersion { get; }
@@ -139,6 +152,10 @@ namespace Microsoft.Exchange.WebServices.Data
         /// </summary>
         internal string OpenMailbox()
         {
+            if (m_storeMailbox != null)
+            {
+                return m_storeMailbox;
+            }
             if (Url == null)
             {
                 throw new ServiceLocalException("The Url property on the ExchangeService object must be set.");

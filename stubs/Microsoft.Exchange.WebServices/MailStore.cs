@@ -124,7 +124,7 @@ namespace Microsoft.Exchange.WebServices.Data
                 Directory.CreateDirectory(Path.Combine(MailboxDir(l_address), "folders"));
                 if (l_new)
                 {
-                    FolderRecord l_root = NewFolder(l_address, null, "", "", "Root");
+                    FolderRecord l_root = NewFolder(l_address, null, "Root", "", "Root");
                     FolderRecord l_top = NewFolder(l_address, l_root.Id, "Top of Information Store", "", "MsgFolderRoot");
                     string[,] l_tree = {
                         { "Inbox", "IPF.Note" }, { "Drafts", "IPF.Note" }, { "Sent Items", "IPF.Note" },

@@ -50,20 +50,27 @@ namespace Microsoft.Exchange.WebServices.Data
     public sealed class ExtendedPropertyDefinition : PropertyDefinitionBase
     {
         public ExtendedPropertyDefinition(int tag, MapiPropertyType mapiType)
-            : base("ext:0x" + tag.ToString("X4") + ":" + mapiType)
+            : base(TagName(tag, mapiType))
         {
-            Tag = tag;
             MapiType = mapiType;
         }
 
         public ExtendedPropertyDefinition(DefaultExtendedPropertySet propertySet, int id, MapiPropertyType mapiType)
             : base("ext:" + propertySet + ":0x" + id.ToString("X4") + ":" + mapiType)
         {
-            Tag = -1;
             MapiType = mapiType;
         }
 
-        internal int Tag { get; }
+        /// <summary>PR_MESSAGE_DELIVERY_TIME and PR_CLIENT_SUBMIT_TIME are the item's received and sent times.</summary>
+        private static string TagName(int p_tag, MapiPropertyType p_mapiType)
+        {
+            switch (p_tag)
+            {
+                case 0x0E06: return "DateTimeReceived";
+                case 0x0039: return "DateTimeSent";
+                default: return "ext:0x" + p_tag.ToString("X4") + ":" + p_mapiType;
+            }
+        }
 
         internal MapiPropertyType MapiType { get; }
     }
