@@ -12,6 +12,11 @@ namespace Office365ExpressMigrator.View
     /// </summary>
     public class MainForm : BaseForm
     {
+        /// <summary>
+        /// Sign-in and the pairs to migrate, at the top of the window.
+        /// </summary>
+        internal Office365SourceView m_objSourceView;
+
         public MainForm(string sourceType, string targetType)
         {
             this.SourceType = (Source)Enum.Parse(typeof(Source), sourceType);
@@ -24,6 +29,9 @@ namespace Office365ExpressMigrator.View
         private void InitializeComponent()
         {
             base.SuspendLayout();
+            this.m_objSourceView = new Office365SourceView();
+            this.m_objSourceView.Dock = DockStyle.Top;
+            base.Controls.Add(this.m_objSourceView);
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(900, 600);
