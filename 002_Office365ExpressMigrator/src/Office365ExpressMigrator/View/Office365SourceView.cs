@@ -92,6 +92,7 @@ namespace Office365ExpressMigrator.View
             {
                 m_objPresenter.ReadCSVFile(p_strPath);
             }
+            OfferTargetUsers();
         }
 
         /// <summary>
@@ -114,8 +115,7 @@ namespace Office365ExpressMigrator.View
                 string strEmail = objEmail.Text;
                 string strPass = objPass.Text;
                 ExchangeService objService = null;
-                List<string> lstUsers = p_IsSource ? m_SourceImpersonatedUsers : m_TargetImpersonatedUsers;
-                lstUsers.Clear();
+                (p_IsSource ? m_SourceImpersonatedUsers : m_TargetImpersonatedUsers).Clear();
 
                 // The work runs off the UI thread; the window closes itself when it ends.
                 AuthenticationProcess objAuthProcess = new AuthenticationProcess();
@@ -153,12 +153,7 @@ namespace Office365ExpressMigrator.View
                     dataGridUserList.Rows.Clear();
                     m_objPresenter.FillDataGridView();
                 }
-                else
-                {
-                    DataGridViewComboBoxColumn objColumn = (DataGridViewComboBoxColumn)dataGridUserList.Columns["DestinationOffice365UserID"];
-                    objColumn.Items.Clear();
-                    objColumn.Items.AddRange(lstUsers.ToArray());
-                }
+                OfferTargetUsers();
             }
             catch (Exception e)
             {
@@ -196,9 +191,7 @@ namespace Office365ExpressMigrator.View
             AddColumn(new DataGridViewTextBoxColumn(), "SourceOffice365UserID", "Source Office365 User ID");
             if (bWithImp)
             {
-                DataGridViewComboBoxColumn objColumn = new DataGridViewComboBoxColumn();
-                objColumn.Items.AddRange(m_TargetImpersonatedUsers.ToArray());
-                AddColumn(objColumn, "DestinationOffice365UserID", "Destination Office365 User ID");
+                AddColumn(new DataGridViewComboBoxColumn(), "DestinationOffice365UserID", "Destination Office365 User ID");
             }
             else
             {
@@ -208,7 +201,26 @@ namespace Office365ExpressMigrator.View
             }
             GrpBoxSource.Enabled = bWithImp;
             GrpBoxTarget.Enabled = bWithImp;
-            m_objPresenter.FillDataGridView();
+            if (bWithImp)
+            {
+                m_objPresenter.FillDataGridView();
+            }
+            OfferTargetUsers();
+        }
+
+        /// <summary>
+        /// Offers the destination users in the destination column of the impersonation layout.
+        /// Set again after rows are added: under Mono, a combo cell added after its column's items
+        /// loses its value when first edited.
+        /// </summary>
+        private void OfferTargetUsers()
+        {
+            DataGridViewComboBoxColumn objColumn = dataGridUserList.Columns["DestinationOffice365UserID"] as DataGridViewComboBoxColumn;
+            if (objColumn != null)
+            {
+                objColumn.Items.Clear();
+                objColumn.Items.AddRange(m_TargetImpersonatedUsers.ToArray());
+            }
         }
 
         private void AddColumn(DataGridViewColumn p_objColumn, string p_strName, string p_strHeader)
