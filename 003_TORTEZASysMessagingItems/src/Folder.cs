@@ -55,32 +55,17 @@ namespace TORTEZA.SysMessagingItems
     }
 
     /// <summary>
-    /// The kind of a folder. The reader names the kinds ecMail, ecCalendar and so on; the writer
-    /// reads ToString() as the folder class it creates ("NOTE", "APPOINTMENT", "CONTACT", "TASK",
-    /// "JOURNAL", "STICKYNOTE", "OTHERS"), so each kind carries that text.
+    /// The kind of a folder.
     /// </summary>
-    [Serializable]
-    public sealed class FolderType
+    public enum FolderType
     {
-        public static readonly FolderType ecMail = new FolderType("NOTE");
-        public static readonly FolderType ecCalendar = new FolderType("APPOINTMENT");
-        public static readonly FolderType ecContacts = new FolderType("CONTACT");
-        public static readonly FolderType ecTask = new FolderType("TASK");
-        public static readonly FolderType ecJournal = new FolderType("JOURNAL");
-        public static readonly FolderType ecNote = new FolderType("STICKYNOTE");
-        public static readonly FolderType ecOtherFolder = new FolderType("OTHERS");
-
-        private readonly string m_strFolderClass;
-
-        private FolderType(string p_strFolderClass)
-        {
-            m_strFolderClass = p_strFolderClass;
-        }
-
-        public override string ToString()
-        {
-            return m_strFolderClass;
-        }
+        ecMail,
+        ecCalendar,
+        ecContacts,
+        ecOtherFolder,
+        ecJournal,
+        ecNote,
+        ecTask
     }
 
     /// <summary>
@@ -95,10 +80,7 @@ namespace TORTEZA.SysMessagingItems
         public string m_strParentFolderID;
         public string m_strFolderName;
         public string m_folderPath;
-        /// <summary>
-        /// A folder whose kind is never set is a mail folder.
-        /// </summary>
-        public FolderType m_FolderType = FolderType.ecMail;
+        public FolderType m_FolderType;
 
         public Folder(FolderID p_objFolderID, string p_strOwner, string p_strParentFolderID, string p_strFolderName)
         {

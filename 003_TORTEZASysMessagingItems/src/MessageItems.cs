@@ -172,11 +172,6 @@ namespace TORTEZA.SysMessagingItems
         public DateTime CreationTime, ReceivedDateTime, SentOn, LastModificationTime, ReminderTime, FlagDueBy;
         public bool UnRead, IsDeleted;
 
-        public string FolderPath
-        {
-            get { return m_strFolderPath; }
-        }
-
         /// <summary>
         /// Copies every field of p_objMail into this mail, with a list of its own for the
         /// attachments, so that disposing p_objMail leaves this copy whole.

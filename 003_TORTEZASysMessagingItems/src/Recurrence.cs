@@ -80,11 +80,6 @@ namespace TORTEZA.SysMessagingItems
         public Weekly WeeklyRecurrence;
         public Monthly MonthlyRecurrence;
         public Yearly YearlyRecurrence;
-
-        public RecType m_RecurrencePattern
-        {
-            get { return RecurrencePattern; }
-        }
     }
 
     /// <summary>
