@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Exchange.WebServices.Data;
 
 namespace TORTEZA.SysMessagingItems
 {
@@ -115,10 +116,16 @@ namespace TORTEZA.SysMessagingItems
         public int Week;
     }
 
+    /// <summary>
+    /// The month, and the weekday and week of a relative pattern, in the mail server's terms.
+    /// </summary>
     [Serializable]
     public class Yearly : RecurrencePatternBase
     {
         public RecSubType RecSubType;
         public string DayOfMonth;
+        public Month MonthOfYearEnum;
+        public DayOfTheWeek WeekDaysEnum;
+        public DayOfTheWeekIndex WeekEnum;
     }
 }

@@ -3019,9 +3019,9 @@ namespace TORTEZA.Office365Reader
                             tempcontact.BusinessTelephoneNumber = _PhoneNo[PhoneNumberKey.BusinessPhone];
 
                         }
-                        if (_PhoneNo.Contains(PhoneNumberKey.CallbackPhone) && _PhoneNo[PhoneNumberKey.CallbackPhone] != null)
+                        if (_PhoneNo.Contains(PhoneNumberKey.Callback) && _PhoneNo[PhoneNumberKey.Callback] != null)
                         {
-                            tempcontact.CallbackTelephoneNumber = _PhoneNo[PhoneNumberKey.CallbackPhone];
+                            tempcontact.CallbackTelephoneNumber = _PhoneNo[PhoneNumberKey.Callback];
                         }
                         if (_PhoneNo.Contains(PhoneNumberKey.CarPhone) && _PhoneNo[PhoneNumberKey.CarPhone] != null)
                         {
@@ -3065,9 +3065,9 @@ namespace TORTEZA.Office365Reader
                             tempcontact.OtherTelephoneNumber = _PhoneNo[PhoneNumberKey.OtherTelephone];
 
                         }
-                        if (_PhoneNo.Contains(PhoneNumberKey.PagerNumber) && _PhoneNo[PhoneNumberKey.PagerNumber] != null)
+                        if (_PhoneNo.Contains(PhoneNumberKey.Pager) && _PhoneNo[PhoneNumberKey.Pager] != null)
                         {
-                            tempcontact.PagerNumber = _PhoneNo[PhoneNumberKey.PagerNumber];
+                            tempcontact.PagerNumber = _PhoneNo[PhoneNumberKey.Pager];
 
                         }
                         if (_PhoneNo.Contains(PhoneNumberKey.PrimaryPhone) && _PhoneNo[PhoneNumberKey.PrimaryPhone] != null)
@@ -3080,9 +3080,9 @@ namespace TORTEZA.Office365Reader
                             tempcontact.RadioTelephoneNumber = _PhoneNo[PhoneNumberKey.RadioPhone];
 
                         }
-                        if (_PhoneNo.Contains(PhoneNumberKey.TelexNumber) && _PhoneNo[PhoneNumberKey.TelexNumber] != null)
+                        if (_PhoneNo.Contains(PhoneNumberKey.Telex) && _PhoneNo[PhoneNumberKey.Telex] != null)
                         {
-                            tempcontact.TelexNumber = _PhoneNo[PhoneNumberKey.TelexNumber];
+                            tempcontact.TelexNumber = _PhoneNo[PhoneNumberKey.Telex];
 
                         }
                         if (_PhoneNo.Contains(PhoneNumberKey.TtyTddPhone) && _PhoneNo[PhoneNumberKey.TtyTddPhone] != null)

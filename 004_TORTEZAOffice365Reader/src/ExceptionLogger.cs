@@ -31,7 +31,7 @@ namespace TORTEZA.Office365Reader
         /// Log Error Time Wise
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void logError(string message, Exception ex)
+        internal static void logError(string message, Exception ex = null)
         {
             // An empty or null message is skipped, so callers can log only an exception by passing
             // null.

@@ -83,11 +83,13 @@ namespace TORTEZA.Office365Reader
                                         m_IsContactComplete = false;
                                         m_IsMailComplete = false;
                                         m_IsTaskComplete = false;
+                                        m_IsAllDemoLimitCompleted = false;
                                     }
                                     #region Global Declaration for New User Reset
                                     m_MailCount = 0;
                                     m_CalCount = 0;
                                     m_ContactCount = 0;
+                                    m_TaskCount = 0;
                                     #endregion
                                 }
                                 ReadUserMailboxData(o365User);

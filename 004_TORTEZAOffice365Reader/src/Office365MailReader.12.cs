@@ -63,5 +63,27 @@ namespace TORTEZA.Office365Reader
             public AttachmentID objAttachID;
 
         }
+
+        /// <summary>
+        /// Carries one contact to the task that fetches it.
+        /// </summary>
+        internal class FetchContactsContext
+        {
+            public Office365MailReader reader;
+            public TheradData f_objThreadData;
+
+            public void RunFetchContacts()
+            {
+                reader.FetchContacts(f_objThreadData);
+            }
+        }
+
+        /// <summary>
+        /// The weekday of a relative yearly pattern, as Yearly.WeekDaysEnum holds it.
+        /// </summary>
+        private DayOfTheWeek getWeekDays(DayOfTheWeek p_DayOfTheWeek)
+        {
+            return p_DayOfTheWeek;
+        }
     }
 }

@@ -675,8 +675,8 @@ namespace TORTEZA.Office365Reader
 
         /// <summary>
         /// Builds the date filter for a folder from the download settings. The out flag is set to
-        /// true only when a full range is given. No filter is applied on a restart, or when the
-        /// folder class is empty.
+        /// true only when a full range is given. No filter is applied when the folder class is
+        /// empty.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private SearchFilter.SearchFilterCollection GetDateFilter(Folder p_objFolder, ref bool p_ApplyDateFilter)
@@ -686,7 +686,7 @@ namespace TORTEZA.Office365Reader
             PropertyDefinitionBase ToLassThanDateTime = null;
             try
             {
-                if (m_downloadParams != null && m_isRestart == false && !string.IsNullOrEmpty(p_objFolder.FolderClass))
+                if (m_downloadParams != null && !string.IsNullOrEmpty(p_objFolder.FolderClass))
                 {
 
                     switch (p_objFolder.FolderClass)

@@ -783,12 +783,12 @@ namespace TORTEZA.Office365Reader
                 #endregion
 
                 // objTaskItem was assigned earlier and is not null here. The event comes first,
-                // then the status report with the task ID.
+                // then the status report with the item's id.
                 if (objTaskItem != null)
                 {
                     f_objDownloadMail_eveTaskFound(objTaskItem); //Raised when Task Found 
                     b_RetrieveTask = true;
-                    _eventO365ItemStatus(b_RetrieveTask, objTaskItem.Task_ID.strTaskID);
+                    _eventO365ItemStatus(b_RetrieveTask, p_obj_Item.Id.ToString());
                 }
                 b_RetrieveTask = true;
             }

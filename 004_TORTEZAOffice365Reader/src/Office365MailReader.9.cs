@@ -115,6 +115,8 @@ namespace TORTEZA.Office365Reader
 
                 if (this.calendarEntryHandler != null)
                     this.calendarEntryHandler(objCalendarItem, Appointment.Subject, m_UserName);
+                if (this.calendarFoundHandler != null)
+                    this.calendarFoundHandler(objCalendarItem);
 
             }
             catch (Exception ex)
