@@ -169,9 +169,8 @@ namespace TORTEZA.Office365Reader
                         item.m_strEMLFilePath = this.m_DestinationTempPath + @"\" + Guid.NewGuid().ToString() + ".eml";
                         using (FileStream stream = new FileStream(item.m_strEMLFilePath, FileMode.CreateNew))
                         {
-                            // Encoding.ASCII turns every non-ASCII character of the MIME text into
-                            // '?'.
-                            byte[] bytes = Encoding.ASCII.GetBytes(message.MimeContent.ToString());
+                            // The MIME text goes out as UTF-8, the encoding the writer reads it in.
+                            byte[] bytes = Encoding.UTF8.GetBytes(message.MimeContent.ToString());
                             stream.Write(bytes, 0, bytes.Length);
                             stream.Flush();
                             stream.Close();
