@@ -216,11 +216,9 @@ namespace BackEnd.Tests
                 // Per mailbox: one mail, one of the contact and the list, one appointment, one task.
                 foreach (Mailbox mailbox in scan.All<Mailbox>())
                 {
-                    string id = mailbox.m_objMailboxID.m_strMailboxID;
-                    Assert.Single(scan.All<Mail>().Where(m => m.m_objMailID.m_objFolderID.m_objMailboxId.m_strMailboxID == id));
-                    Assert.Single(scan.All<ContactItem>().Select(c => c.Contact_ID.m_objFolderID).Concat(scan.All<DistListItem>().Select(l => l.DistList_ID.m_objFolderID)).Where(f => f.m_objMailboxId.m_strMailboxID == id));
-                    Assert.Single(scan.All<AppointmentItem>().Where(a => a.Appointment_ID.m_objFolderID.m_objMailboxId.m_strMailboxID == id));
-                    Assert.Single(scan.All<TaskItem>().Where(t => t.Task_ID.m_objFolderID.m_objMailboxId.m_strMailboxID == id));
+                    IEnumerable<string> kinds = scan.Where(e => e.Value is GenericMessageItem && IdOf(e.Value).m_objMailboxId.m_strMailboxID == mailbox.m_objMailboxID.m_strMailboxID)
+                        .Select(e => e.Key == "list" ? "contact" : e.Key);
+                    Assert.Equal(new[] { "calendar", "contact", "mail", "task" }, kinds.OrderBy(k => k));
                 }
                 Assert.Equal(2, scan.All<Mailbox>().Count);
             }
