@@ -56,6 +56,11 @@ namespace BackEnd.Tests
         /// </summary>
         private static Scan Run(Mailboxes p_boxes, bool p_impersonation, DownloadParams p_params, string p_password = null, params string[] p_users)
         {
+            return Run(p_boxes, p_impersonation, p_params, p_password, null, p_users);
+        }
+
+        private static Scan Run(Mailboxes p_boxes, bool p_impersonation, DownloadParams p_params, string p_password, Action<Scan> p_subscribe, params string[] p_users)
+        {
             O365CreateParams create = new O365CreateParams
             {
                 o365AdminID = p_impersonation ? Mailboxes.Admin : Mailboxes.Alice,
@@ -77,6 +82,7 @@ namespace BackEnd.Tests
             scan.Reader.eFolderItemsCompletion += o => add("completion", o);
             scan.Reader.eGetPercentage += o => add("percentage", o);
             scan.Reader.eventMailboxCompletion += o => add("done", o);
+            p_subscribe?.Invoke(scan);
             scan.Result = scan.Reader.Scan(p_params);
             return scan;
         }
@@ -238,6 +244,39 @@ namespace BackEnd.Tests
                 Assert.False(scan.Result);
                 Assert.Empty(scan.All<Mailbox>());
                 Assert.Empty(scan.All<Mail>());
+            }
+        }
+    
+        [Fact]
+        public void ResumeAfterAStopHandsOnTheRestOnceAndKeepsTheDateRange()
+        {
+            using (Mailboxes boxes = new Mailboxes())
+            {
+                Mailboxes.FillSamples(Mailboxes.Alice);
+                ExchangeService service = Mailboxes.Service(Mailboxes.Alice);
+                new Appointment(service) { Subject = "Next year", Start = new DateTime(2022, 3, 1, 10, 0, 0), End = new DateTime(2022, 3, 1, 11, 0, 0) }
+                    .Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Calendar"), SendInvitationsMode.SendToNone);
+                // A task folder below the Inbox is read before the calendar.
+                new TasksFolder(service) { DisplayName = "Chores" }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox"));
+                foreach (string chore in new[] { "Chore 1", "Chore 2" })
+                {
+                    new Task(service) { Subject = chore }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox\\Chores"));
+                }
+                DownloadParams range = Params();
+                range.m_objGetParams.ObjectFilter.ObjDateCalFrom = range.m_objGetParams.ObjectFilter.ObjDateCalTo = new DateTime(2021, 3, 1);
+                System.Threading.Tasks.Task stopping = null;
+                Scan scan = Run(boxes, true, range, null, s => s.Reader.eventTaskFound += o => stopping = stopping ?? System.Threading.Tasks.Task.Run(() => s.Reader.StopProcess()), Mailboxes.Alice);
+                stopping.Wait();
+                Assert.False(scan.Result);
+                Assert.Empty(scan.All<AppointmentItem>());
+
+                Assert.True(scan.Reader.Resume());
+                string message;
+                Assert.Equal(2, scan.Reader.GetLastErrorCode(out message));
+                Assert.Equal(new[] { "Chore 1", "Chore 2", Mailboxes.TaskSubject }, scan.All<TaskItem>().Select(t => t.Subject).OrderBy(t => t));
+                Assert.Equal(new[] { Mailboxes.AppointmentSubject }, scan.All<AppointmentItem>().Select(a => a.Subject));
+                Assert.Single(scan.All<Mail>());
+                Assert.Single(scan.All<ContactItem>());
             }
         }
     }
