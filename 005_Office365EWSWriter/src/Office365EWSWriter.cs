@@ -375,23 +375,23 @@ namespace Office365EWSWriter
                             this.m_objResetEvent.WaitOne();
                         }
                     }
-                    // The lock keeps the slot fill and the flag toggle together. The same slot
-                    // object is reused every second item, so its fields can be replaced while an
-                    // earlier worker is still reading them.
+                    // The lock keeps the slot fill and the flag toggle together. Each worker is
+                    // handed its own copy of the slot, so a later item cannot replace the fields
+                    // an earlier worker is still reading.
                     lock (this)
                     {
                         if (m_intFlag == 0)
                         {
                             m_objArrParams[0].f_Folder = p_objFolder;
                             m_objArrParams[0].f_objCreateParams = objParams;
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), m_objArrParams[0]);
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[0].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = objParams });
                             m_intFlag = 1;
                         }
                         else
                         {
                             m_objArrParams[1].f_Folder = p_objFolder;
                             m_objArrParams[1].f_objCreateParams = objParams;
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), m_objArrParams[1]);
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[1].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = objParams });
                             m_intFlag = 0;
                         }
                     }
@@ -466,7 +466,7 @@ namespace Office365EWSWriter
                                 File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
                             break;
                         case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
-                            p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath);
+                            p_objParams.TempEmlBytes = File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath) ? System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath) : null;
                             if (File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath))
                                 File.Delete(((AppointmentItem)objGenericMessageItem).ICSPath);
                             break;

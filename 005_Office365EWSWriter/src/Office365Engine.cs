@@ -406,7 +406,7 @@ namespace Office365EWSWriter
                                     f_itemInfo.Type = ItemType.DistributionList;
                                     if (l_objEWSContactGroup != null)
                                     {
-                                        f_itemInfo.Subject = f_itemInfo + l_objEWSContactGroup.DisplayName;
+                                        f_itemInfo.Subject = l_objSysDistListItem.DLName;
                                         f_itemInfo.FolderPath = l_objSysDistListItem.FolderPath;
                                         l_objEWSContactGroup.Save(f_tempFolderID);
                                         lblSuc =true;
@@ -929,11 +929,11 @@ namespace Office365EWSWriter
                                     strBody = Encoding.Default.GetString(htmlBody);
                                 }
                                 // A charset declared in the HTML overrides the codepage decode.
-                                // For example, if temp is "charset=\"utf-8\">", then in1 moves 8
-                                // characters past "charset=", the '>' sits at index 15 of temp,
-                                // and 15 - 8 = 7 characters give "\"utf-8\"". Stripping the quotes
-                                // leaves utf-8, and the raw bytes are decoded again with that
-                                // encoding.
+                                // For example, if temp is "charset=\"utf-8\" />", then in1 moves 8
+                                // characters past "charset=", the text up to the '>' is
+                                // "\"utf-8\" /", and the name is its first piece between quotes,
+                                // spaces, '/' and ';': utf-8. The raw bytes are decoded again with
+                                // that encoding.
                                 if (strBody.Contains("charset="))
                                 {
                                     int in1 = strBody.IndexOf("charset=");
@@ -941,7 +941,7 @@ namespace Office365EWSWriter
                                     in1 = in1 + 8;
                                     int in2 = temp.IndexOf(">");
                                     in2 = in2 - 8;
-                                    string strCharSet = strBody.Substring(in1, in2);
+                                    string strCharSet = strBody.Substring(in1, in2).Split(new char[] { '"', '\'', ' ', '/', ';' }, StringSplitOptions.RemoveEmptyEntries)[0];
                                     if (strCharSet.Contains("\""))
                                     {
                                         strCharSet = strCharSet.Replace("\"", "");
