@@ -15,6 +15,7 @@ using System.Threading;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Folder = Microsoft.Exchange.WebServices.Data.Folder;
+using Recurrence = Microsoft.Exchange.WebServices.Data.Recurrence;
 
 namespace Office365EWSWriter
 {
@@ -301,7 +302,7 @@ namespace Office365EWSWriter
                                     if (l_objEWSMailItem != null)
                                     {
                                         f_itemInfo.Subject = l_objSysMailItem.Subject;
-                                        f_itemInfo.FolderPath = l_objSysMailItem.FolderPath;
+                                        f_itemInfo.FolderPath = l_objSysMailItem.m_strFolderPath;
                                         // SaveMail keeps its own retry loop, so one mail can be
                                         // attempted up to 3 x 3 times.
                                         lblSuc = SaveMail(l_objEWSMailItem, f_tempFolderID);
@@ -660,18 +661,21 @@ namespace Office365EWSWriter
             {                
                 if (!String.IsNullOrEmpty(p_FolderName))
                 {
-                    // The class strings match the ones GetFolderType handles. Anything else
-                    // becomes a plain mail folder with class IPF.Note.
+                    // The class strings are the ones GetFolderType handles and the reader's
+                    // FolderType names. Anything else becomes a plain mail folder with class IPF.Note.
                     switch (p_FolderClass)
 	                {
 		                  case "APPOINTMENT":
+                          case "ecCalendar":
                             l_objFolder = new CalendarFolder(p_objExchangeService);
                             break;
                           case "CONTACT":
                           case "CONTACTGROUP":
+                          case "ecContacts":
                             l_objFolder = new ContactsFolder(p_objExchangeService);
                             break;
                           case "TASK":
+                          case "ecTask":
                             l_objFolder = new TasksFolder(p_objExchangeService);
                             break;         
                           default:
@@ -737,13 +741,16 @@ namespace Office365EWSWriter
                     switch (p_FolderClass)
                     {
                         case "APPOINTMENT":
+                        case "ecCalendar":
                             l_objFolder = new CalendarFolder(p_objExchangeService);
                             break;
                         case "CONTACT":
                         case "CONTACTGROUP":
+                        case "ecContacts":
                             l_objFolder = new ContactsFolder(p_objExchangeService);
                             break;
                         case "TASK":
+                        case "ecTask":
                             l_objFolder = new TasksFolder(p_objExchangeService);
                             break;
                         default:
@@ -2077,7 +2084,7 @@ namespace Office365EWSWriter
             {
                 if (p_sysAppointmentItem.RecurrenceObject != null)
                 {
-                    switch (p_sysAppointmentItem.RecurrenceObject.m_RecurrencePattern)
+                    switch (p_sysAppointmentItem.RecurrenceObject.RecurrencePattern)
                     {
                         // The patterns follow RecType. A daily interval of 0 or less falls back to
                         // the parameterless DailyPattern, with its start and end taken from the
@@ -2196,7 +2203,7 @@ namespace Office365EWSWriter
                             break;
                         case RecType.Yearly:
                             Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
+                            monthEnum = setMonthForAppointment((Months)p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.DayOfMonth));
@@ -2378,7 +2385,7 @@ namespace Office365EWSWriter
                             break;
                         case RecType.Yearly:
                             Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
+                            monthEnum = setMonthForAppointment((Months)p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.DayOfMonth));
