@@ -8,6 +8,7 @@ using System.Reflection;
 using Office365ExpressMigrator.Classes;
 using Office365ExpressMigrator.View;
 using TORTEZA.Reader.Reader2;
+using ICloudReader = TORTEZA.Reader.Reader2.ICloudReader;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;
@@ -225,6 +226,100 @@ namespace Office365ExpressMigrator.Model
 			{
 			}
 		}
+
+		#region Start
+
+		/// <summary>
+		/// Migrates the pairs of the run one after the other on a background thread, so that the
+		/// report control's Invoke calls can reach the UI thread.
+		/// </summary>
+		public void StartExport(ExportThreadParams p_objThreadParams)
+		{
+			string functionName = "StartExport";
+			try
+			{
+				m_objThreadData = p_objThreadParams;
+				m_ISO365UserImpersonation = p_objThreadParams.objO365Credentials.IsWithImpersonation;
+				m_IsDemoVersion = p_objThreadParams.IsDemoVersion;
+
+				Thread objThread = new Thread(new ThreadStart(ExportUsers));
+				objThread.IsBackground = true;
+				objThread.Start();
+			}
+			catch (Exception ex)
+			{
+				m_objLogFile.Error(CLASS_NAME + "->" + functionName + ": " + ex.Message);
+				m_objLogFile.Error("Stack Trace : " + ex.StackTrace);
+			}
+		}
+
+		/// <summary>
+		/// For each pair: sets the user the handlers report for, resets the counters, opens the
+		/// folder report, makes the writer, reads the source (blocking) and ends the pair as the
+		/// resume path does. A pair stopped by StopReader is waited on until ResumeReader
+		/// completes it.
+		/// </summary>
+		private void ExportUsers()
+		{
+			string functionName = "ExportUsers";
+			try
+			{
+				Office365Credentials objCredentials = m_objThreadData.objO365Credentials;
+				foreach (System.Data.DataRow objRow in m_objThreadData.objDataTable.Rows)
+				{
+					objCredentials.SourceOffice365UserID = objRow["SourceOffice365UserID"].ToString();
+					objCredentials.TargetOffice365UserID = objRow["DestinationOffice365UserID"].ToString();
+					if (!m_ISO365UserImpersonation)
+					{
+						objCredentials.SourceOffice365UserPass = objRow["SourcePassword"].ToString();
+						objCredentials.TargetOffice365UserPass = objRow["DestinationPassword"].ToString();
+					}
+
+					m_CurrentUserID = objCredentials.SourceOffice365UserID;
+					ResetCounter();
+					m_objFolderDictionary.Clear();
+					m_bPause = false;
+					m_objCompletedEvent.Reset();
+					m_objStopWatch = System.Diagnostics.Stopwatch.StartNew();
+					CreateFolderReport();
+
+					if (!InternetConnection())
+					{
+						eUpdateStatus?.Invoke(m_CurrentUserID, Classes.Common.MessageClass.NETWORK_NOT_AVAILABLE);
+					}
+					else if (!m_objWriterMgr.CreateWriter(objCredentials))
+					{
+						eUpdateStatus?.Invoke(m_CurrentUserID, Classes.Common.MessageClass.LOGIN_FAILED);
+					}
+					else
+					{
+						eUpdateStatus?.Invoke(m_CurrentUserID, Classes.Common.MessageClass.INPROGRESS);
+						m_objReaderMgr.StartReader(new Office365ThreadParam(objCredentials, m_objThreadData.objFilterOptions), GetFilterOption(), GetIncludeFolders(), m_IsDemoVersion);
+						if (m_bPause)
+						{
+							m_objCompletedEvent.WaitOne();
+						}
+						else
+						{
+							f_ResumeBGWorker_RunWorkerCompleted(this, null);
+						}
+					}
+
+					if (m_objFolderReport != null)
+					{
+						m_objFolderReport.Close();
+						m_objFolderReport = null;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				m_objLogFile.Error(CLASS_NAME + "->" + functionName + ": " + ex.Message);
+				m_objLogFile.Error("Stack Trace : " + ex.StackTrace);
+			}
+		}
+
+		#endregion
 
 		private void RegisterReaderMgrEvents()
         {
