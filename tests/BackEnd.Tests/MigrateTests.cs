@@ -18,7 +18,7 @@ namespace BackEnd.Tests
     /// </summary>
     public sealed class MigrateTests : IDisposable
     {
-        private const string Demo = "This is the demo version: it migrates at most 25 mails and 25 other items (contacts, calendar items, tasks) of each mailbox.";
+        private const string Demo = "This is the demo version: of each mailbox it migrates at most 25 mails and 25 items of each other kind (contacts, calendar items, tasks).";
         private readonly Mailboxes m_boxes = new Mailboxes();
         private readonly Thread m_ui;
         private MainForm m_form;
@@ -157,6 +157,7 @@ namespace BackEnd.Tests
 
             Assert.Equal(new object[] { 1, 2, 1, 1, 0 }, new[] { "Mails", "Contacts", "Calendars", "Tasks", "Journals" }.Select(Cell));
             Assert.Equal(Mailboxes.Bob, Cell("DestinationID"));
+            Assert.Equal(100, Cell("Progress"));
             Assert.Equal(new[] { Mailboxes.MailSubject }, Destination("Inbox", 1));
             Assert.Equal(2, Destination("Contacts", 2).Count);
             Assert.Equal(new[] { Mailboxes.AppointmentSubject }, Destination("Calendar", 1));

@@ -25,8 +25,8 @@ namespace Office365ExpressMigrator.Model
 		public static ILog m_objLogFile = LogManager.GetLogger("ReaderManager");
 
 		/// <summary>
-		/// The demo version hands on at most this many mails, and this many other items, of each
-		/// mailbox.
+		/// The demo version hands on at most this many mails, and this many items of each other
+		/// kind, of each mailbox.
 		/// </summary>
 		private const int DEMO_MAIL_LIMIT = 25;
 		private const int DEMO_ITEM_LIMIT = 25;

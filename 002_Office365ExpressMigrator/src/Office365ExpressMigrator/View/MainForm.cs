@@ -190,7 +190,7 @@ namespace Office365ExpressMigrator.View
             this.BtnStart.Click += new EventHandler(this.BtnStart_Click);
             this.BtnStop.Click += new EventHandler(this.BtnStop_Click);
             this.BtnResume.Click += new EventHandler(this.BtnResume_Click);
-            this.PnlOptions = new Panel { Dock = DockStyle.Top, Height = 38 };
+            this.PnlOptions = new Panel { Dock = DockStyle.Top, Size = new Size(900, 38) };
             this.PnlOptions.Controls.AddRange(new Control[] { this.ChkBoxMails, this.ChkBoxContacts, this.ChkBoxCalendars, this.ChkBoxTasks, this.BtnCalendarFilter, this.BtnStart, this.BtnStop, this.BtnResume });
             this.m_objExportReport = new ExportReportView();
             this.m_objExportReport.Dock = DockStyle.Fill;
