@@ -264,9 +264,17 @@ namespace BackEnd.Tests
                 }
                 DownloadParams range = Params();
                 range.m_objGetParams.ObjectFilter.ObjDateCalFrom = range.m_objGetParams.ObjectFilter.ObjDateCalTo = new DateTime(2021, 3, 1);
-                System.Threading.Tasks.Task stopping = null;
-                Scan scan = Run(boxes, true, range, null, s => s.Reader.eventTaskFound += o => stopping = stopping ?? System.Threading.Tasks.Task.Run(() => s.Reader.StopProcess()), Mailboxes.Alice);
-                stopping.Wait();
+                // Stop (which waits for the scan to end) as the first task is handed on.
+                System.Threading.Thread stopping = null;
+                Scan scan = Run(boxes, true, range, null, s => s.Reader.eventTaskFound += o =>
+                {
+                    if (stopping == null)
+                    {
+                        (stopping = new System.Threading.Thread(() => s.Reader.StopProcess())).Start();
+                        System.Threading.Thread.Sleep(500);
+                    }
+                }, Mailboxes.Alice);
+                stopping.Join();
                 Assert.False(scan.Result);
                 Assert.Empty(scan.All<AppointmentItem>());
 
