@@ -24,31 +24,28 @@ namespace BackEnd.Tests
     /// </summary>
     public class WriterTests : IDisposable
     {
-        private const string Admin = "admin@contoso.com", Target = "target@contoso.com", Source = "source@fabrikam.com";
-        private readonly string m_temp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private readonly Mailboxes m_mailboxes = new Mailboxes();
+        private readonly string m_temp;
         private readonly List<ItemInfo> m_saved = new List<ItemInfo>();
 
         public WriterTests()
         {
-            Directory.CreateDirectory(m_temp);
-            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(m_temp, "store"));
-            MailStore.AddUser(Admin, "admin-pw", true);
-            MailStore.AddUser(Target, "target-pw", false);
+            m_temp = m_mailboxes.Temp;
         }
 
         public void Dispose()
         {
-            Directory.Delete(m_temp, true);
+            m_mailboxes.Dispose();
         }
 
-        /// <summary>The writer the WriterManager makes: the admin writes into the target's mailbox.</summary>
+        /// <summary>The writer the WriterManager makes: the admin writes Alice's items into Bob's mailbox.</summary>
         private ImailBoxWriter2 CreateWriter()
         {
             IMailboxWriter writer = new Office365EWSFactory().CreateInstance(new CreateMailboxWriterParams
             {
                 tempPath = m_temp,
                 ISOffice365UserImpersonation = true,
-                userInfo = new ExchangeUserCredentials { UserAdmin = new NetworkCredential(Admin, "admin-pw"), SamAccountName = Target }
+                userInfo = new ExchangeUserCredentials { UserAdmin = new NetworkCredential(Mailboxes.Admin, Mailboxes.AdminPassword), SamAccountName = Mailboxes.Bob }
             });
             Assert.NotNull(writer);
             ((ImailBoxWriter2)writer).OnExportSuccess += p_info => { lock (m_saved) { m_saved.Add(p_info); } };
@@ -58,9 +55,9 @@ namespace BackEnd.Tests
         /// <summary>A folder as the reader reports it: full path below the source mailbox, and its kind.</summary>
         private static Folder SourceFolder(string p_name, FolderType p_type)
         {
-            return new Folder(new FolderID("reader", "mailbox", Guid.NewGuid().ToString()), Admin, "parent", p_name)
+            return new Folder(new FolderID("reader", "mailbox", Guid.NewGuid().ToString()), Mailboxes.Admin, "parent", p_name)
             {
-                m_folderPath = @"\\" + Source + @"\Top of Information Store\" + p_name,
+                m_folderPath = @"\\" + Mailboxes.Alice + @"\Top of Information Store\" + p_name,
                 m_FolderType = p_type
             };
         }
@@ -82,17 +79,10 @@ namespace BackEnd.Tests
             Assert.True(SpinWait.SpinUntil(() => { lock (m_saved) { return m_saved.Count >= p_count; } }, TimeSpan.FromSeconds(60)), "items not saved");
         }
 
-        /// <summary>The destination folder of a source folder, bound through the target's own sign-in.</summary>
+        /// <summary>The destination folder of a source folder: the source's tree is rebuilt under Bob's top folder.</summary>
         private static EwsFolder Destination(string p_name)
         {
-            ExchangeService l_service = new ExchangeService(ExchangeVersion.Exchange2013) { Credentials = new WebCredentials(Target, "target-pw") };
-            l_service.AutodiscoverUrl(Target, p_url => true);
-            EwsFolder l_folder = EwsFolder.Bind(l_service, WellKnownFolderName.MsgFolderRoot);
-            foreach (string l_name in new[] { Source, "Top of Information Store", p_name })
-            {
-                l_folder = l_folder.FindFolders(new FolderView(100)).Folders.Single(f => f.DisplayName == l_name);
-            }
-            return l_folder;
+            return Mailboxes.Bind(Mailboxes.Bob, "\\" + Mailboxes.Alice + "\\Top of Information Store\\" + p_name);
         }
 
         private static List<Item> ItemsOf(EwsFolder p_folder)
