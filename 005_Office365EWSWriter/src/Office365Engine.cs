@@ -15,6 +15,7 @@ using System.Threading;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Folder = Microsoft.Exchange.WebServices.Data.Folder;
+using Recurrence = Microsoft.Exchange.WebServices.Data.Recurrence;
 
 namespace Office365EWSWriter
 {
@@ -301,7 +302,7 @@ namespace Office365EWSWriter
                                     if (l_objEWSMailItem != null)
                                     {
                                         f_itemInfo.Subject = l_objSysMailItem.Subject;
-                                        f_itemInfo.FolderPath = l_objSysMailItem.FolderPath;
+                                        f_itemInfo.FolderPath = l_objSysMailItem.m_strFolderPath;
                                         // SaveMail keeps its own retry loop, so one mail can be
                                         // attempted up to 3 x 3 times.
                                         lblSuc = SaveMail(l_objEWSMailItem, f_tempFolderID);
@@ -406,7 +407,7 @@ namespace Office365EWSWriter
                                     f_itemInfo.Type = ItemType.DistributionList;
                                     if (l_objEWSContactGroup != null)
                                     {
-                                        f_itemInfo.Subject = f_itemInfo + l_objEWSContactGroup.DisplayName;
+                                        f_itemInfo.Subject = l_objSysDistListItem.DLName;
                                         f_itemInfo.FolderPath = l_objSysDistListItem.FolderPath;
                                         l_objEWSContactGroup.Save(f_tempFolderID);
                                         lblSuc =true;
@@ -660,18 +661,21 @@ namespace Office365EWSWriter
             {                
                 if (!String.IsNullOrEmpty(p_FolderName))
                 {
-                    // The class strings match the ones GetFolderType handles. Anything else
-                    // becomes a plain mail folder with class IPF.Note.
+                    // The class strings are the ones GetFolderType handles and the reader's
+                    // FolderType names. Anything else becomes a plain mail folder with class IPF.Note.
                     switch (p_FolderClass)
 	                {
 		                  case "APPOINTMENT":
+                          case "ecCalendar":
                             l_objFolder = new CalendarFolder(p_objExchangeService);
                             break;
                           case "CONTACT":
                           case "CONTACTGROUP":
+                          case "ecContacts":
                             l_objFolder = new ContactsFolder(p_objExchangeService);
                             break;
                           case "TASK":
+                          case "ecTask":
                             l_objFolder = new TasksFolder(p_objExchangeService);
                             break;         
                           default:
@@ -737,13 +741,16 @@ namespace Office365EWSWriter
                     switch (p_FolderClass)
                     {
                         case "APPOINTMENT":
+                        case "ecCalendar":
                             l_objFolder = new CalendarFolder(p_objExchangeService);
                             break;
                         case "CONTACT":
                         case "CONTACTGROUP":
+                        case "ecContacts":
                             l_objFolder = new ContactsFolder(p_objExchangeService);
                             break;
                         case "TASK":
+                        case "ecTask":
                             l_objFolder = new TasksFolder(p_objExchangeService);
                             break;
                         default:
@@ -929,11 +936,11 @@ namespace Office365EWSWriter
                                     strBody = Encoding.Default.GetString(htmlBody);
                                 }
                                 // A charset declared in the HTML overrides the codepage decode.
-                                // For example, if temp is "charset=\"utf-8\">", then in1 moves 8
-                                // characters past "charset=", the '>' sits at index 15 of temp,
-                                // and 15 - 8 = 7 characters give "\"utf-8\"". Stripping the quotes
-                                // leaves utf-8, and the raw bytes are decoded again with that
-                                // encoding.
+                                // For example, if temp is "charset=\"utf-8\" />", then in1 moves 8
+                                // characters past "charset=", the text up to the '>' is
+                                // "\"utf-8\" /", and the name is its first piece between quotes,
+                                // spaces, '/' and ';': utf-8. The raw bytes are decoded again with
+                                // that encoding.
                                 if (strBody.Contains("charset="))
                                 {
                                     int in1 = strBody.IndexOf("charset=");
@@ -941,7 +948,7 @@ namespace Office365EWSWriter
                                     in1 = in1 + 8;
                                     int in2 = temp.IndexOf(">");
                                     in2 = in2 - 8;
-                                    string strCharSet = strBody.Substring(in1, in2);
+                                    string strCharSet = strBody.Substring(in1, in2).Split(new char[] { '"', '\'', ' ', '/', ';' }, StringSplitOptions.RemoveEmptyEntries)[0];
                                     if (strCharSet.Contains("\""))
                                     {
                                         strCharSet = strCharSet.Replace("\"", "");
@@ -2077,7 +2084,7 @@ namespace Office365EWSWriter
             {
                 if (p_sysAppointmentItem.RecurrenceObject != null)
                 {
-                    switch (p_sysAppointmentItem.RecurrenceObject.m_RecurrencePattern)
+                    switch (p_sysAppointmentItem.RecurrenceObject.RecurrencePattern)
                     {
                         // The patterns follow RecType. A daily interval of 0 or less falls back to
                         // the parameterless DailyPattern, with its start and end taken from the
@@ -2196,7 +2203,7 @@ namespace Office365EWSWriter
                             break;
                         case RecType.Yearly:
                             Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
+                            monthEnum = setMonthForAppointment((Months)p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.DayOfMonth));
@@ -2378,7 +2385,7 @@ namespace Office365EWSWriter
                             break;
                         case RecType.Yearly:
                             Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
+                            monthEnum = setMonthForAppointment((Months)p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.DayOfMonth));
