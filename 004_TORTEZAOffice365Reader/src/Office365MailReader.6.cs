@@ -388,14 +388,13 @@ namespace TORTEZA.Office365Reader
                                 {
                                     DistListEntry objDistEntry = new DistListEntry();
 
-                                    // The address is preferred. The name is stored only when there
-                                    // is no address, so an entry never holds both.
+                                    // The address and the name are both kept when the member has them.
                                     if (objGroupMem.AddressInformation != null && objGroupMem.AddressInformation.Address != null)
                                     {
                                         objDistEntry.EmailID = objGroupMem.AddressInformation.Address;
                                     }
 
-                                    else if (objGroupMem.AddressInformation != null && objGroupMem.AddressInformation.Name != null)
+                                    if (objGroupMem.AddressInformation != null && objGroupMem.AddressInformation.Name != null)
                                     {
                                         objDistEntry.Name = objGroupMem.AddressInformation.Name;
                                     }

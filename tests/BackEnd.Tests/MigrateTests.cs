@@ -160,6 +160,8 @@ namespace BackEnd.Tests
             Assert.Equal(100, Cell("Progress"));
             Assert.Equal(new[] { Mailboxes.MailSubject }, Destination("Inbox", 1));
             Assert.Equal(2, Destination("Contacts", 2).Count);
+            ContactGroup list = Mailboxes.Bind(Mailboxes.Bob, "\\" + Mailboxes.Alice + "\\Top of Information Store\\Contacts").FindItems(new ItemView(100, 0)).OfType<ContactGroup>().Single();
+            Assert.Equal(new[] { Mailboxes.ListMember }, list.Members.Select(m => m.AddressInformation.Address));
             Assert.Equal(new[] { Mailboxes.AppointmentSubject }, Destination("Calendar", 1));
             Assert.Equal(new[] { Mailboxes.TaskSubject }, Destination("Tasks", 1));
             Assert.True(OnUI(() => m_form.BtnStart.Enabled));
