@@ -2,7 +2,6 @@
 // (Microsoft.Exchange.WebServices.Data), kept in the mailboxes of MailStore.cs; not the published
 // library. Written from this project's callers.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -84,52 +83,23 @@ namespace Microsoft.Exchange.WebServices.Data
 
     /// <summary>The required or optional attendees of a meeting.</summary>
     [Serializable]
-    public sealed class AttendeeCollection : IEnumerable<Attendee>
+    public sealed class AttendeeCollection : PropertyList<Attendee>
     {
-        private readonly List<Attendee> m_attendees = new List<Attendee>();
-
         public Attendee Add(string smtpAddress)
         {
             Attendee l_attendee = new Attendee(smtpAddress);
-            m_attendees.Add(l_attendee);
+            m_items.Add(l_attendee);
             return l_attendee;
-        }
-
-        public IEnumerator<Attendee> GetEnumerator()
-        {
-            return m_attendees.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
     /// <summary>The days of the week of a weekly pattern.</summary>
     [Serializable]
-    public sealed class DayOfTheWeekCollection : IEnumerable<DayOfTheWeek>
+    public sealed class DayOfTheWeekCollection : PropertyList<DayOfTheWeek>
     {
-        private readonly List<DayOfTheWeek> m_days;
-
         internal DayOfTheWeekCollection(IEnumerable<DayOfTheWeek> p_days)
         {
-            m_days = p_days.Distinct().ToList();
-        }
-
-        public int Count
-        {
-            get { return m_days.Count; }
-        }
-
-        public IEnumerator<DayOfTheWeek> GetEnumerator()
-        {
-            return m_days.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            m_items.AddRange(p_days.Distinct());
         }
     }
 

@@ -2,7 +2,6 @@
 // (Microsoft.Exchange.WebServices.Data), kept in the mailboxes of MailStore.cs; not the published
 // library. Written from this project's callers.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -260,28 +259,11 @@ namespace Microsoft.Exchange.WebServices.Data
 
     /// <summary>The members of a contact group.</summary>
     [Serializable]
-    public sealed class GroupMemberCollection : IEnumerable<GroupMember>
+    public sealed class GroupMemberCollection : PropertyList<GroupMember>
     {
-        private readonly List<GroupMember> m_members = new List<GroupMember>();
-
-        public int Count
-        {
-            get { return m_members.Count; }
-        }
-
         public void Add(GroupMember member)
         {
-            m_members.Add(member);
-        }
-
-        public IEnumerator<GroupMember> GetEnumerator()
-        {
-            return m_members.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            m_items.Add(member);
         }
     }
 

@@ -464,7 +464,7 @@ namespace Microsoft.Exchange.WebServices.Data
             if (!Has("Importance")) m_bag["Importance"] = (Importance)(int)p_message.Importance;
             foreach (Header l_header in p_message.Headers)
             {
-                InternetMessageHeaders.m_headers.Add(new InternetMessageHeader(l_header.Field, l_header.Value));
+                InternetMessageHeaders.m_items.Add(new InternetMessageHeader(l_header.Field, l_header.Value));
             }
             if (Attachments.Count == 0)
             {
@@ -663,20 +663,35 @@ namespace Microsoft.Exchange.WebServices.Data
         }
     }
 
-    /// <summary>A list of e-mail addresses (the recipients of a message).</summary>
+    /// <summary>The list behind the collections of this API: its count and its enumeration.</summary>
     [Serializable]
-    public class EmailAddressCollection : IEnumerable<EmailAddress>
+    public abstract class PropertyList<T> : IEnumerable<T>
     {
-        private readonly List<EmailAddress> m_addresses = new List<EmailAddress>();
+        internal readonly List<T> m_items = new List<T>();
 
         public int Count
         {
-            get { return m_addresses.Count; }
+            get { return m_items.Count; }
         }
 
+        public IEnumerator<T> GetEnumerator()
+        {
+            return m_items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    /// <summary>A list of e-mail addresses (the recipients of a message).</summary>
+    [Serializable]
+    public class EmailAddressCollection : PropertyList<EmailAddress>
+    {
         public EmailAddress this[int index]
         {
-            get { return m_addresses[index]; }
+            get { return m_items[index]; }
         }
 
         public EmailAddress Add(string smtpAddress)
@@ -686,45 +701,18 @@ namespace Microsoft.Exchange.WebServices.Data
 
         internal EmailAddress Add(EmailAddress p_address)
         {
-            m_addresses.Add(p_address);
+            m_items.Add(p_address);
             return p_address;
-        }
-
-        public IEnumerator<EmailAddress> GetEnumerator()
-        {
-            return m_addresses.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
     /// <summary>A list of strings (categories, companies, children).</summary>
     [Serializable]
-    public class StringList : IEnumerable<string>
+    public class StringList : PropertyList<string>
     {
-        private readonly List<string> m_items = new List<string>();
-
-        public int Count
-        {
-            get { return m_items.Count; }
-        }
-
         public void Add(string s)
         {
             m_items.Add(s);
-        }
-
-        public IEnumerator<string> GetEnumerator()
-        {
-            return m_items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -750,19 +738,8 @@ namespace Microsoft.Exchange.WebServices.Data
 
     /// <summary>The Internet headers of a message.</summary>
     [Serializable]
-    public class InternetMessageHeaderCollection : IEnumerable<InternetMessageHeader>
+    public class InternetMessageHeaderCollection : PropertyList<InternetMessageHeader>
     {
-        internal readonly List<InternetMessageHeader> m_headers = new List<InternetMessageHeader>();
-
-        public IEnumerator<InternetMessageHeader> GetEnumerator()
-        {
-            return m_headers.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     /// <summary>The follow-up flag of an item.</summary>
@@ -810,18 +787,11 @@ namespace Microsoft.Exchange.WebServices.Data
 
     /// <summary>The attachments of an item.</summary>
     [Serializable]
-    public sealed class AttachmentCollection : IEnumerable<Attachment>
+    public sealed class AttachmentCollection : PropertyList<Attachment>
     {
-        private readonly List<Attachment> m_attachments = new List<Attachment>();
-
-        public int Count
-        {
-            get { return m_attachments.Count; }
-        }
-
         public void Clear()
         {
-            m_attachments.Clear();
+            m_items.Clear();
         }
 
         public FileAttachment AddFileAttachment(string name, byte[] content)
@@ -834,23 +804,13 @@ namespace Microsoft.Exchange.WebServices.Data
                 LastModifiedTime = DateTime.Now,
                 m_content = content ?? new byte[0]
             };
-            m_attachments.Add(l_attachment);
+            m_items.Add(l_attachment);
             return l_attachment;
         }
 
         internal void Remove(string p_name)
         {
-            m_attachments.RemoveAll(a => a.Name == p_name);
-        }
-
-        public IEnumerator<Attachment> GetEnumerator()
-        {
-            return m_attachments.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            m_items.RemoveAll(a => a.Name == p_name);
         }
     }
 }
