@@ -127,6 +127,12 @@ namespace BackEnd.Tests
             return OnUI(() => m_form.m_objExportReport.dataGrdVwExportReport.Rows[0].Cells[p_column].Value);
         }
 
+        /// <summary>The items in a folder of Bob's mailbox below Alice's copied folders.</summary>
+        private static IEnumerable<Item> Copied(string p_folder)
+        {
+            return Mailboxes.Bind(Mailboxes.Bob, "\\" + Mailboxes.Alice + "\\Top of Information Store\\" + p_folder).FindItems(new ItemView(100, 0));
+        }
+
         /// <summary>The subjects in a folder of Bob's mailbox below Alice's copied folders, once the writer has saved the given number.</summary>
         private static List<string> Destination(string p_folder, int p_count)
         {
@@ -134,7 +140,7 @@ namespace BackEnd.Tests
             {
                 try
                 {
-                    return Mailboxes.Bind(Mailboxes.Bob, "\\" + Mailboxes.Alice + "\\Top of Information Store\\" + p_folder).FindItems(new ItemView(100, 0)).Select(i => i.Subject).OrderBy(s => s).ToList();
+                    return Copied(p_folder).Select(i => i.Subject).OrderBy(s => s).ToList();
                 }
                 catch (InvalidOperationException)
                 {
@@ -160,7 +166,7 @@ namespace BackEnd.Tests
             Assert.Equal(100, Cell("Progress"));
             Assert.Equal(new[] { Mailboxes.MailSubject }, Destination("Inbox", 1));
             Assert.Equal(2, Destination("Contacts", 2).Count);
-            ContactGroup list = Mailboxes.Bind(Mailboxes.Bob, "\\" + Mailboxes.Alice + "\\Top of Information Store\\Contacts").FindItems(new ItemView(100, 0)).OfType<ContactGroup>().Single();
+            ContactGroup list = Copied("Contacts").OfType<ContactGroup>().Single();
             Assert.Equal(new[] { Mailboxes.ListMember }, list.Members.Select(m => m.AddressInformation.Address));
             Assert.Equal(new[] { Mailboxes.AppointmentSubject }, Destination("Calendar", 1));
             Assert.Equal(new[] { Mailboxes.TaskSubject }, Destination("Tasks", 1));
