@@ -315,6 +315,7 @@ namespace TORTEZA.MessagingHelper
                 p_ImageMetaData.VerticalResolution = img.VerticalResolution;
                 // Stored as the product of the two DPI values; a 96 x 96 DPI image gives 9216.
                 p_ImageMetaData.Resolution = img.VerticalResolution * img.HorizontalResolution;
+                img.Dispose();
 
 
                 p_MetaDataProperties = p_ImageMetaData;
