@@ -61,7 +61,7 @@ namespace TORTEZA.MessagingHelper
                     FileType = FileType.OfficeFile;
                 }
                 else if (FilePath.ToLower().EndsWith(".png") || FilePath.ToLower().EndsWith(".tiff") || FilePath.ToLower().EndsWith(".gif") || FilePath.ToLower().EndsWith(".bmp") ||
-               FilePath.ToLower().EndsWith(".jfif") || FilePath.ToLower().EndsWith(".wmv") || FilePath.ToLower().EndsWith(".dwg") || FilePath.ToLower().EndsWith(".ico"))
+               FilePath.ToLower().EndsWith(".jfif") || FilePath.ToLower().EndsWith(".ico"))
                 {
                     FileType = FileType.ImageFile;
                 }
