@@ -908,10 +908,10 @@ namespace TORTEZA.Office365Reader
                                 {
                                     LastErrorCode = ErrorCode_Messages.e_NetConnection_NotAvailable;
                                     m_isNetConnection_notavailable = true;
-                                    // On a lost connection, the counter is forced to zero so that
-                                    // the wait loop below does not block on tasks that will not
-                                    // finish.
-                                    m_intThreadCounter = 0;
+                                    // On a lost connection only this pass's own count is taken
+                                    // back, so the wait loop below still waits for the tasks
+                                    // already running.
+                                    Interlocked.Decrement(ref m_intThreadCounter);
                                     break;
                                 }
 

@@ -58,16 +58,15 @@ namespace TORTEZA.Office365Reader
                             {
                                 LastErrorCode = ErrorCode_Messages.NETWORK_NOT_AVAILABLE;
                                 m_isNetConnection_notavailable = true;
-                                // The counter is set to zero so that the drain loop after this
-                                // for-loop does not wait for workers. Tasks still running will
-                                // then decrement it below zero.
-                                m_intThreadCounter = 0;
+                                // Only this pass's own count is taken back, so the drain loop
+                                // after this for-loop still waits for the workers already running.
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
 
                             if (m_IsStop == true)
                             {
-                                m_intThreadCounter = 0;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
                             TheradData f_objThreadData = new TheradData();
@@ -141,13 +140,13 @@ namespace TORTEZA.Office365Reader
                             {
                                 LastErrorCode = ErrorCode_Messages.NETWORK_NOT_AVAILABLE;
                                 m_isNetConnection_notavailable = true;
-                                m_intThreadCounter = 0;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
 
                             if (m_IsStop == true)
                             {
-                                m_intThreadCounter = 0;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
                             TheradData f_objThreadData = new TheradData();
@@ -488,8 +487,9 @@ namespace TORTEZA.Office365Reader
                             {
                                 LastErrorCode = ErrorCode_Messages.NETWORK_NOT_AVAILABLE;
                                 m_isNetConnection_notavailable = true;
-                                m_intThreadCounter = 0;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 loopState.Stop();
+                                return;
                             }
                             TheradData f_objThreadData = new TheradData();
                             f_objThreadData.p_obj_Item = ItemResults[f_TmpCounter];
