@@ -1339,9 +1339,9 @@ namespace TORTEZA.Office365Reader
                     {
                         foreach (String category in _emailmessage.Categories)
                         {
-                            // Mail categories are joined with no separator. For example, ["A","B"]
-                            // becomes "AB".
-                            strCategory += category;
+                            // Mail categories are joined with ";". For example, ["A","B"]
+                            // becomes "A;B".
+                            strCategory = (strCategory == null) ? category : strCategory + ";" + category;
                         }
                         if (!String.IsNullOrEmpty(strCategory))
                         {
@@ -1965,9 +1965,9 @@ namespace TORTEZA.Office365Reader
 
                         foreach (String category in contactGroup.Categories)
                         {
-                            // Group categories are joined without a separator, in the same way as
+                            // Group categories are joined with ";", in the same way as
                             // mail.
-                            strCategory += category;
+                            strCategory = (strCategory == null) ? category : strCategory + ";" + category;
                         }
 
                         if (!String.IsNullOrEmpty(strCategory))

@@ -364,8 +364,8 @@ namespace TORTEZA.Office365Reader
                     {
                         foreach (string str3 in message.Categories)
                         {
-                            // Categories are joined with no separator, so "A" and "B" become "AB".
-                            str2 = str2 + str3;
+                            // Categories are joined with ";", so "A" and "B" become "A;B".
+                            str2 = (str2 == null) ? str3 : str2 + ";" + str3;
                         }
                         if (!string.IsNullOrEmpty(str2))
                         {

@@ -271,9 +271,9 @@ namespace TORTEZA.Office365Reader
 
                             foreach (var val in objContact.Categories)
                             {
-                                // Categories are joined with no separator, so "Red" and "Blue"
-                                // give "RedBlue".
-                                emailCategories = emailCategories + val;
+                                // Categories are joined with ";", so "Red" and "Blue" give
+                                // "Red;Blue".
+                                emailCategories = (emailCategories == null) ? val : emailCategories + ";" + val;
                             }
 
                             if (!string.IsNullOrEmpty(emailCategories))
