@@ -525,7 +525,7 @@ namespace TORTEZA.Office365Reader
 
             try
             {
-                if (_appointment.DateTimeSent != DateTime.MaxValue && _appointment.DateTimeSent != DateTime.MaxValue)
+                if (_appointment.DateTimeSent != DateTime.MaxValue && _appointment.DateTimeSent != DateTime.MinValue)
                 { o365Appointment.SentOn = _appointment.DateTimeSent; }
             }
             catch (System.Exception) { }
@@ -576,7 +576,7 @@ namespace TORTEZA.Office365Reader
             {
                 if (_appointment.InReplyTo != null)
                 {
-                    // Empty parts are skipped, so "a;;b" collects as "a;b;".
+                    // Empty parts are skipped, so "a;;b" collects as "a;b".
                     String[] ToList = _appointment.InReplyTo.Split(new char[] { ';' });
                     if (ToList != null && ToList.Length > 0)
                     {
@@ -590,7 +590,7 @@ namespace TORTEZA.Office365Reader
                     }
                     if (o365Appointment.To != null)
                     {
-                        o365Appointment.To.TrimEnd(new char[] { ';' });
+                        o365Appointment.To = o365Appointment.To.TrimEnd(new char[] { ';' });
                     }
                 }
             }
@@ -1391,7 +1391,7 @@ namespace TORTEZA.Office365Reader
                 #region DateTimeSent
                 try
                 {
-                    if (_emailmessage.DateTimeSent != DateTime.MaxValue && _emailmessage.DateTimeSent != DateTime.MaxValue)
+                    if (_emailmessage.DateTimeSent != DateTime.MaxValue && _emailmessage.DateTimeSent != DateTime.MinValue)
                     {
                         objEmailMessageValue.SentOn = _emailmessage.DateTimeSent;
                     }
@@ -1406,8 +1406,8 @@ namespace TORTEZA.Office365Reader
                     {
                         for (int _index = 0; _index < _emailmessage.ToRecipients.Count; _index++)
                         {
-                            // A recipient with no address falls back to its display name, and each
-                            // entry ends in ";".
+                            // A recipient with no address falls back to its display name, and the
+                            // entries are separated by ";".
                             if (!String.IsNullOrEmpty(_emailmessage.ToRecipients[_index].Address))
                             {
                                 objEmailMessageValue.To += _emailmessage.ToRecipients[_index].Address + ";";
@@ -1419,7 +1419,7 @@ namespace TORTEZA.Office365Reader
                         }
                         if (objEmailMessageValue.To != null)
                         {
-                            objEmailMessageValue.To.TrimEnd(new char[] { ';' });
+                            objEmailMessageValue.To = objEmailMessageValue.To.TrimEnd(new char[] { ';' });
                         }
                     }
                 }
@@ -1448,7 +1448,7 @@ namespace TORTEZA.Office365Reader
                         }
                         if (objEmailMessageValue.CC != null)
                         {
-                            objEmailMessageValue.CC.TrimEnd(new char[] { ';' });
+                            objEmailMessageValue.CC = objEmailMessageValue.CC.TrimEnd(new char[] { ';' });
                         }
                     }
                 }
@@ -1477,7 +1477,7 @@ namespace TORTEZA.Office365Reader
                         }
                         if (objEmailMessageValue.BCC != null)
                         {
-                            objEmailMessageValue.BCC.TrimEnd(new char[] { ';' });
+                            objEmailMessageValue.BCC = objEmailMessageValue.BCC.TrimEnd(new char[] { ';' });
                         }
                     }
                 }
@@ -2896,7 +2896,7 @@ namespace TORTEZA.Office365Reader
                 #region DateTimeSent
                 try
                 {
-                    if (contact.DateTimeSent != DateTime.MaxValue && contact.DateTimeSent != DateTime.MaxValue)
+                    if (contact.DateTimeSent != DateTime.MaxValue && contact.DateTimeSent != DateTime.MinValue)
                     {
                         tempcontact.SentOn = contact.DateTimeSent;
                     }

@@ -611,8 +611,8 @@ namespace TORTEZA.Office365Reader
                 }
 
                 #region Get To thru HEader
-                // The To list is built from InReplyTo split on ';', with each non-empty part
-                // followed by ';'.
+                // The To list is built from InReplyTo split on ';', with the non-empty parts
+                // joined by ';'.
                 try
                 {
                     if (p_obj_Item.InReplyTo != null)
@@ -630,9 +630,7 @@ namespace TORTEZA.Office365Reader
                         }
                         if (appitem.To != null)
                         {
-                            // TrimEnd returns a new string, and the result is not assigned back
-                            // here.
-                            appitem.To.TrimEnd(new[] { ';' });
+                            appitem.To = appitem.To.TrimEnd(new[] { ';' });
                         }
                     }
                 }
