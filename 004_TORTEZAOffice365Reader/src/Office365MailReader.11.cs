@@ -327,10 +327,9 @@ namespace TORTEZA.Office365Reader
                             LastErrorCode = ErrorCode_Messages.SUCCESS;
                 }
 
-                // In administrator mode, a CONNECTION_ERROR left by the last user in the list
-                // survives to here. A second completion is then raised, this time under the
-                // administrator's name.
-                if (LastErrorCode == ErrorCode_Messages.CONNECTION_ERROR)
+                // Raised for the administrator's own failed sign-in only. A CONNECTION_ERROR
+                // left by the last user in the list was already reported under that user.
+                if (LastErrorCode == ErrorCode_Messages.CONNECTION_ERROR && !isSuccess)
                 {
                     ////Event to investigator- Mailbox Completion
                     ClsMailboxCompletion objmailcompete = new ClsMailboxCompletion();

@@ -352,10 +352,10 @@ namespace TORTEZA.Office365Reader
                         if (!m_isRestart && m_Foldercount == 0)
                         {
                             this.getFolderCount(objRootFolder);
+                            // The root folder itself adds one to the total, on top of the
+                            // subfolders counted by getFolderCount.
+                            m_Foldercount++;
                         }
-                        // The root folder itself adds one to the total, on top of the subfolders
-                        // counted by getFolderCount.
-                        m_Foldercount++;
                         try
                         {
                             // Folders are keyed by their Exchange folder id, so a root already
