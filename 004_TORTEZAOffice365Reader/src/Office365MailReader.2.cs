@@ -744,16 +744,16 @@ namespace TORTEZA.Office365Reader
                                 // of DateTime.MinValue or DateTime.MaxValue is treated as unset.
                                 if (DateTime.MinValue.ToString() != m_downloadParams.FromFilterDate && DateTime.MaxValue.ToString() != m_downloadParams.FromFilterDate && DateTime.MinValue.ToString() != m_downloadParams.ToFilterDate && DateTime.MaxValue.ToString() != m_downloadParams.ToFilterDate)
                                 {
-                                    // The range runs from one second past midnight on the "from"
-                                    // day to 23:59:59 on the "to" day. This leaves out items at
-                                    // exactly 00:00:00 and in the final second of that day.
+                                    // The range runs from midnight on the "from" day up to, but
+                                    // not including, midnight after the "to" day, so both whole
+                                    // days are covered.
                                     SearchFilter.IsGreaterThanOrEqualTo depDateGreatherFrom = new SearchFilter.IsGreaterThanOrEqualTo(
                                             ToGreaterThanOrEqualDateTime,
-                                            Convert.ToDateTime(m_downloadParams.FromFilterDate).ToString("yyyy-MM-ddT00:00:01"));
+                                            Convert.ToDateTime(m_downloadParams.FromFilterDate).ToString("yyyy-MM-ddT00:00:00"));
 
-                                    SearchFilter.IsLessThanOrEqualTo depDateLesserTo = new SearchFilter.IsLessThanOrEqualTo(
+                                    SearchFilter.IsLessThan depDateLesserTo = new SearchFilter.IsLessThan(
                                             ToLassThanDateTime,
-                                            Convert.ToDateTime(m_downloadParams.ToFilterDate).ToString("yyyy-MM-ddT23:59:59"));
+                                            Convert.ToDateTime(m_downloadParams.ToFilterDate).AddDays(1).ToString("yyyy-MM-ddT00:00:00"));
                                     str = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
 
                                     str.Add(depDateGreatherFrom);
@@ -773,9 +773,9 @@ namespace TORTEZA.Office365Reader
 
 
             }
-            catch (Exception)
+            catch (Exception exp)
             {
-
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->GetDateFilter()::  ", exp);
             }
 
             return str;

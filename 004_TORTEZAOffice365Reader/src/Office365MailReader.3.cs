@@ -210,11 +210,11 @@ namespace TORTEZA.Office365Reader
                 {
                     Exch.PropertyDefinitionBase isGreater_than_filter_by_ReceiveDate_pid = Exch.ItemSchema.DateTimeReceived;
                     Exch.PropertyDefinitionBase isLess_than_filter_by_ReceiveDate_pid = Exch.ItemSchema.DateTimeReceived;
-                    // The range covers whole days: from one second past midnight on the From date
-                    // to 23:59:59 on the To date. The filter is built only when both dates are set
-                    // and neither is DateTime.MinValue or MaxValue as text.
-                    isGreater_than_filter_by_ReceiveDate = new Exch.SearchFilter.IsGreaterThanOrEqualTo(isGreater_than_filter_by_ReceiveDate_pid, Convert.ToDateTime(m_downloadParams.FromFilterDate).ToString("yyyy-MM-ddT00:00:01"));
-                    isLess_than_filter_by_ReceiveDate = new Exch.SearchFilter.IsLessThanOrEqualTo(isLess_than_filter_by_ReceiveDate_pid, Convert.ToDateTime(m_downloadParams.ToFilterDate).ToString("yyyy-MM-ddT23:59:59"));
+                    // The range covers whole days: from midnight on the From date up to, but not
+                    // including, midnight after the To date. The filter is built only when both
+                    // dates are set and neither is DateTime.MinValue or MaxValue as text.
+                    isGreater_than_filter_by_ReceiveDate = new Exch.SearchFilter.IsGreaterThanOrEqualTo(isGreater_than_filter_by_ReceiveDate_pid, Convert.ToDateTime(m_downloadParams.FromFilterDate).ToString("yyyy-MM-ddT00:00:00"));
+                    isLess_than_filter_by_ReceiveDate = new Exch.SearchFilter.IsLessThan(isLess_than_filter_by_ReceiveDate_pid, Convert.ToDateTime(m_downloadParams.ToFilterDate).AddDays(1).ToString("yyyy-MM-ddT00:00:00"));
                     objfilter.Add(isGreater_than_filter_by_ReceiveDate);
                     objfilter.Add(isLess_than_filter_by_ReceiveDate);
                 }
@@ -268,7 +268,10 @@ namespace TORTEZA.Office365Reader
                 }
                 return ItemResults;
             }
-            catch (Exception exp) { }
+            catch (Exception exp)
+            {
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->ResumeDownloading()::  ", exp);
+            }
             return ItemResults;
         }
 
