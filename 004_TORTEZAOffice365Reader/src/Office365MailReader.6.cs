@@ -230,7 +230,10 @@ namespace TORTEZA.Office365Reader
                 }
                 catch (Exception ex)
                 {
-
+                    // As with a single failed attachment above, the failure is logged and the
+                    // group goes on without the attachments not yet read.
+                    ExceptionLogger.logError("Class-> " + m_ClassName + "->RetriveContactgroup():: Attachments :: ", ex);
+                    ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace, null);
                 }
                 // End Attachments
 
