@@ -230,7 +230,10 @@ namespace TORTEZA.Office365Reader
                 }
                 catch (Exception ex)
                 {
-
+                    // As with a single failed attachment above, the failure is logged and the
+                    // group goes on without the attachments not yet read.
+                    ExceptionLogger.logError("Class-> " + m_ClassName + "->RetriveContactgroup():: Attachments :: ", ex);
+                    ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace, null);
                 }
                 // End Attachments
 
@@ -271,9 +274,9 @@ namespace TORTEZA.Office365Reader
 
                             foreach (var val in objContact.Categories)
                             {
-                                // Categories are joined with no separator, so "Red" and "Blue"
-                                // give "RedBlue".
-                                emailCategories = emailCategories + val;
+                                // Categories are joined with ";", so "Red" and "Blue" give
+                                // "Red;Blue".
+                                emailCategories = (emailCategories == null) ? val : emailCategories + ";" + val;
                             }
 
                             if (!string.IsNullOrEmpty(emailCategories))
