@@ -90,7 +90,7 @@ namespace Microsoft.Exchange.WebServices.Data
             return new ExchangeService(ExchangeVersion.Exchange2013) { m_storeMailbox = MailStore.Normalize(p_mailbox), Url = EWS_URL };
         }
 
-        internal ExchangeVersion RequestedServerVersion { get; }
+        public ExchangeVersion RequestedServerVersion { get; }
 
         public WebCredentials Credentials { get; set; }
 

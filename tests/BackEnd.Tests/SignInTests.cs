@@ -81,6 +81,9 @@ namespace BackEnd.Tests
             Assert.Equal(new[] { "a@src.test", "admin@src.test", "b@src.test" }, Column("SourceOffice365UserID").OrderBy(s => s));
             DataGridViewComboBoxColumn destination = (DataGridViewComboBoxColumn)m_objView.dataGridUserList.Columns["DestinationOffice365UserID"];
             Assert.Equal(new[] { "admin@dst.test", "x@dst.test" }, destination.Items.Cast<string>().OrderBy(s => s));
+            // The lookups leave each admin's own service acting as that admin.
+            Assert.Equal("admin@src.test", m_objView.m_objSourceService.ImpersonatedUserId.m_id);
+            Assert.Equal("admin@dst.test", m_objView.m_objTargetService.ImpersonatedUserId.m_id);
         }
 
         [Fact]

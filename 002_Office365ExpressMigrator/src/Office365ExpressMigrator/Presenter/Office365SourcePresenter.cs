@@ -241,8 +241,13 @@ namespace Office365ExpressMigrator.Presenter
             {
                 if (p_ExchangeService != null && !string.IsNullOrEmpty(p_ImpersonatedUser))
                 {
-                    p_ExchangeService.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUser);
-                    p_ExchangeService.AutodiscoverUrl(p_ImpersonatedUser, RedirectionUrlValidationCallback);
+                    // Each lookup works on its own service object with the same sign-in, so that
+                    // lookups on other threads and the given service keep their impersonation and Url.
+                    ExchangeService objService = new ExchangeService(p_ExchangeService.RequestedServerVersion);
+                    objService.EnableScpLookup = p_ExchangeService.EnableScpLookup;
+                    objService.Credentials = p_ExchangeService.Credentials;
+                    objService.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUser);
+                    objService.AutodiscoverUrl(p_ImpersonatedUser, RedirectionUrlValidationCallback);
                     retVal = true;
                 }
             }
