@@ -665,7 +665,12 @@ namespace Office365ExpressMigrator.Presenter
             {
                 if (AuthenticateUserImpersonation(objThreadParams.m_objExchangeService, objThreadParams.m_ImpersonatedUser))
                 {
-                    m_objOffice365SourceView.m_TargetImpersonatedUsers.Add(objThreadParams.m_ImpersonatedUser);
+                    // Up to four lookups run on pool threads at once, and a List is not safe for
+                    // concurrent adds.
+                    lock (m_objOffice365SourceView.m_TargetImpersonatedUsers)
+                    {
+                        m_objOffice365SourceView.m_TargetImpersonatedUsers.Add(objThreadParams.m_ImpersonatedUser);
+                    }
                 }
             }
             catch (Exception e)
