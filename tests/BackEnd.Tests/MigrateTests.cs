@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Exchange.WebServices.Data;
+using Office365ExpressMigrator.Classes;
+using Office365ExpressMigrator.Model;
 using Office365ExpressMigrator.View;
 using Xunit;
 
@@ -181,6 +184,25 @@ namespace BackEnd.Tests
             {
                 Assert.Contains(top + row, lines);
             }
+        }
+
+        [Fact]
+        public void AFolderMappingRenamesOnlyTheMappedFolderOfAPath()
+        {
+            // No screen sets a folder mapping, so the run goes to the Manager as the main window hands it over.
+            MailStore.CreateFolder(Mailboxes.Alice, MailStore.CreateFolder(Mailboxes.Alice, MailStore.FolderByPath(Mailboxes.Alice, "\\Inbox").Id, "Old", "IPF.Note").Id, "Older", "IPF.Note");
+            Mailboxes.ImportMime(Mailboxes.Alice, "\\Inbox\\Old\\Older", Mailboxes.Mime(Mailboxes.Alice, Mailboxes.MailSubject, Mailboxes.MailSent));
+            FilterOptions filter = new FilterOptions { IsMailSelected = true, IsFolderMapping = true };
+            filter.FolderMappingDic.Add("OLD", "Archive");
+            ExportThreadParams run = new ExportThreadParams(filter, new Office365Credentials(true, Mailboxes.Admin, Mailboxes.AdminPassword, Mailboxes.Admin, Mailboxes.AdminPassword)) { IsDemoVersion = true, objDataTable = new DataTable() };
+            run.objDataTable.Columns.Add("SourceOffice365UserID");
+            run.objDataTable.Columns.Add("DestinationOffice365UserID");
+            run.objDataTable.Rows.Add(Mailboxes.Alice, Mailboxes.Bob);
+            Manager manager = new Manager(m_form);
+            manager.eExportCompleted += (user, time) => m_changes.Add("Status=Completed");
+            manager.StartExport(run);
+            WaitStatus("Completed");
+            Assert.Equal(new[] { Mailboxes.MailSubject }, Destination("Inbox\\Archive\\Older", 1));
         }
 
         [Fact]

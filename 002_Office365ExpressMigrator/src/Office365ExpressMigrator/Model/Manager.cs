@@ -466,18 +466,19 @@ namespace Office365ExpressMigrator.Model
 					string[] strarrParts = strToBeMapped.Split(@"\".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 					string strMapped = "";
 					//Loop all the folders{Base-Me,InboxTest}
-					foreach (string strpart in strarrParts)
+					for (int iPart = 0; iPart < strarrParts.Length; iPart++)
 					{
+						string strpart = strarrParts[iPart];
 						// Mapping keys are matched in upper case, so the dictionary must be keyed
 						// in upper case.
 						if (m_objThreadData.objFilterOptions.FolderMappingDic.ContainsKey(strpart.ToUpper()))//Check Folder is exists in Mapping dictionary
 						{
 							strMapped = m_objThreadData.objFilterOptions.FolderMappingDic[strpart.ToUpper()];//Find the Mapped folder name
-							// String.Replace substitutes every occurrence of the part's text
-							// anywhere in the relative path. With "Base-Me\InboxTest" and Base-Me
-							// mapped to X, the result is "X\InboxTest". A part whose text appears
-							// inside another segment is replaced there too.
-							strActualFolder = strActualFolder.Replace(strpart, strMapped);//Replace the string with the mapped folder name
+							// Only this segment is replaced. With "Base-Me\InboxTest" and Base-Me
+							// mapped to X, the result is "X\InboxTest"; a segment that merely
+							// contains the part's text keeps its name.
+							strarrParts[iPart] = strMapped;
+							strActualFolder = string.Join(@"\", strarrParts);//Rebuild the path with the mapped folder name
 						}
 					}
 					// The rebuilt path never has a trailing backslash, even if the reader's path
