@@ -224,6 +224,7 @@ namespace Office365ExpressMigrator.Presenter
             {
                 m_objLogFile.Error(CLASS_NAME + "->" + strMethodName + ": " + e.Message);
                 m_objLogFile.Error("Stack Trace: " + e.StackTrace);
+                return null;
             }
             return objOffice365Service;
         }
