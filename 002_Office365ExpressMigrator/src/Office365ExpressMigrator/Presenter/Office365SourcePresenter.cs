@@ -196,8 +196,8 @@ namespace Office365ExpressMigrator.Presenter
                     if (!string.IsNullOrEmpty(p_impersonatedUser))
                     {
                         objOffice365Service.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_impersonatedUser);
+                        objOffice365Service.AutodiscoverUrl(p_impersonatedUser, RedirectionUrlValidationCallback);
                     }
-                    objOffice365Service.AutodiscoverUrl(p_impersonatedUser, RedirectionUrlValidationCallback);
 
                     if (objOffice365Service != null && objOffice365Service.Url != null)
                     {
