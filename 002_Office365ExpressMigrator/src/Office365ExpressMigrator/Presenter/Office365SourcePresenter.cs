@@ -732,9 +732,9 @@ namespace Office365ExpressMigrator.Presenter
                     while (line != null)
                     {
                         string[] arrData = line.Split(',');
-                        // A row is skipped without any message when a field is empty or when the
-                        // source equals the destination.
-                        if (arrData != null && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && !string.IsNullOrEmpty(arrData[2]) && !string.IsNullOrEmpty(arrData[3]) && arrData[0] != arrData[2])
+                        // A row is skipped without any message when a field is missing or empty or
+                        // when the source equals the destination.
+                        if (arrData != null && arrData.Count() >= 4 && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && !string.IsNullOrEmpty(arrData[2]) && !string.IsNullOrEmpty(arrData[3]) && arrData[0] != arrData[2])
                         {
                             //Check if Source and Target is already exits as a source
                             DataRow[] drDatas = m_objOffice365SourceView.m_objWithoutImpersonatedDT.Select("SourceOffice365UserID='" + EscapeFilterValue(arrData[0]) + "' OR SourceOffice365UserID='" + EscapeFilterValue(arrData[2]) + "' OR DestinationOffice365UserID='" + EscapeFilterValue(arrData[0]) + "'");
@@ -810,9 +810,9 @@ namespace Office365ExpressMigrator.Presenter
                         while (line != null)
                         {
                             string[] arrData = line.Split(',');
-                            // Rows with an empty field, or with the same source and destination,
-                            // are dropped without a message.
-                            if (arrData != null && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && arrData[0] != arrData[1])
+                            // Rows with a missing or empty field, or with the same source and
+                            // destination, are dropped without a message.
+                            if (arrData != null && arrData.Count() >= 2 && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && arrData[0] != arrData[1])
                             {
                                 //Check if Source and Target is already exits as a source
                                 DataRow[] drDatas = m_objOffice365SourceView.m_objImpersonatedDT.Select("SourceOffice365UserID='" + EscapeFilterValue(arrData[0]) + "' OR SourceOffice365UserID='" + EscapeFilterValue(arrData[1]) + "' OR DestinationOffice365UserID='" + EscapeFilterValue(arrData[0]) + "'");
