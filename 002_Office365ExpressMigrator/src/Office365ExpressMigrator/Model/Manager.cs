@@ -106,6 +106,9 @@ namespace Office365ExpressMigrator.Model
 			string functionName = "ResumeReader";
 			try
 			{
+				// The pause flag is cleared here, before the worker starts. A stop issued at any
+				// time after this sets it again, and the completion handler sees that.
+				m_bPause = false;
 				BackgroundWorker objWorker = new BackgroundWorker();
 
 				objWorker.DoWork += new DoWorkEventHandler(f_ResumeBGWorker_DoWork);
@@ -165,9 +168,6 @@ namespace Office365ExpressMigrator.Model
 			string functionName = "f_ResumeBGWorker_DoWork";
 			try
 			{
-				// The pause flag is cleared before ResumeReader blocks. A stop issued while the
-				// reader runs sets it again, and the completion handler sees that.
-				m_bPause = false;
 				m_objReaderMgr.ResumeReader();
 			}
 			catch (Exception ex)
