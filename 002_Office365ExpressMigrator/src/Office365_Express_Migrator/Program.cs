@@ -34,8 +34,9 @@ namespace Office365_Express_Migrator
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log4net.LogManager.GetLogger("Program").Error("Program->Main: " + ex.Message, ex);
             }
         }
 
