@@ -196,8 +196,8 @@ namespace Office365ExpressMigrator.Presenter
                     if (!string.IsNullOrEmpty(p_impersonatedUser))
                     {
                         objOffice365Service.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_impersonatedUser);
+                        objOffice365Service.AutodiscoverUrl(p_impersonatedUser, RedirectionUrlValidationCallback);
                     }
-                    objOffice365Service.AutodiscoverUrl(p_impersonatedUser, RedirectionUrlValidationCallback);
 
                     if (objOffice365Service != null && objOffice365Service.Url != null)
                     {
@@ -224,6 +224,7 @@ namespace Office365ExpressMigrator.Presenter
             {
                 m_objLogFile.Error(CLASS_NAME + "->" + strMethodName + ": " + e.Message);
                 m_objLogFile.Error("Stack Trace: " + e.StackTrace);
+                return null;
             }
             return objOffice365Service;
         }
@@ -241,8 +242,13 @@ namespace Office365ExpressMigrator.Presenter
             {
                 if (p_ExchangeService != null && !string.IsNullOrEmpty(p_ImpersonatedUser))
                 {
-                    p_ExchangeService.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUser);
-                    p_ExchangeService.AutodiscoverUrl(p_ImpersonatedUser, RedirectionUrlValidationCallback);
+                    // Each lookup works on its own service object with the same sign-in, so that
+                    // lookups on other threads and the given service keep their impersonation and Url.
+                    ExchangeService objService = new ExchangeService(p_ExchangeService.RequestedServerVersion);
+                    objService.EnableScpLookup = p_ExchangeService.EnableScpLookup;
+                    objService.Credentials = p_ExchangeService.Credentials;
+                    objService.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUser);
+                    objService.AutodiscoverUrl(p_ImpersonatedUser, RedirectionUrlValidationCallback);
                     retVal = true;
                 }
             }
@@ -660,7 +666,12 @@ namespace Office365ExpressMigrator.Presenter
             {
                 if (AuthenticateUserImpersonation(objThreadParams.m_objExchangeService, objThreadParams.m_ImpersonatedUser))
                 {
-                    m_objOffice365SourceView.m_TargetImpersonatedUsers.Add(objThreadParams.m_ImpersonatedUser);
+                    // Up to four lookups run on pool threads at once, and a List is not safe for
+                    // concurrent adds.
+                    lock (m_objOffice365SourceView.m_TargetImpersonatedUsers)
+                    {
+                        m_objOffice365SourceView.m_TargetImpersonatedUsers.Add(objThreadParams.m_ImpersonatedUser);
+                    }
                 }
             }
             catch (Exception e)
@@ -721,9 +732,9 @@ namespace Office365ExpressMigrator.Presenter
                     while (line != null)
                     {
                         string[] arrData = line.Split(',');
-                        // A row is skipped without any message when a field is empty or when the
-                        // source equals the destination.
-                        if (arrData != null && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && !string.IsNullOrEmpty(arrData[2]) && !string.IsNullOrEmpty(arrData[3]) && arrData[0] != arrData[2])
+                        // A row is skipped without any message when a field is missing or empty or
+                        // when the source equals the destination.
+                        if (arrData != null && arrData.Count() >= 4 && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && !string.IsNullOrEmpty(arrData[2]) && !string.IsNullOrEmpty(arrData[3]) && arrData[0] != arrData[2])
                         {
                             //Check if Source and Target is already exits as a source
                             DataRow[] drDatas = m_objOffice365SourceView.m_objWithoutImpersonatedDT.Select("SourceOffice365UserID='" + EscapeFilterValue(arrData[0]) + "' OR SourceOffice365UserID='" + EscapeFilterValue(arrData[2]) + "' OR DestinationOffice365UserID='" + EscapeFilterValue(arrData[0]) + "'");
@@ -799,9 +810,9 @@ namespace Office365ExpressMigrator.Presenter
                         while (line != null)
                         {
                             string[] arrData = line.Split(',');
-                            // Rows with an empty field, or with the same source and destination,
-                            // are dropped without a message.
-                            if (arrData != null && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && arrData[0] != arrData[1])
+                            // Rows with a missing or empty field, or with the same source and
+                            // destination, are dropped without a message.
+                            if (arrData != null && arrData.Count() >= 2 && !string.IsNullOrEmpty(arrData[0]) && !string.IsNullOrEmpty(arrData[1]) && arrData[0] != arrData[1])
                             {
                                 //Check if Source and Target is already exits as a source
                                 DataRow[] drDatas = m_objOffice365SourceView.m_objImpersonatedDT.Select("SourceOffice365UserID='" + EscapeFilterValue(arrData[0]) + "' OR SourceOffice365UserID='" + EscapeFilterValue(arrData[1]) + "' OR DestinationOffice365UserID='" + EscapeFilterValue(arrData[0]) + "'");
