@@ -9,6 +9,8 @@ using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
 
 using Microsoft.Exchange.WebServices.Data;
 using System.IO;
@@ -79,12 +81,13 @@ namespace TORTEZA.Office365Reader
                     pof_Formatter1 = new BinaryFormatter();
                     m_GUID = (Guid)pof_Formatter1.Deserialize(fileStream);
                     m_AdminUser = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_AdminPass = (string)pof_Formatter1.Deserialize(fileStream);
+                    // The password was saved protected for the current user (DPAPI).
+                    m_AdminPass = Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])pof_Formatter1.Deserialize(fileStream), null, DataProtectionScope.CurrentUser));
                     m_UserName = (string)pof_Formatter1.Deserialize(fileStream);
                     m_isImpersonation = (bool)pof_Formatter1.Deserialize(fileStream);
                     m_CurrentFolderPath = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_objMailbox = (TORTEZA.SysMessagingItems.Mailbox)pof_Formatter1.Deserialize(fileStream);
-                    m_downloadParams = (DownloadParams)pof_Formatter1.Deserialize(fileStream);
+                    m_objMailbox = pof_Formatter1.Deserialize(fileStream) as TORTEZA.SysMessagingItems.Mailbox;
+                    m_downloadParams = pof_Formatter1.Deserialize(fileStream) as DownloadParams;
                     m_O365UserList = (List<string>)pof_Formatter1.Deserialize(fileStream);
                     m_Foldercount = (float)pof_Formatter1.Deserialize(fileStream);
                     m_FolderID = (string)pof_Formatter1.Deserialize(fileStream);
@@ -150,15 +153,28 @@ namespace TORTEZA.Office365Reader
                     {
                         formatter.Serialize(fileStream, m_AdminUser);
                     }
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
+                    }
 
                     if (!string.IsNullOrEmpty(m_AdminPass))
                     {
-                        formatter.Serialize(fileStream, m_AdminPass);
+                        // The password goes to disk protected for the current user (DPAPI), not in clear.
+                        formatter.Serialize(fileStream, ProtectedData.Protect(Encoding.UTF8.GetBytes(m_AdminPass), null, DataProtectionScope.CurrentUser));
+                    }
+                    else
+                    {
+                        formatter.Serialize(fileStream, ProtectedData.Protect(new byte[0], null, DataProtectionScope.CurrentUser));
                     }
 
                     if (!string.IsNullOrEmpty(m_UserName))
                     {
                         formatter.Serialize(fileStream, m_UserName);
+                    }
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
                     }
 
                     formatter.Serialize(fileStream, m_isImpersonation);
@@ -167,16 +183,28 @@ namespace TORTEZA.Office365Reader
                     {
                         formatter.Serialize(fileStream, m_CurrentFolderPath);
                     }
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
+                    }
                     
                     if (m_objMailbox != null)
                     {
                         formatter.Serialize(fileStream, m_objMailbox);
+                    }
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
                     }
 
                     if (m_downloadParams != null)
                     {
                         formatter.Serialize(fileStream, m_downloadParams);
                     }                
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
+                    }
                 
                     if (m_O365UserList != null)
                     {
@@ -206,6 +234,10 @@ namespace TORTEZA.Office365Reader
                     {
                         formatter.Serialize(fileStream, m_DestinationTempPath);
                     }
+                    else
+                    {
+                        formatter.Serialize(fileStream, "");
+                    }
 
                     if (m_SysMsgFolderID != null)
                     {
@@ -221,10 +253,20 @@ namespace TORTEZA.Office365Reader
                     {
                         formatter.Serialize(fileStream, m_UserList);
                     }
+                    else
+                    {
+                        m_UserList = new Dictionary<string, MailBoxrEntry>();
+                        formatter.Serialize(fileStream, m_UserList);
+                    }
 
                     // resume variables serilize
                     if (m_ItemIdList_To_Resume != null)
                     {
+                        formatter.Serialize(fileStream, m_ItemIdList_To_Resume);
+                    }
+                    else
+                    {
+                        m_ItemIdList_To_Resume = new Dictionary<string, List<string>>();
                         formatter.Serialize(fileStream, m_ItemIdList_To_Resume);
                     }
 
@@ -236,6 +278,11 @@ namespace TORTEZA.Office365Reader
 
                     if (m_O365CompltedUsersList != null)
                     {
+                        formatter.Serialize(fileStream, m_O365CompltedUsersList);
+                    }
+                    else
+                    {
+                        m_O365CompltedUsersList = new List<string>();
                         formatter.Serialize(fileStream, m_O365CompltedUsersList);
                     }
                     

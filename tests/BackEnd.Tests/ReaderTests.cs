@@ -264,15 +264,21 @@ namespace BackEnd.Tests
                 }
                 DownloadParams range = Params();
                 range.m_objGetParams.ObjectFilter.ObjDateCalFrom = range.m_objGetParams.ObjectFilter.ObjDateCalTo = new DateTime(2021, 3, 1);
-                // Stop (which waits for the scan to end) as the first task is handed on.
+                // Save the state of the reader before it scans (no user, folder or mailbox yet),
+                // and stop (which waits for the scan to end) as the first task is handed on.
+                string state = Path.Combine(boxes.Temp, "reader.state");
                 System.Threading.Thread stopping = null;
-                Scan scan = Run(boxes, true, range, null, s => s.Reader.eventTaskFound += o =>
+                Scan scan = Run(boxes, true, range, null, s =>
                 {
-                    if (stopping == null)
+                    Assert.True(s.Reader.Serialize(state));
+                    s.Reader.eventTaskFound += o =>
                     {
-                        (stopping = new System.Threading.Thread(() => s.Reader.StopProcess())).Start();
-                        System.Threading.Thread.Sleep(500);
-                    }
+                        if (stopping == null)
+                        {
+                            (stopping = new System.Threading.Thread(() => s.Reader.StopProcess())).Start();
+                            System.Threading.Thread.Sleep(500);
+                        }
+                    };
                 }, Mailboxes.Alice);
                 stopping.Join();
                 Assert.False(scan.Result);
@@ -285,6 +291,13 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { Mailboxes.AppointmentSubject }, scan.All<AppointmentItem>().Select(a => a.Subject));
                 Assert.Single(scan.All<Mail>());
                 Assert.Single(scan.All<ContactItem>());
+
+                // The saved state reads back whole, with the password, which is not on disk in clear.
+                ICloudReader restored = (ICloudReader)new Office365Factory().CreateInstance(new TORTEZA.Reader.Reader2.CreateParam { m_strDeSerialiseFilePath = state }, ReaderKey);
+                Assert.True(restored.DeSerialize(state));
+                Assert.Equal(boxes.Temp, restored.m_strDestFolderPath);
+                Assert.Equal(Mailboxes.AdminPassword, restored.GetType().GetField("m_AdminPass", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(restored));
+                Assert.DoesNotContain(Mailboxes.AdminPassword, File.ReadAllText(state));
             }
         }
     }
