@@ -953,11 +953,11 @@ namespace TORTEZA.Office365Reader
                                 objData.username = p_username;
                                 string attchmentPath = null;
                                 // saveattachment already fills AsArray when the download succeeds.
-                                // The branches below only decide whether the temp file is read
-                                // again or just removed.
+                                // The branches below decide whether the temp file is read again,
+                                // or removed and the content dropped (ExcludeAll).
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -971,6 +971,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
@@ -1222,7 +1224,7 @@ namespace TORTEZA.Office365Reader
 
                                             saveattachment(attachment.Name, m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                            if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                            if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                             {
                                                 if (File.Exists(attchmentPath))
                                                 {
@@ -1233,6 +1235,11 @@ namespace TORTEZA.Office365Reader
                                                     }
                                                     catch (Exception) { }
                                                 }
+                                            }
+                                            else
+                                            {
+                                                // With ExcludeAll the attachment keeps its metadata but no content.
+                                                objAttachment.AsArray = null;
                                             }
 
                                             objEmailMessageValue.Attachments.Add(objAttachment);
@@ -1900,7 +1907,7 @@ namespace TORTEZA.Office365Reader
                                     string attchmentPath = null;
                                     saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                    if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                    if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                     {
                                         if (File.Exists(attchmentPath))
                                         {
@@ -1914,6 +1921,8 @@ namespace TORTEZA.Office365Reader
                                     }
                                     else
                                     {
+                                        // With ExcludeAll the attachment keeps its metadata but no content.
+                                        objAttachment.AsArray = null;
                                         if (File.Exists(attchmentPath))
                                         {
                                             try
@@ -2332,7 +2341,7 @@ namespace TORTEZA.Office365Reader
                                 string attchmentPath = null;
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -2341,6 +2350,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
@@ -3649,7 +3660,7 @@ namespace TORTEZA.Office365Reader
                                 string attchmentPath = null;
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -3663,6 +3674,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
