@@ -127,6 +127,10 @@ namespace TORTEZA.Office365Reader
                                 }
                             }
                         }
+                        else
+                        {
+                            exchangeService = null;
+                        }
                     }
                 }
                 catch (AutodiscoverLocalException exlocal)
@@ -226,6 +230,10 @@ namespace TORTEZA.Office365Reader
                                     exchangeService.TraceEnabled = false;
                                 }
                             }
+                        }
+                        else
+                        {
+                            exchangeService = null;
                         }
                     }
                 }
