@@ -366,6 +366,7 @@ namespace TORTEZA.Office365Reader
         bool TORTEZA.Reader.Reader2.ICloudReader.ICloudReader.Resume()
         {
             m_IsStop = false;
+            m_IsScanning = true;
             bool boolIsSucess = false;
 
             try
@@ -435,6 +436,7 @@ namespace TORTEZA.Office365Reader
                 {
                     LastErrorCode = ErrorCode_Messages.DOWNLOAD_COMPLETE;
                 }
+                m_IsScanning = false;
             }
 
             ExceptionLogger.logError("----Out Resume ", null);

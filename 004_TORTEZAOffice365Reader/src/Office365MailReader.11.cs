@@ -206,7 +206,7 @@ namespace TORTEZA.Office365Reader
             ExceptionLogger.logError("----In Scan");
             try
             {
-                
+                m_IsScanning = true;
                     #region
                     m_downloadParams = (DownloadParams)p_objScanParams;
                     // Get/Set desired item selection specifications.
@@ -340,7 +340,7 @@ namespace TORTEZA.Office365Reader
                     if (mailboxCompletionHandler != null)
                         mailboxCompletionHandler(objmailcompete);
                 }
-
+                m_IsScanning = false;
             }
             ExceptionLogger.logError("----out Scan");
             return isSuccess;
@@ -362,12 +362,17 @@ namespace TORTEZA.Office365Reader
                 // waiting.
                 if (!m_IsStop)
                 {
-                    m_IsStop = true;
-                    ExceptionLogger.logError("----StopProcess Log 1");
+                    // The event is made before the flag is set, so a scan that sees the flag
+                    // always finds this event to signal.
                     StopingEvent = new ManualResetEvent(false);
+                    ExceptionLogger.logError("----StopProcess Log 1");
+                    m_IsStop = true;
                     ExceptionLogger.logError("----StopProcess Log 2");
-                    // Blocks the caller until the finally block of Scan signals this event.
-                    StopingEvent.WaitOne();   
+                    // Blocks the caller until the finally block of Scan or Resume signals this
+                    // event, and no longer once no scan runs, as none is left to signal it.
+                    while (m_IsScanning && !StopingEvent.WaitOne(500))
+                    {
+                    }
                     ExceptionLogger.logError("----StopProcess Log 3");
                 }
             }

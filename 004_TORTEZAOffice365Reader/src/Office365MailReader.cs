@@ -73,6 +73,7 @@ namespace TORTEZA.Office365Reader
         internal Guid m_GUID;
         private object ObjLock;
         private bool m_IsStop;
+        private volatile bool m_IsScanning;
         private DocumentFailure documentFailureHandler;
         private DocumentFound documentFoundHandler;
         private MailboxCompletion mailboxCompletionHandler;

@@ -291,6 +291,8 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { Mailboxes.AppointmentSubject }, scan.All<AppointmentItem>().Select(a => a.Subject));
                 Assert.Single(scan.All<Mail>());
                 Assert.Single(scan.All<ContactItem>());
+                // A stop once no scan runs returns at once.
+                Assert.True(System.Threading.Tasks.Task.Run(() => scan.Reader.StopProcess()).Wait(TimeSpan.FromSeconds(30)));
 
                 // The saved state reads back whole, with the password, which is not on disk in clear.
                 ICloudReader restored = (ICloudReader)new Office365Factory().CreateInstance(new TORTEZA.Reader.Reader2.CreateParam { m_strDeSerialiseFilePath = state }, ReaderKey);
