@@ -66,6 +66,7 @@ namespace TORTEZA.Office365Reader
                 int folderpageSize = 1000;
                 int foldersoffset = 0;
                 bool MorefoldersAvailable = true;
+                List<Folder> lstFolders = new List<Folder>();
                 currfold = p_objFolder;
                 fres = null;
                 if (m_IsDemo && m_IsAllDemoLimitCompleted)
@@ -74,8 +75,8 @@ namespace TORTEZA.Office365Reader
                 }
                 int foldercounter = 0;
                 // Folder listing is paged 1000 at a time. After a failure, it retries only while
-                // the connection is up and fewer than four passes have been made, and it abandons
-                // the mailbox level only on a disconnect.
+                // the connection is up and fewer than four passes have been made. Then it abandons
+                // the mailbox level on a disconnect, and otherwise walks what it has listed.
                 while (MorefoldersAvailable)
                 {
 
@@ -90,16 +91,17 @@ namespace TORTEZA.Office365Reader
                             fresInner = currfold.FindFolders(objview);
                             if (fresInner != null)
                             {
-                                // fres keeps the last page that came back non-null, and only that
-                                // page is walked below.
+                                // fres keeps the last page that came back non-null. The folders
+                                // of every page are gathered in lstFolders and walked below.
                                 fres = fresInner;
+                                lstFolders.AddRange(fresInner);
                             }
                             MorefoldersAvailable = fresInner.MoreAvailable;
                             if (MorefoldersAvailable)
                             {
-                                // The offset is advanced on objview, but each pass builds a new
-                                // FolderView from foldersoffset, which does not change.
-                                objview.Offset = objview.Offset + folderpageSize;
+                                // Each pass builds a new FolderView from foldersoffset, so the
+                                // next page starts one page further on.
+                                foldersoffset = objview.Offset + folderpageSize;
                             }
                         }
 
@@ -121,6 +123,9 @@ namespace TORTEZA.Office365Reader
                                 m_ConnectionError = true;
                                 return;
                             }
+                            // Any other lasting error ends the listing; the folders listed so
+                            // far are walked.
+                            break;
                         }
                     }
                 }
@@ -129,7 +134,7 @@ namespace TORTEZA.Office365Reader
                 currfold = null;
 
 
-                foreach (Folder f in fres)
+                foreach (Folder f in lstFolders)
                 {
                     folderName = null;
                     folderPath = null;
@@ -413,11 +418,13 @@ namespace TORTEZA.Office365Reader
                                         catch (Exception ex)
                                         {
                                             ExceptionLogger.logError("Class-> " + m_ClassName + ": GetSubFolders: " + ex.Message, null);
-                                            if (InternetConnection() == false)
+                                            if (InternetConnection() == false || IsConnectionDisconnectedExcpetion(ex))
                                             {
                                                 m_ConnectionError = true;
-                                                break;
                                             }
+                                            // Any error but a busy server ends the paging of this
+                                            // folder, instead of asking for the same page forever.
+                                            break;
                                         }
 
 

@@ -302,5 +302,31 @@ namespace BackEnd.Tests
                 Assert.DoesNotContain(Mailboxes.AdminPassword, File.ReadAllText(state));
             }
         }
+
+        [Fact]
+        public void AFolderRemovedDuringTheScanIsLeftAndTheRestIsRead()
+        {
+            using (Mailboxes boxes = new Mailboxes())
+            {
+                Mailboxes.FillSamples(Mailboxes.Alice);
+                ExchangeService service = Mailboxes.Service(Mailboxes.Alice);
+                new Microsoft.Exchange.WebServices.Data.Folder(service) { DisplayName = "Old", FolderClass = "IPF.Note" }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox"));
+                new Microsoft.Exchange.WebServices.Data.Folder(service) { DisplayName = "Older", FolderClass = "IPF.Note" }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox\\Old"));
+                string old = Path.Combine(boxes.Store, Mailboxes.Alice, "folders", Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox\\Old").UniqueId + ".folder");
+                // The folder goes away on the server once the reader has announced it, so its
+                // items and its subfolders can no longer be listed.
+                Scan scan = null;
+                Assert.True(System.Threading.Tasks.Task.Run(() => scan = Run(boxes, true, Params(), null, s => s.Reader.eGetFolder += o =>
+                {
+                    if (((Folder)o).m_strFolderName == "Old")
+                    {
+                        File.Delete(old);
+                    }
+                }, Mailboxes.Alice)).Wait(TimeSpan.FromSeconds(60)));
+                Assert.True(scan.Result);
+                Assert.Single(scan.All<Mail>());
+                Assert.Single(scan.All<TaskItem>());
+            }
+        }
     }
 }
