@@ -232,21 +232,14 @@ namespace TORTEZA.Office365Reader
                 {
                     try
                     {
-                        // FindItems gets only the view here. The filter collection built above is
-                        // not passed to it, so every page comes back unfiltered.
-                        FindMailResults = p_O365FolderObj.FindItems(viewitm);
+                        // The filter collection built above (date range and saved ids) goes with
+                        // the view, so every page comes back filtered.
+                        FindMailResults = p_O365FolderObj.FindItems(objfilter, viewitm);
 
                         // if it is already added then skip that id
                         // else add it into the item collection 
                         ItemResults.AddRange(FindMailResults.Items.ToList().Where(l => !ids.Contains(l.Id.ToString())).ToList());
 
-                        if (ItemResults != null)
-                        {
-                            // This adds the whole page a second time, including ids already saved.
-                            // A page of 1000 items with 10 known ids gives 990 + 1000 = 1990
-                            // entries.
-                            ItemResults.AddRange(FindMailResults.Items.ToList());
-                        }
                         morePageAvailable = FindMailResults.MoreAvailable;
                         if (morePageAvailable)
                             viewitm.Offset += pagesize;
@@ -257,14 +250,13 @@ namespace TORTEZA.Office365Reader
                     {
                         ExceptionLogger.logError("Class-> " + m_ClassName + " resumeDownloading():While reading list of folder ids in resume ", exp);
                         ExceptionLogger.logError("Stack Trace :: " + exp.StackTrace, null);
-                        // Only a lost connection ends paging. Any other error leaves
-                        // morePageAvailable unchanged, so the same page is requested again.
+                        // A lost connection ends paging and is flagged. Any other error ends it
+                        // too, rather than requesting the same page again forever.
                         if (IsConnectionDisconnectedExcpetion(exp))
                         {
                             m_ConnectionError = true;
-                            break;
                         }
-
+                        break;
                     }
                 }
                 return ItemResults;
