@@ -253,15 +253,15 @@ namespace TORTEZA.Office365Reader
                     // FileMode.CreateNew throws if the file exists. The GUID name avoids that, and
                     // any failure here only leaves ICSPath pointing to a missing or partial file.
                     o365Appointment.ICSPath = this.m_DestinationTempPath + "\\" + Guid.NewGuid() + ".ics";
-                    FileStream fsSource = new FileStream(o365Appointment.ICSPath, FileMode.CreateNew);
-                    // ASCII encoding turns every character above 127 into '?'. For example,
-                    // "Müller" is written as "M?ller".
-                    byte[] tempForASCII = System.Text.Encoding.ASCII.GetBytes(_appointment.MimeContent.ToString());
-                    fsSource.Write(tempForASCII, 0, tempForASCII.Length);
-                    fsSource.Flush();
-                    fsSource.Close();
-                    fsSource = null;
-                    tempForASCII = null;
+                    using (FileStream fsSource = new FileStream(o365Appointment.ICSPath, FileMode.CreateNew))
+                    {
+                        // The MIME bytes are written as the server gave them, so no character is
+                        // lost to another encoding.
+                        byte[] mimeBytes = _appointment.MimeContent.Content;
+                        fsSource.Write(mimeBytes, 0, mimeBytes.Length);
+                        fsSource.Flush();
+                        mimeBytes = null;
+                    }
                 }
                 catch (Exception)
                 {
@@ -1149,15 +1149,15 @@ namespace TORTEZA.Office365Reader
             try
             {
                         // Same scheme as the appointment .ics file: a GUID name, CreateNew, and
-                        // ASCII bytes, so any non-ASCII text in the MIME string is stored as '?'.
+                        // the MIME bytes as the server gave them; the stream closes on failure too.
                         objEmailMessageValue.m_strEMLFilePath = this.m_DestinationTempPath + "\\" + Guid.NewGuid() + ".eml";
-                        FileStream fsSource = new FileStream(objEmailMessageValue.m_strEMLFilePath, FileMode.CreateNew);
-                        byte[] tempForASCII = System.Text.Encoding.ASCII.GetBytes(_emailmessage.MimeContent.ToString());
-                        fsSource.Write(tempForASCII, 0, tempForASCII.Length);
-                        fsSource.Flush();
-                        fsSource.Close();
-                        fsSource = null;
-                        tempForASCII = null;
+                        using (FileStream fsSource = new FileStream(objEmailMessageValue.m_strEMLFilePath, FileMode.CreateNew))
+                        {
+                            byte[] mimeBytes = _emailmessage.MimeContent.Content;
+                            fsSource.Write(mimeBytes, 0, mimeBytes.Length);
+                            fsSource.Flush();
+                            mimeBytes = null;
+                        }
                     }
                     catch (Exception)
                     {

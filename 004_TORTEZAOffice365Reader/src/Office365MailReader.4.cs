@@ -169,8 +169,9 @@ namespace TORTEZA.Office365Reader
                         item.m_strEMLFilePath = this.m_DestinationTempPath + @"\" + Guid.NewGuid().ToString() + ".eml";
                         using (FileStream stream = new FileStream(item.m_strEMLFilePath, FileMode.CreateNew))
                         {
-                            // The MIME text goes out as UTF-8, the encoding the writer reads it in.
-                            byte[] bytes = Encoding.UTF8.GetBytes(message.MimeContent.ToString());
+                            // The MIME bytes go out as the server gave them, in whatever charsets
+                            // their parts use; the writer hands the same bytes on.
+                            byte[] bytes = message.MimeContent.Content;
                             stream.Write(bytes, 0, bytes.Length);
                             stream.Flush();
                             stream.Close();

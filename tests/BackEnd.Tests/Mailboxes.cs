@@ -65,10 +65,13 @@ namespace BackEnd.Tests
             return folder;
         }
 
-        /// <summary>Imports a mail given as MIME into a folder.</summary>
-        internal static void ImportMime(string p_mailbox, string p_path, string p_mime)
+        /// <summary>The 8-bit charset of the sample mail's body.</summary>
+        internal static readonly Encoding Latin1 = Encoding.GetEncoding("iso-8859-1");
+
+        /// <summary>Imports a mail given as MIME into a folder, as UTF-8 bytes or in the given encoding.</summary>
+        internal static void ImportMime(string p_mailbox, string p_path, string p_mime, Encoding p_encoding = null)
         {
-            new EmailMessage(Service(p_mailbox)) { MimeContent = new MimeContent("UTF-8", Encoding.UTF8.GetBytes(p_mime)) }.Save(FolderOf(p_mailbox, p_path));
+            new EmailMessage(Service(p_mailbox)) { MimeContent = new MimeContent("UTF-8", (p_encoding ?? Encoding.UTF8).GetBytes(p_mime)) }.Save(FolderOf(p_mailbox, p_path));
         }
 
         /// <summary>A mail to the mailbox as MIME, sent at the given time, with the given body part.</summary>
@@ -79,7 +82,7 @@ namespace BackEnd.Tests
         }
 
         /// <summary>
-        /// Fills the sample items: in the Inbox a mail with an 8-bit UTF-8 body and a text
+        /// Fills the sample items: in the Inbox a mail with an 8-bit ISO-8859-1 body and a text
         /// attachment, in Contacts a contact and a distribution list, in Calendar an appointment
         /// recurring every Monday ten times, in Tasks a task in progress.
         /// </summary>
@@ -87,8 +90,8 @@ namespace BackEnd.Tests
         {
             ExchangeService service = Service(p_mailbox);
             ImportMime(p_mailbox, "\\Inbox", Mime(p_mailbox, MailSubject, MailSent, "Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n"
-                + "--b1\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Transfer-Encoding: 8bit\r\n\r\nThe figures are attached. Grüße\r\n"
-                + "--b1\r\nContent-Type: text/plain; name=\"" + AttachmentName + "\"\r\nContent-Disposition: attachment; filename=\"" + AttachmentName + "\"\r\n\r\n" + AttachmentText + "--b1--\r\n"));
+                + "--b1\r\nContent-Type: text/plain; charset=iso-8859-1\r\nContent-Transfer-Encoding: 8bit\r\n\r\nThe figures are attached. Grüße\r\n"
+                + "--b1\r\nContent-Type: text/plain; name=\"" + AttachmentName + "\"\r\nContent-Disposition: attachment; filename=\"" + AttachmentName + "\"\r\n\r\n" + AttachmentText + "--b1--\r\n"), Latin1);
 
             Contact contact = new Contact(service) { GivenName = ContactGivenName, Surname = ContactSurname, CompanyName = "Fabrikam" };
             contact.EmailAddresses[EmailAddressKey.EmailAddress1] = ContactEmail;

@@ -120,7 +120,8 @@ namespace BackEnd.Tests
                 Assert.Equal(Mailboxes.MailSender, mail.SenderEmailAddress);
                 Assert.Equal(Mailboxes.MailSent, mail.SentOn);
                 Assert.Equal(inbox.m_objFolderID.m_strFolderID, mail.m_objMailID.m_objFolderID.m_strFolderID);
-                string eml = File.ReadAllText(mail.m_strEMLFilePath);
+                // The .eml keeps the MIME bytes, here an 8-bit ISO-8859-1 body.
+                string eml = Mailboxes.Latin1.GetString(File.ReadAllBytes(mail.m_strEMLFilePath));
                 Assert.Contains("filename=\"" + Mailboxes.AttachmentName + "\"", eml);
                 Assert.Contains("Grüße", eml);
 
