@@ -96,10 +96,9 @@ namespace TORTEZA.Office365Reader
                         {
                             if (m_IsStop)
                             {
-                                // Breaking out keeps only the attachments gathered so far. The
-                                // method then goes on to fill the other fields and still hands the
-                                // list on and reports it as done.
-                                break;
+                                // As at the stop check before, a stopped group is neither passed
+                                // on with part of its attachments nor reported as done.
+                                return;
                             }
                             try
                             {

@@ -1008,11 +1008,11 @@ namespace TORTEZA.Office365Reader
                     appitem.Attachments = new ArrayList();
                     foreach (Microsoft.Exchange.WebServices.Data.Attachment att in p_obj_Item.Attachments)
                     {
-                        // A stop request ends the loop, but attachments already gathered stay on
-                        // the record, and the item is still reported.
+                        // A stop request returns before the hand-off, so an item with part of its
+                        // attachments is neither reported nor marked done.
                         if (m_IsStop)
                         {
-                            break;
+                            return false;
                         }
                         try
                         {

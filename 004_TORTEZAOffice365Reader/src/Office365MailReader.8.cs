@@ -675,10 +675,10 @@ namespace TORTEZA.Office365Reader
 
                     foreach (Exch.Attachment objLsAttach in objTask.Attachments)
                     {
-                        // Stop is checked for each attachment. Attachments already added are kept,
-                        // and the partial task is still reported below.
+                        // Stop is checked for each attachment. A stop returns before the hand-off,
+                        // so a task with part of its attachments is not reported.
                         if (m_IsStop)
-                            break;
+                            return false;
                         try
                         {
                             // The attachment ID shares reader, mailbox and folder with the task
