@@ -503,14 +503,14 @@ namespace TORTEZA.Office365Reader
                                         {
                                             objMonth.Occurrence = objMonthPattern.NumberOfOccurrences.Value;
                                         }
-                                        // This branch has no NoEndDate case. Whenever there is no
-                                        // end date, EndAfter is set.
                                         if (objMonthPattern.HasEnd == true && objMonthPattern.EndDate != null)
                                         {
                                             objMonth.EndBy = true;
                                         }
-                                        else
+                                        else if (objMonthPattern.NumberOfOccurrences != null)
                                             objMonth.EndAfter = true;
+                                        else
+                                            objMonth.NoEndDate = true;
                                         // The day number is stored as text. For example, 15
                                         // becomes "15".
                                         objMonth.DayOfMonth = objMonthPattern.DayOfMonth.ToString();

@@ -100,6 +100,8 @@ namespace BackEnd.Tests
             using (Mailboxes boxes = new Mailboxes())
             {
                 Mailboxes.FillSamples(Mailboxes.Alice);
+                new Task(Mailboxes.Service(Mailboxes.Alice)) { Subject = "Pay the rent", Recurrence = new Microsoft.Exchange.WebServices.Data.Recurrence.MonthlyPattern(Mailboxes.TaskDue, 1, 1) }
+                    .Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Tasks"));
                 Scan scan = Run(boxes, p_impersonation, Params(), null, Mailboxes.Alice);
                 string message;
                 Assert.Equal(2, scan.Reader.GetLastErrorCode(out message));
@@ -141,11 +143,12 @@ namespace BackEnd.Tests
                 Assert.Equal(10, appointment.RecurrenceObject.WeeklyRecurrence.Occurrence);
                 Assert.True(appointment.RecurrenceObject.WeeklyRecurrence.EndAfter);
 
-                TaskItem task = scan.All<TaskItem>().Single();
-                Assert.Equal(Mailboxes.TaskSubject, task.Subject);
+                TaskItem task = scan.All<TaskItem>().Single(t => t.Subject == Mailboxes.TaskSubject);
                 Assert.Equal(Mailboxes.TaskDue, task.DueDate);
                 Assert.Equal(Status.InProgress, task.Status);
                 Assert.Equal(50, task.PercentComplete);
+                Monthly rent = scan.All<TaskItem>().Single(t => t.Subject == "Pay the rent").ObjectRecurrence.MonthlyRecurrence;
+                Assert.True(rent.NoEndDate && !rent.EndAfter);
 
                 // Each folder is announced before its items, and completed after them with its
                 // count; a rising percentage follows each completion.
