@@ -40,6 +40,10 @@ namespace TORTEZA.Office365Reader
         /// </summary>
         public delegate void UpdateDownloadedItemsID(bool status, string strEmailMSGID);
         public  event UpdateDownloadedItemsID eventUpdateDownloadedItemsID;
+        /// <summary>
+        /// Guards the downloaded-id event; the event itself is null without a subscriber.
+        /// </summary>
+        private readonly object m_objDownloadedIDLock = new object();
 
 
         /// <summary>
@@ -1007,7 +1011,7 @@ namespace TORTEZA.Office365Reader
                     isUpdate = true;
                     // The item event fires before the downloaded-id event, so a handler of the id
                     // event can assume the item was already delivered.
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -1646,7 +1650,7 @@ namespace TORTEZA.Office365Reader
                     eventMail.Invoke(objEmailMessageValue);
                     isUpdate = true;
 
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -3133,7 +3137,7 @@ namespace TORTEZA.Office365Reader
                 {
                     eveContactfound.Invoke(tempcontact);
                     isUpdate = true;
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -3703,7 +3707,7 @@ namespace TORTEZA.Office365Reader
                 {
                     eveTaskFound.Invoke(tempTask);
                     isUpdate = true;
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)

@@ -670,15 +670,15 @@ namespace TORTEZA.Office365Reader
 
                         foreach (string category in o365Item.Categories)
                         {
-                            // Categories are appended with no separator. For example, "Red" and
-                            // "Blue" become "RedBlue".
-                            userCategories += category;
+                            // Categories are joined with ';', as the writer splits them. For
+                            // example, "Red" and "Blue" become "Red;Blue".
+                            userCategories += category + ";";
                         }
-                        // An empty result, such as a list holding only empty strings, leaves
-                        // Categories unset.
+                        // An empty list leaves Categories unset; a list holding only empty
+                        // strings gives an empty text.
                         if (!string.IsNullOrEmpty(userCategories))
                         {
-                            obj_Con.Categories = userCategories;
+                            obj_Con.Categories = userCategories.TrimEnd(';');
                         }
                         userCategories = null;
                     }

@@ -270,14 +270,14 @@ namespace TORTEZA.Office365Reader
 
                             foreach (var val in objContact.Categories)
                             {
-                                // Categories are joined with no separator, so "Red" and "Blue"
-                                // give "RedBlue".
-                                emailCategories = emailCategories + val;
+                                // Categories are joined with ';', as the writer splits them, so
+                                // "Red" and "Blue" give "Red;Blue".
+                                emailCategories = emailCategories + val + ";";
                             }
 
                             if (!string.IsNullOrEmpty(emailCategories))
                             {
-                                objDistItem.Categories = emailCategories;
+                                objDistItem.Categories = emailCategories.TrimEnd(';');
                             }
                             emailCategories = null;
                         }
