@@ -40,6 +40,10 @@ namespace TORTEZA.Office365Reader
         /// </summary>
         public delegate void UpdateDownloadedItemsID(bool status, string strEmailMSGID);
         public  event UpdateDownloadedItemsID eventUpdateDownloadedItemsID;
+        /// <summary>
+        /// Guards the downloaded-id event; the event itself is null without a subscriber.
+        /// </summary>
+        private readonly object m_objDownloadedIDLock = new object();
 
 
         /// <summary>
@@ -253,15 +257,15 @@ namespace TORTEZA.Office365Reader
                     // FileMode.CreateNew throws if the file exists. The GUID name avoids that, and
                     // any failure here only leaves ICSPath pointing to a missing or partial file.
                     o365Appointment.ICSPath = this.m_DestinationTempPath + "\\" + Guid.NewGuid() + ".ics";
-                    FileStream fsSource = new FileStream(o365Appointment.ICSPath, FileMode.CreateNew);
-                    // ASCII encoding turns every character above 127 into '?'. For example,
-                    // "Müller" is written as "M?ller".
-                    byte[] tempForASCII = System.Text.Encoding.ASCII.GetBytes(_appointment.MimeContent.ToString());
-                    fsSource.Write(tempForASCII, 0, tempForASCII.Length);
-                    fsSource.Flush();
-                    fsSource.Close();
-                    fsSource = null;
-                    tempForASCII = null;
+                    using (FileStream fsSource = new FileStream(o365Appointment.ICSPath, FileMode.CreateNew))
+                    {
+                        // The MIME bytes are written as the server gave them, so no character is
+                        // lost to another encoding.
+                        byte[] mimeBytes = _appointment.MimeContent.Content;
+                        fsSource.Write(mimeBytes, 0, mimeBytes.Length);
+                        fsSource.Flush();
+                        mimeBytes = null;
+                    }
                 }
                 catch (Exception)
                 {
@@ -953,11 +957,11 @@ namespace TORTEZA.Office365Reader
                                 objData.username = p_username;
                                 string attchmentPath = null;
                                 // saveattachment already fills AsArray when the download succeeds.
-                                // The branches below only decide whether the temp file is read
-                                // again or just removed.
+                                // The branches below decide whether the temp file is read again,
+                                // or removed and the content dropped (ExcludeAll).
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -971,6 +975,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
@@ -1005,7 +1011,7 @@ namespace TORTEZA.Office365Reader
                     isUpdate = true;
                     // The item event fires before the downloaded-id event, so a handler of the id
                     // event can assume the item was already delivered.
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -1147,15 +1153,15 @@ namespace TORTEZA.Office365Reader
             try
             {
                         // Same scheme as the appointment .ics file: a GUID name, CreateNew, and
-                        // ASCII bytes, so any non-ASCII text in the MIME string is stored as '?'.
+                        // the MIME bytes as the server gave them; the stream closes on failure too.
                         objEmailMessageValue.m_strEMLFilePath = this.m_DestinationTempPath + "\\" + Guid.NewGuid() + ".eml";
-                        FileStream fsSource = new FileStream(objEmailMessageValue.m_strEMLFilePath, FileMode.CreateNew);
-                        byte[] tempForASCII = System.Text.Encoding.ASCII.GetBytes(_emailmessage.MimeContent.ToString());
-                        fsSource.Write(tempForASCII, 0, tempForASCII.Length);
-                        fsSource.Flush();
-                        fsSource.Close();
-                        fsSource = null;
-                        tempForASCII = null;
+                        using (FileStream fsSource = new FileStream(objEmailMessageValue.m_strEMLFilePath, FileMode.CreateNew))
+                        {
+                            byte[] mimeBytes = _emailmessage.MimeContent.Content;
+                            fsSource.Write(mimeBytes, 0, mimeBytes.Length);
+                            fsSource.Flush();
+                            mimeBytes = null;
+                        }
                     }
                     catch (Exception)
                     {
@@ -1222,7 +1228,7 @@ namespace TORTEZA.Office365Reader
 
                                             saveattachment(attachment.Name, m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                            if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                            if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                             {
                                                 if (File.Exists(attchmentPath))
                                                 {
@@ -1233,6 +1239,11 @@ namespace TORTEZA.Office365Reader
                                                     }
                                                     catch (Exception) { }
                                                 }
+                                            }
+                                            else
+                                            {
+                                                // With ExcludeAll the attachment keeps its metadata but no content.
+                                                objAttachment.AsArray = null;
                                             }
 
                                             objEmailMessageValue.Attachments.Add(objAttachment);
@@ -1639,7 +1650,7 @@ namespace TORTEZA.Office365Reader
                     eventMail.Invoke(objEmailMessageValue);
                     isUpdate = true;
 
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -1900,7 +1911,7 @@ namespace TORTEZA.Office365Reader
                                     string attchmentPath = null;
                                     saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                    if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                    if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                     {
                                         if (File.Exists(attchmentPath))
                                         {
@@ -1914,6 +1925,8 @@ namespace TORTEZA.Office365Reader
                                     }
                                     else
                                     {
+                                        // With ExcludeAll the attachment keeps its metadata but no content.
+                                        objAttachment.AsArray = null;
                                         if (File.Exists(attchmentPath))
                                         {
                                             try
@@ -2332,7 +2345,7 @@ namespace TORTEZA.Office365Reader
                                 string attchmentPath = null;
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -2341,6 +2354,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
@@ -2847,7 +2862,7 @@ namespace TORTEZA.Office365Reader
 
                         foreach (String category in contact.Categories)
                         {
-                            strCategory += category;
+                            strCategory = (strCategory == null) ? category : strCategory + ";" + category;
                         }
 
                         if (!String.IsNullOrEmpty(strCategory))
@@ -3122,7 +3137,7 @@ namespace TORTEZA.Office365Reader
                 {
                     eveContactfound.Invoke(tempcontact);
                     isUpdate = true;
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)
@@ -3649,7 +3664,7 @@ namespace TORTEZA.Office365Reader
                                 string attchmentPath = null;
                                 saveattachment(attachment.Name, this.m_DestinationTempPath, objFileAttach, objAttachID, objAttachment, p_username, ref attchmentPath);
 
-                                if (m_downloadParams == null && m_downloadParams.m_objGetParams == null && m_downloadParams.m_objGetParams.AttachFilter == null && !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
+                                if (m_downloadParams == null || m_downloadParams.m_objGetParams == null || m_downloadParams.m_objGetParams.AttachFilter == null || !m_downloadParams.m_objGetParams.AttachFilter.ExcludeAll)
                                 {
                                     if (File.Exists(attchmentPath))
                                     {
@@ -3663,6 +3678,8 @@ namespace TORTEZA.Office365Reader
                                 }
                                 else
                                 {
+                                    // With ExcludeAll the attachment keeps its metadata but no content.
+                                    objAttachment.AsArray = null;
                                     if (File.Exists(attchmentPath))
                                     {
                                         try
@@ -3690,7 +3707,7 @@ namespace TORTEZA.Office365Reader
                 {
                     eveTaskFound.Invoke(tempTask);
                     isUpdate = true;
-                    lock(eventUpdateDownloadedItemsID)
+                    lock(m_objDownloadedIDLock)
                     if (eventUpdateDownloadedItemsID != null)
                     {
                         if (isUpdate)

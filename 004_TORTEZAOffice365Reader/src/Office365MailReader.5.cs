@@ -670,12 +670,11 @@ namespace TORTEZA.Office365Reader
 
                         foreach (string category in o365Item.Categories)
                         {
-                            // Categories are appended with no separator. For example, "Red" and
-                            // "Blue" become "RedBlue".
-                            userCategories += category;
+                            // Categories are joined with ';', as the writer splits them. For
+                            // example, "Red" and "Blue" become "Red;Blue".
+                            userCategories = (userCategories == null) ? category : userCategories + ";" + category;
                         }
-                        // An empty result, such as a list holding only empty strings, leaves
-                        // Categories unset.
+                        // An empty result leaves Categories unset.
                         if (!string.IsNullOrEmpty(userCategories))
                         {
                             obj_Con.Categories = userCategories;

@@ -100,6 +100,8 @@ namespace BackEnd.Tests
             using (Mailboxes boxes = new Mailboxes())
             {
                 Mailboxes.FillSamples(Mailboxes.Alice);
+                new Task(Mailboxes.Service(Mailboxes.Alice)) { Subject = "Pay the rent", Recurrence = new Microsoft.Exchange.WebServices.Data.Recurrence.MonthlyPattern(Mailboxes.TaskDue, 1, 1) }
+                    .Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Tasks"));
                 Scan scan = Run(boxes, p_impersonation, Params(), null, Mailboxes.Alice);
                 string message;
                 Assert.Equal(2, scan.Reader.GetLastErrorCode(out message));
@@ -120,7 +122,8 @@ namespace BackEnd.Tests
                 Assert.Equal(Mailboxes.MailSender, mail.SenderEmailAddress);
                 Assert.Equal(Mailboxes.MailSent, mail.SentOn);
                 Assert.Equal(inbox.m_objFolderID.m_strFolderID, mail.m_objMailID.m_objFolderID.m_strFolderID);
-                string eml = File.ReadAllText(mail.m_strEMLFilePath);
+                // The .eml keeps the MIME bytes, here an 8-bit ISO-8859-1 body.
+                string eml = Mailboxes.Latin1.GetString(File.ReadAllBytes(mail.m_strEMLFilePath));
                 Assert.Contains("filename=\"" + Mailboxes.AttachmentName + "\"", eml);
                 Assert.Contains("Grüße", eml);
 
@@ -140,11 +143,12 @@ namespace BackEnd.Tests
                 Assert.Equal(10, appointment.RecurrenceObject.WeeklyRecurrence.Occurrence);
                 Assert.True(appointment.RecurrenceObject.WeeklyRecurrence.EndAfter);
 
-                TaskItem task = scan.All<TaskItem>().Single();
-                Assert.Equal(Mailboxes.TaskSubject, task.Subject);
+                TaskItem task = scan.All<TaskItem>().Single(t => t.Subject == Mailboxes.TaskSubject);
                 Assert.Equal(Mailboxes.TaskDue, task.DueDate);
                 Assert.Equal(Status.InProgress, task.Status);
                 Assert.Equal(50, task.PercentComplete);
+                Monthly rent = scan.All<TaskItem>().Single(t => t.Subject == "Pay the rent").ObjectRecurrence.MonthlyRecurrence;
+                Assert.True(rent.NoEndDate && !rent.EndAfter);
 
                 // Each folder is announced before its items, and completed after them with its
                 // count; a rising percentage follows each completion.
@@ -264,15 +268,21 @@ namespace BackEnd.Tests
                 }
                 DownloadParams range = Params();
                 range.m_objGetParams.ObjectFilter.ObjDateCalFrom = range.m_objGetParams.ObjectFilter.ObjDateCalTo = new DateTime(2021, 3, 1);
-                // Stop (which waits for the scan to end) as the first task is handed on.
+                // Save the state of the reader before it scans (no user, folder or mailbox yet),
+                // and stop (which waits for the scan to end) as the first task is handed on.
+                string state = Path.Combine(boxes.Temp, "reader.state");
                 System.Threading.Thread stopping = null;
-                Scan scan = Run(boxes, true, range, null, s => s.Reader.eventTaskFound += o =>
+                Scan scan = Run(boxes, true, range, null, s =>
                 {
-                    if (stopping == null)
+                    Assert.True(s.Reader.Serialize(state));
+                    s.Reader.eventTaskFound += o =>
                     {
-                        (stopping = new System.Threading.Thread(() => s.Reader.StopProcess())).Start();
-                        System.Threading.Thread.Sleep(500);
-                    }
+                        if (stopping == null)
+                        {
+                            (stopping = new System.Threading.Thread(() => s.Reader.StopProcess())).Start();
+                            System.Threading.Thread.Sleep(500);
+                        }
+                    };
                 }, Mailboxes.Alice);
                 stopping.Join();
                 Assert.False(scan.Result);
@@ -285,6 +295,41 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { Mailboxes.AppointmentSubject }, scan.All<AppointmentItem>().Select(a => a.Subject));
                 Assert.Single(scan.All<Mail>());
                 Assert.Single(scan.All<ContactItem>());
+                // A stop once no scan runs returns at once.
+                Assert.True(System.Threading.Tasks.Task.Run(() => scan.Reader.StopProcess()).Wait(TimeSpan.FromSeconds(30)));
+
+                // The saved state reads back whole, with the password, which is not on disk in clear.
+                ICloudReader restored = (ICloudReader)new Office365Factory().CreateInstance(new TORTEZA.Reader.Reader2.CreateParam { m_strDeSerialiseFilePath = state }, ReaderKey);
+                Assert.True(restored.DeSerialize(state));
+                Assert.Equal(boxes.Temp, restored.m_strDestFolderPath);
+                Assert.Equal(Mailboxes.AdminPassword, restored.GetType().GetField("m_AdminPass", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(restored));
+                Assert.DoesNotContain(Mailboxes.AdminPassword, File.ReadAllText(state));
+            }
+        }
+
+        [Fact]
+        public void AFolderRemovedDuringTheScanIsLeftAndTheRestIsRead()
+        {
+            using (Mailboxes boxes = new Mailboxes())
+            {
+                Mailboxes.FillSamples(Mailboxes.Alice);
+                ExchangeService service = Mailboxes.Service(Mailboxes.Alice);
+                new Microsoft.Exchange.WebServices.Data.Folder(service) { DisplayName = "Old", FolderClass = "IPF.Note" }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox"));
+                new Microsoft.Exchange.WebServices.Data.Folder(service) { DisplayName = "Older", FolderClass = "IPF.Note" }.Save(Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox\\Old"));
+                string old = Path.Combine(boxes.Store, Mailboxes.Alice, "folders", Mailboxes.FolderOf(Mailboxes.Alice, "\\Inbox\\Old").UniqueId + ".folder");
+                // The folder goes away on the server once the reader has announced it, so its
+                // items and its subfolders can no longer be listed.
+                Scan scan = null;
+                Assert.True(System.Threading.Tasks.Task.Run(() => scan = Run(boxes, true, Params(), null, s => s.Reader.eGetFolder += o =>
+                {
+                    if (((Folder)o).m_strFolderName == "Old")
+                    {
+                        File.Delete(old);
+                    }
+                }, Mailboxes.Alice)).Wait(TimeSpan.FromSeconds(60)));
+                Assert.True(scan.Result);
+                Assert.Single(scan.All<Mail>());
+                Assert.Single(scan.All<TaskItem>());
             }
         }
     }
