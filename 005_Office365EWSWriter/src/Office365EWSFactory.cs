@@ -96,8 +96,10 @@ namespace Office365EWSWriter
 			catch (Exception ex) 
 			{
 				// Exceptions are logged here and not rethrown, so callers see only the return
-				// value and never the cause.
+				// value and never the cause. A writer made before the exception lacks its
+				// connections, so null is returned for it too.
 				Office365EWSFactory.m_objLogFile.LogError("Office365EWSFactory", "CreateInstance", ex);
+				writer = null;
 			}
 
 			return writer;

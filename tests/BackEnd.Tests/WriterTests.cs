@@ -110,6 +110,8 @@ namespace BackEnd.Tests
         [Fact]
         public void MailsArriveInTheFolderOfTheirPath()
         {
+            // Credentials of another kind make no writer, rather than one without connections.
+            Assert.Null(new Office365EWSFactory().CreateInstance(new CreateMailboxWriterParams { tempPath = m_temp, userInfo = new NetworkCredential(Mailboxes.Admin, Mailboxes.AdminPassword) }));
             ImailBoxWriter2 writer = CreateWriter();
             Folder inbox = SourceFolder("Inbox", FolderType.ecMail);
             Assert.True(writer.AddFolder(inbox));
