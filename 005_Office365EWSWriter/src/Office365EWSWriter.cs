@@ -207,17 +207,19 @@ namespace Office365EWSWriter
                     try
                     {
                         // Item kinds are matched on the upper-cased full type name. Only Mail and
-                        // AppointmentItem have a file written back; other kinds are requeued
-                        // without one.
+                        // AppointmentItem have a file written back, and only when their record
+                        // holds its bytes; other items are requeued without one.
                         ItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
                         switch (ItemType)
                         {
                             case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                                 // FileMode.Create overwrites any file still present at that path.
-                                oFileStream = new FileStream(((Mail)objGenericMessageItem).m_strEMLFilePath, FileMode.Create, FileAccess.Write);
+                                if (p_objSerializeParams.TempEmlBytes != null)
+                                    oFileStream = new FileStream(((Mail)objGenericMessageItem).m_strEMLFilePath, FileMode.Create, FileAccess.Write);
                                 break;
                             case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
-                                oFileStream = new FileStream(((AppointmentItem)objGenericMessageItem).ICSPath, FileMode.Create, FileAccess.Write);
+                                if (p_objSerializeParams.TempEmlBytes != null)
+                                    oFileStream = new FileStream(((AppointmentItem)objGenericMessageItem).ICSPath, FileMode.Create, FileAccess.Write);
                                 break;
                             case "TORTEZA.SYSMESSAGINGITEMS.CONTACTITEM":
                                 break;
@@ -459,11 +461,19 @@ namespace Office365EWSWriter
                     {
                         case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                             // The file bytes are kept in the saved record, and the temporary file
-                            // is then deleted. ReadAllBytes throws if the file is gone, which ends
-                            // this path before anything is saved.
-                            p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
-                            if (File.Exists(((Mail)objGenericMessageItem).m_strEMLFilePath))
-                                File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                            // is then deleted. A file that is gone or cannot be read is logged and
+                            // leaves the bytes null; the mail is saved all the same, and a file
+                            // that could not be read stays.
+                            try
+                            {
+                                p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                                if (File.Exists(((Mail)objGenericMessageItem).m_strEMLFilePath))
+                                    File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                            }
+                            catch (Exception ex)
+                            {
+                                m_objLogFile.LogError("Office365EWSWriter", strMethodName, ex);
+                            }
                             break;
                         case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
                             p_objParams.TempEmlBytes = File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath) ? System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath) : null;
