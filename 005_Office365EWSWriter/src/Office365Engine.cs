@@ -830,7 +830,10 @@ namespace Office365EWSWriter
                         }
                         catch (Exception exc)
                         {
+                            // A file that cannot be read gives no message, so the mail fails
+                            // instead of being saved empty.
                             m_objLogFile.LogError("Office365Engine", "ConvertGenericEmailToEWSEmail", exc);
+                            return null;
                         }
                     }
                     else
