@@ -170,7 +170,9 @@ namespace Office365EWSWriter
                 if (m_isItemSerialised)
                 {
                     // The handler is attached before loading, so each item read back goes through
-                    // ExportSerializdsItem and then AddItem again.
+                    // ExportSerializdsItem and then AddItem again. It is detached first, so a later
+                    // Resume does not attach it twice.
+                    m_objOffice365Engine.eve_ExportDeserialisedObj -= new Office365Engine.ExportDeserialisedObj(ExportSerializdsItem);
                     m_objOffice365Engine.eve_ExportDeserialisedObj += new Office365Engine.ExportDeserialisedObj(ExportSerializdsItem);
                     // The expected replay count is captured here. ThreadPoolCallBack raises
                     // completion when m_noOfExpoertedSerItem reaches this number.

@@ -257,32 +257,56 @@ namespace BackEnd.Tests
         {
             ImailBoxWriter2 writer = CreateWriter();
             Office365Engine engine = ((Office365EWSWriter.Office365EWSWriter)writer).m_objOffice365Engine;
-            // The folder is not made yet, so the mail has nowhere to go: the writer keeps it.
+            // Adds an item that fails, and waits until the writer has marked itself paused inside
+            // the lock it keeps the item under.
+            Action<Folder, GenericMessageItem> keep = (p_folder, p_item) =>
+            {
+                engine.m_IsPaused = false;
+                Assert.True(writer.AddItem(p_folder, new CreateParams { objGenericMsgItem = p_item }));
+                Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
+                lock (writer) { }
+            };
+            // The folder is not made yet, so the mails have nowhere to go: the writer keeps them,
+            // also the one whose .eml is gone.
             Folder later = SourceFolder("Later", FolderType.ecMail);
             Mail mail = MailFromEml(later, "Kept for later");
-            Assert.True(writer.AddItem(later, new CreateParams { objGenericMsgItem = mail }));
-            // The writer marks itself paused inside the lock it keeps the item under.
-            Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
-            lock (writer) { }
+            keep(later, mail);
+            keep(later, new Mail { m_strEMLFilePath = Path.Combine(m_temp, "gone.eml"), m_strFolderPath = later.m_folderPath, Subject = "Kept without its file", Body = "Plain." });
             // An appointment as the reader makes it has no ICS file.
             Folder calendar = SourceFolder("Calendar", FolderType.ecCalendar);
             AppointmentItem meeting = new AppointmentItem { FolderPath = calendar.m_folderPath, Subject = "Kept too", Start = new DateTime(2024, 5, 2, 14, 0, 0), End = new DateTime(2024, 5, 2, 15, 0, 0) };
-            engine.m_IsPaused = false;
-            Assert.True(writer.AddItem(calendar, new CreateParams { objGenericMsgItem = meeting }));
-            Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
-            lock (writer) { }
+            keep(calendar, meeting);
+            // A mail whose .eml another program holds is kept, and its .eml stays.
+            Folder inbox = SourceFolder("Inbox", FolderType.ecMail);
+            Assert.True(writer.AddFolder(inbox));
+            Mail held = MailFromEml(inbox, "Held");
+            using (new FileStream(held.m_strEMLFilePath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                keep(inbox, held);
+            }
             Assert.Empty(m_saved);
             Assert.False(File.Exists(mail.m_strEMLFilePath));
+            Assert.True(File.Exists(held.m_strEMLFilePath));
 
             Assert.True(writer.AddFolder(later));
             Assert.True(writer.AddFolder(calendar));
             Assert.True(writer.Resume());
-            WaitSaved(2);
+            WaitSaved(4);
 
-            EmailMessage saved = ItemsOf(Destination("Later")).Cast<EmailMessage>().Single();
-            Assert.Equal("Kept for later", saved.Subject);
-            Assert.Contains("The figures are in.", saved.Body.Text);
+            List<EmailMessage> mails = ItemsOf(Destination("Later")).Cast<EmailMessage>().ToList();
+            Assert.Equal(new[] { "Kept for later", "Kept without its file" }, mails.Select(m => m.Subject).OrderBy(s => s));
+            Assert.Contains("The figures are in.", mails.Single(m => m.Subject == "Kept for later").Body.Text);
+            Assert.Contains("The figures are in.", ItemsOf(Destination("Inbox")).Cast<EmailMessage>().Single(m => m.Subject == "Held").Body.Text);
             Assert.Equal("Kept too", ItemsOf(Destination("Calendar")).Single().Subject);
+
+            // What fails after a Resume is kept too, and the next Resume saves it once.
+            Folder tasks = SourceFolder("Tasks", FolderType.ecTask);
+            keep(tasks, new TaskItem { FolderPath = tasks.m_folderPath, Subject = "Kept last" });
+            Assert.True(writer.AddFolder(tasks));
+            Assert.True(writer.Resume());
+            WaitSaved(5);
+            Assert.False(SpinWait.SpinUntil(() => { lock (m_saved) { return m_saved.Count > 5; } }, TimeSpan.FromSeconds(2)));
+            Assert.Equal("Kept last", ItemsOf(Destination("Tasks")).Single().Subject);
         }
     }
 }
