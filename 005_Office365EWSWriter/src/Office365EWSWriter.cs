@@ -309,7 +309,11 @@ namespace Office365EWSWriter
                                 else
                                     folder = m_objOffice365Engine.AddFolder(objFolderId, strFolderName, p_objFolder.m_FolderType.ToString(), m_objArrParams[0].f_objExchangeService);
                                 objFolderId = folder.Id;
-                                m_objFolderColl.Add(strPath, folder.Id);
+                                // Workers read the cache at the same time (GetFolderID).
+                                lock (m_objFolderColl)
+                                {
+                                    m_objFolderColl.Add(strPath, folder.Id);
+                                }
                             }
                         }
                         // folder is set only when this call created a level. A path whose levels
@@ -370,14 +374,13 @@ namespace Office365EWSWriter
 
                     CreateParams objParams = p_objParams;
                     // Each call raises the in-flight count. Once the count reaches
-                    // m_MaxThreadCount, the caller blocks until a worker signals in its finally
-                    // block.
-                    if (Interlocked.Increment(ref this.m_intThreadCount) >= this.m_MaxThreadCount)
+                    // m_MaxThreadCount, the caller takes its count back and blocks until a worker
+                    // signals in its finally block, then tries again: a signal left by a worker
+                    // that finished while no caller waited lets one wait pass at once.
+                    while (Interlocked.Increment(ref this.m_intThreadCount) >= this.m_MaxThreadCount)
                     {
-                        if (this.m_intThreadCount >= this.m_MaxThreadCount)
-                        {
-                            this.m_objResetEvent.WaitOne();
-                        }
+                        Interlocked.Decrement(ref this.m_intThreadCount);
+                        this.m_objResetEvent.WaitOne();
                     }
                     // The lock keeps the slot fill and the flag toggle together. Each worker is
                     // handed its own copy of the slot, so a later item cannot replace the fields
@@ -436,7 +439,7 @@ namespace Office365EWSWriter
                     // whether it succeeded or not.
                     if (m_objOffice365Engine.m_isItemDeSerialised == true)
                     {
-                        m_noOfExpoertedSerItem += 1;
+                        Interlocked.Increment(ref m_noOfExpoertedSerItem);
                     }
                 }
 
@@ -558,9 +561,13 @@ namespace Office365EWSWriter
             Microsoft.Exchange.WebServices.Data.FolderId objFolderId = null;
             try
             {
-                if (m_objFolderColl.ContainsKey(p_folderPath))
+                // The lock keeps this read apart from AddFolder's writes on the caller thread.
+                lock (m_objFolderColl)
                 {
-                    objFolderId = m_objFolderColl[p_folderPath];
+                    if (m_objFolderColl.ContainsKey(p_folderPath))
+                    {
+                        objFolderId = m_objFolderColl[p_folderPath];
+                    }
                 }
             }
             catch (Exception ex)
@@ -625,7 +632,10 @@ namespace Office365EWSWriter
         {
             if (m_objFolderColl != null)
             {
-                m_objFolderColl.Clear();
+                lock (m_objFolderColl)
+                {
+                    m_objFolderColl.Clear();
+                }
             }
         }
 
