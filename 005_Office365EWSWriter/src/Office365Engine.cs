@@ -1540,10 +1540,11 @@ namespace Office365EWSWriter
                         foreach (DistListEntry item in p_sysDistListItem.Members)
                         {
                             GroupMember l_objgroupMember = null;
-                            // A member is added only when both name and address are present.
+                            // A member is added only when both name and address are present,
+                            // with its name, its address and the SMTP routing type.
                             if (!String.IsNullOrEmpty(item.Name) && !String.IsNullOrEmpty(item.EmailID))
                             {
-                                l_objgroupMember = new GroupMember(item.Name, item.EmailID);
+                                l_objgroupMember = new GroupMember(item.Name, item.EmailID, "SMTP");
                                 l_objEWSContact.Members.Add(l_objgroupMember);
                             }
                         }

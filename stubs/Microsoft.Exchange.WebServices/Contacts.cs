@@ -249,9 +249,16 @@ namespace Microsoft.Exchange.WebServices.Data
     [Serializable]
     public sealed class GroupMember
     {
-        public GroupMember(string name, string smtpAddress)
+        /// <summary>A member by its address and routing type (such as "SMTP"), without a name.</summary>
+        public GroupMember(string address, string routingType)
+            : this(null, address, routingType)
         {
-            AddressInformation = new EmailAddress(name, smtpAddress);
+        }
+
+        /// <summary>A member by its name, address and routing type; the routing type is not kept.</summary>
+        public GroupMember(string name, string address, string routingType)
+        {
+            AddressInformation = new EmailAddress(name, address);
         }
 
         public EmailAddress AddressInformation { get; }

@@ -96,7 +96,7 @@ namespace BackEnd.Tests
             contact.Save(FolderOf(p_mailbox, "\\Contacts"));
 
             ContactGroup list = new ContactGroup(service) { DisplayName = ListName };
-            list.Members.Add(new GroupMember("Erin", ListMember));
+            list.Members.Add(new GroupMember("Erin", ListMember, "SMTP"));
             list.Save(FolderOf(p_mailbox, "\\Contacts"));
 
             Appointment appointment = new Appointment(service) { Subject = AppointmentSubject, Location = "Room 4", Start = AppointmentStart, End = AppointmentStart.AddHours(1) };

@@ -183,7 +183,7 @@ namespace BackEnd.Tests
             Assert.Equal(new DateTime(1980, 5, 17), saved.Birthday);
             ContactGroup group = items.OfType<ContactGroup>().Single();
             Assert.Equal("Project team", group.DisplayName);
-            Assert.Equal(new[] { "ann@fabrikam.com", "bob@fabrikam.com" }, group.Members.Select(m => m.AddressInformation.Address).OrderBy(a => a));
+            Assert.Equal(new[] { "Ann Lee <ann@fabrikam.com>", "Bob Ray <bob@fabrikam.com>" }, group.Members.Select(m => m.AddressInformation.Name + " <" + m.AddressInformation.Address + ">").OrderBy(a => a));
             Assert.Contains(m_saved, i => i.Type == ItemType.DistributionList && i.Subject == "Project team");
         }
 
