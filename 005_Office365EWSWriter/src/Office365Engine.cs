@@ -994,13 +994,14 @@ namespace Office365EWSWriter
                         {
                             if ((p_tempMail.RTFBody != null) && (p_tempMail.RTFBody != "") && (l_objEWSMessage.Body == null))
                             {
-                                // The RTF is sent through a RichTextBox, and its Rtf output
-                                // becomes the body. The control is disposed right after.
+                                // The RTF is sent through a RichTextBox, and its plain text
+                                // becomes a text body. The control is disposed right after.
                                 RichTextBox myrich = new RichTextBox();
                                 myrich.Rtf = p_tempMail.RTFBody;
-                                if (!String.IsNullOrEmpty(myrich.Rtf))
+                                if (!String.IsNullOrEmpty(myrich.Text))
                                 {
-                                    l_objEWSMessage.Body = myrich.Rtf;
+                                    l_objEWSMessage.Body = myrich.Text;
+                                    l_objEWSMessage.Body.BodyType = BodyType.Text;
                                 }
                                 myrich.Dispose();
                             }
@@ -1143,7 +1144,12 @@ namespace Office365EWSWriter
                     }
                     else if (f_sysContactItem.RTFBody != null)
                     {
-                        l_objEWSContact.Body = f_sysContactItem.RTFBody;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = f_sysContactItem.RTFBody;
+                        l_objEWSContact.Body = myrich.Text;
+                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (f_sysContactItem.Body != null && f_sysContactItem.Body != "")
                     {
@@ -1521,8 +1527,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
                     {
-                        l_objEWSContact.Body = p_sysDistListItem.RTFBody;
-                        l_objEWSContact.Body.BodyType = BodyType.HTML;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysDistListItem.RTFBody;
+                        l_objEWSContact.Body = myrich.Text;
+                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysDistListItem.Body != null && p_sysDistListItem.Body != "")
                     {
@@ -1610,7 +1620,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysAppointmentItem.RTFBody != null && p_sysAppointmentItem.RTFBody != "")
                     {
-                        l_objEWSAppointment.Body = p_sysAppointmentItem.RTFBody;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysAppointmentItem.RTFBody;
+                        l_objEWSAppointment.Body = myrich.Text;
+                        l_objEWSAppointment.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysAppointmentItem.Body != null && p_sysAppointmentItem.Body != "")
                     {
@@ -1894,8 +1909,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysTaskItem.RTFBody != null && p_sysTaskItem.RTFBody != "")
                     {
-                        l_objEWSTask.Body = p_sysTaskItem.RTFBody;
-                        l_objEWSTask.Body.BodyType = BodyType.HTML;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysTaskItem.RTFBody;
+                        l_objEWSTask.Body = myrich.Text;
+                        l_objEWSTask.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysTaskItem.Body != null && p_sysTaskItem.Body != "")
                     {

@@ -125,7 +125,9 @@ namespace BackEnd.Tests
                 To = "bob@fabrikam.com",
                 ByteArrHtmlBody = System.Text.Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" /></head><body>Caf\u00e9 cr\u00e8me</body></html>")
             };
-            Write(writer, inbox, fromEml, fromFields);
+            // Its body only as RTF, the mail keeps the text.
+            Mail fromRtf = new Mail { m_strEMLFilePath = Path.Combine(m_temp, "gone.eml"), m_strFolderPath = inbox.m_folderPath, Subject = "Minutes", RTFBody = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Minutes of the meeting.\par}" };
+            Write(writer, inbox, fromEml, fromFields, fromRtf);
 
             List<EmailMessage> mails = ItemsOf(Destination("Inbox")).Cast<EmailMessage>().ToList();
             EmailMessage figures = mails.Single(m => m.Subject == "Quarterly figures");
@@ -135,6 +137,9 @@ namespace BackEnd.Tests
             Assert.Equal(Importance.High, figures.Importance);
             Assert.False(File.Exists(fromEml.m_strEMLFilePath));
             Assert.Contains("Caf\u00e9 cr\u00e8me", mails.Single(m => m.Subject == "Menu").Body.Text);
+            MessageBody minutes = mails.Single(m => m.Subject == "Minutes").Body;
+            Assert.Equal("Minutes of the meeting.", minutes.Text.Trim());
+            Assert.Equal(BodyType.Text, minutes.BodyType);
             Assert.Contains(m_saved, i => i.Type == ItemType.Mail && i.Subject == "Quarterly figures" && i.FolderPath == inbox.m_folderPath);
         }
 
