@@ -247,6 +247,9 @@ namespace Office365EWSWriter
                     catch (Exception ex)
                     {
                         m_objLogFile.LogError("Office365EWSWriter", "-> ExportSerializdsItem: ", ex);
+                        // A write that failed left the file open; it is closed here.
+                        if (oFileStream != null)
+                            oFileStream.Close();
                     }
                     // The item is requeued even when rewriting its file failed; that error is only
                     // logged.

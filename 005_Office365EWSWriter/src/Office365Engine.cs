@@ -353,6 +353,8 @@ namespace Office365EWSWriter
                                         // call, and SendToNone keeps attendees from being notified
                                         // by either call.
                                         l_objEWSAppointment.Save(f_tempFolderID, SendInvitationsMode.SendToNone);
+                                        // Saved: an Update that fails must not save it again.
+                                        lblSuc = true;
                                         if (l_objSysAppointmentItem.AllDayEvent == true)
                                         {
                                             l_objEWSAppointment.IsAllDayEvent = true;
@@ -386,6 +388,8 @@ namespace Office365EWSWriter
                                         f_itemInfo.Subject = l_objSysTaskItem.Subject;
                                         f_itemInfo.FolderPath = l_objSysTaskItem.FolderPath;
                                         l_objEWSTask.Save(f_tempFolderID);
+                                        // Saved: an Update that fails must not save it again.
+                                        lblSuc = true;
                                         // DateTime.MinValue means no completion date. The update
                                         // needs the task already saved, because it sets
                                         // CompleteDate on the stored item.
@@ -602,6 +606,9 @@ namespace Office365EWSWriter
                         }
                         catch (Exception)
                         {
+                            // The folder that could not be saved is not returned; only one found
+                            // below is.
+                            l_objFolder = null;
                             List<SearchFilter> searchFilterCollection = new List<SearchFilter>();                                   
                             searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, l_str));
                             SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
@@ -639,8 +646,8 @@ namespace Office365EWSWriter
             {
                 m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
             }
-            // Returns the deepest folder created or found. It returns null for an empty path or
-            // when the root bind fails.
+            // Returns the deepest folder created or found. It returns null for an empty path,
+            // when the root bind fails, or when the last level was neither created nor found.
             return l_objFolder;
         }
 
@@ -764,11 +771,16 @@ namespace Office365EWSWriter
             }
             catch (Exception Exp)
             {
+                // A failure in the Bind itself leaves no root to look under: it is logged, and
+                // null is returned.
+                if (l_objFolderRoot == null)
+                {
+                    m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
+                    return l_objFolder;
+                }
                 List<SearchFilter> searchFilterCollection = new List<SearchFilter>();
                 searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
                 SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
-                // A failure in the Bind itself leaves l_objFolderRoot null, and this lookup then
-                // throws out of the method.
                 FindFoldersResults findResults22 = p_objExchangeService.FindFolders(l_objFolderRoot.Id, sfFolderDisplayName, new FolderView(10));
                 if (findResults22 != null)
                 {
@@ -1264,7 +1276,8 @@ namespace Office365EWSWriter
                         l_objEWSContact.SpouseName = f_sysContactItem.Spouse;
                     }
                     //// Children
-                    if (!String.IsNullOrEmpty(f_sysContactItem.Children))
+                    // A single child is added here; a list of them is split further below.
+                    if (!String.IsNullOrEmpty(f_sysContactItem.Children) && f_sysContactItem.Children.IndexOfAny(new char[] { ';', ',' }) < 0)
                     {
                         //// Children
                         l_objEWSContact.Children.Add(f_sysContactItem.Children);
@@ -1460,7 +1473,7 @@ namespace Office365EWSWriter
                         l_objEWSContact.EmailAddresses[EmailAddressKey.EmailAddress3] = emailAdd3;
                     }
                     //// Children
-                    if (!String.IsNullOrEmpty(f_sysContactItem.Children))
+                    if (!String.IsNullOrEmpty(f_sysContactItem.Children) && f_sysContactItem.Children.IndexOfAny(new char[] { ';', ',' }) >= 0)
                     {
                         //// Children
                         char[] symbolsBetweenValues = { ';', ',' };
@@ -1596,8 +1609,8 @@ namespace Office365EWSWriter
             {
                 // An existing ICS file provides the whole appointment as MIME. The body, times,
                 // recurrence and attachments from the fields are then skipped, but the subject and
-                // the other fields below still override it.
-                if (!String.IsNullOrEmpty(p_sysAppointmentItem.ICSPath))
+                // the other fields below still override it. A path to a missing file counts as none.
+                if (!String.IsNullOrEmpty(p_sysAppointmentItem.ICSPath) && File.Exists(p_sysAppointmentItem.ICSPath))
                 {
                     if (File.Exists(p_sysAppointmentItem.ICSPath))
                     {
