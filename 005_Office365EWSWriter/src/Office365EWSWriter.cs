@@ -170,7 +170,9 @@ namespace Office365EWSWriter
                 if (m_isItemSerialised)
                 {
                     // The handler is attached before loading, so each item read back goes through
-                    // ExportSerializdsItem and then AddItem again.
+                    // ExportSerializdsItem and then AddItem again. It is detached first, so a later
+                    // Resume does not attach it twice.
+                    m_objOffice365Engine.eve_ExportDeserialisedObj -= new Office365Engine.ExportDeserialisedObj(ExportSerializdsItem);
                     m_objOffice365Engine.eve_ExportDeserialisedObj += new Office365Engine.ExportDeserialisedObj(ExportSerializdsItem);
                     // The expected replay count is captured here. ThreadPoolCallBack raises
                     // completion when m_noOfExpoertedSerItem reaches this number.
@@ -207,17 +209,19 @@ namespace Office365EWSWriter
                     try
                     {
                         // Item kinds are matched on the upper-cased full type name. Only Mail and
-                        // AppointmentItem have a file written back; other kinds are requeued
-                        // without one.
+                        // AppointmentItem have a file written back, and only when their record
+                        // holds its bytes; other items are requeued without one.
                         ItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
                         switch (ItemType)
                         {
                             case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                                 // FileMode.Create overwrites any file still present at that path.
-                                oFileStream = new FileStream(((Mail)objGenericMessageItem).m_strEMLFilePath, FileMode.Create, FileAccess.Write);
+                                if (p_objSerializeParams.TempEmlBytes != null)
+                                    oFileStream = new FileStream(((Mail)objGenericMessageItem).m_strEMLFilePath, FileMode.Create, FileAccess.Write);
                                 break;
                             case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
-                                oFileStream = new FileStream(((AppointmentItem)objGenericMessageItem).ICSPath, FileMode.Create, FileAccess.Write);
+                                if (p_objSerializeParams.TempEmlBytes != null)
+                                    oFileStream = new FileStream(((AppointmentItem)objGenericMessageItem).ICSPath, FileMode.Create, FileAccess.Write);
                                 break;
                             case "TORTEZA.SYSMESSAGINGITEMS.CONTACTITEM":
                                 break;
@@ -243,6 +247,9 @@ namespace Office365EWSWriter
                     catch (Exception ex)
                     {
                         m_objLogFile.LogError("Office365EWSWriter", "-> ExportSerializdsItem: ", ex);
+                        // A write that failed left the file open; it is closed here.
+                        if (oFileStream != null)
+                            oFileStream.Close();
                     }
                     // The item is requeued even when rewriting its file failed; that error is only
                     // logged.
@@ -305,7 +312,11 @@ namespace Office365EWSWriter
                                 else
                                     folder = m_objOffice365Engine.AddFolder(objFolderId, strFolderName, p_objFolder.m_FolderType.ToString(), m_objArrParams[0].f_objExchangeService);
                                 objFolderId = folder.Id;
-                                m_objFolderColl.Add(strPath, folder.Id);
+                                // Workers read the cache at the same time (GetFolderID).
+                                lock (m_objFolderColl)
+                                {
+                                    m_objFolderColl.Add(strPath, folder.Id);
+                                }
                             }
                         }
                         // folder is set only when this call created a level. A path whose levels
@@ -366,14 +377,13 @@ namespace Office365EWSWriter
 
                     CreateParams objParams = p_objParams;
                     // Each call raises the in-flight count. Once the count reaches
-                    // m_MaxThreadCount, the caller blocks until a worker signals in its finally
-                    // block.
-                    if (Interlocked.Increment(ref this.m_intThreadCount) >= this.m_MaxThreadCount)
+                    // m_MaxThreadCount, the caller takes its count back and blocks until a worker
+                    // signals in its finally block, then tries again: a signal left by a worker
+                    // that finished while no caller waited lets one wait pass at once.
+                    while (Interlocked.Increment(ref this.m_intThreadCount) >= this.m_MaxThreadCount)
                     {
-                        if (this.m_intThreadCount >= this.m_MaxThreadCount)
-                        {
-                            this.m_objResetEvent.WaitOne();
-                        }
+                        Interlocked.Decrement(ref this.m_intThreadCount);
+                        this.m_objResetEvent.WaitOne();
                     }
                     // The lock keeps the slot fill and the flag toggle together. Each worker is
                     // handed its own copy of the slot, so a later item cannot replace the fields
@@ -432,7 +442,7 @@ namespace Office365EWSWriter
                     // whether it succeeded or not.
                     if (m_objOffice365Engine.m_isItemDeSerialised == true)
                     {
-                        m_noOfExpoertedSerItem += 1;
+                        Interlocked.Increment(ref m_noOfExpoertedSerItem);
                     }
                 }
 
@@ -459,11 +469,19 @@ namespace Office365EWSWriter
                     {
                         case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                             // The file bytes are kept in the saved record, and the temporary file
-                            // is then deleted. ReadAllBytes throws if the file is gone, which ends
-                            // this path before anything is saved.
-                            p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
-                            if (File.Exists(((Mail)objGenericMessageItem).m_strEMLFilePath))
-                                File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                            // is then deleted. A file that is gone or cannot be read is logged and
+                            // leaves the bytes null; the mail is saved all the same, and a file
+                            // that could not be read stays.
+                            try
+                            {
+                                p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                                if (File.Exists(((Mail)objGenericMessageItem).m_strEMLFilePath))
+                                    File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                            }
+                            catch (Exception ex)
+                            {
+                                m_objLogFile.LogError("Office365EWSWriter", strMethodName, ex);
+                            }
                             break;
                         case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
                             p_objParams.TempEmlBytes = File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath) ? System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath) : null;
@@ -546,9 +564,13 @@ namespace Office365EWSWriter
             Microsoft.Exchange.WebServices.Data.FolderId objFolderId = null;
             try
             {
-                if (m_objFolderColl.ContainsKey(p_folderPath))
+                // The lock keeps this read apart from AddFolder's writes on the caller thread.
+                lock (m_objFolderColl)
                 {
-                    objFolderId = m_objFolderColl[p_folderPath];
+                    if (m_objFolderColl.ContainsKey(p_folderPath))
+                    {
+                        objFolderId = m_objFolderColl[p_folderPath];
+                    }
                 }
             }
             catch (Exception ex)
@@ -613,7 +635,10 @@ namespace Office365EWSWriter
         {
             if (m_objFolderColl != null)
             {
-                m_objFolderColl.Clear();
+                lock (m_objFolderColl)
+                {
+                    m_objFolderColl.Clear();
+                }
             }
         }
 

@@ -353,6 +353,8 @@ namespace Office365EWSWriter
                                         // call, and SendToNone keeps attendees from being notified
                                         // by either call.
                                         l_objEWSAppointment.Save(f_tempFolderID, SendInvitationsMode.SendToNone);
+                                        // Saved: an Update that fails must not save it again.
+                                        lblSuc = true;
                                         if (l_objSysAppointmentItem.AllDayEvent == true)
                                         {
                                             l_objEWSAppointment.IsAllDayEvent = true;
@@ -386,6 +388,8 @@ namespace Office365EWSWriter
                                         f_itemInfo.Subject = l_objSysTaskItem.Subject;
                                         f_itemInfo.FolderPath = l_objSysTaskItem.FolderPath;
                                         l_objEWSTask.Save(f_tempFolderID);
+                                        // Saved: an Update that fails must not save it again.
+                                        lblSuc = true;
                                         // DateTime.MinValue means no completion date. The update
                                         // needs the task already saved, because it sets
                                         // CompleteDate on the stored item.
@@ -602,6 +606,9 @@ namespace Office365EWSWriter
                         }
                         catch (Exception)
                         {
+                            // The folder that could not be saved is not returned; only one found
+                            // below is.
+                            l_objFolder = null;
                             List<SearchFilter> searchFilterCollection = new List<SearchFilter>();                                   
                             searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, l_str));
                             SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
@@ -639,8 +646,8 @@ namespace Office365EWSWriter
             {
                 m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
             }
-            // Returns the deepest folder created or found. It returns null for an empty path or
-            // when the root bind fails.
+            // Returns the deepest folder created or found. It returns null for an empty path,
+            // when the root bind fails, or when the last level was neither created nor found.
             return l_objFolder;
         }
 
@@ -764,11 +771,16 @@ namespace Office365EWSWriter
             }
             catch (Exception Exp)
             {
+                // A failure in the Bind itself leaves no root to look under: it is logged, and
+                // null is returned.
+                if (l_objFolderRoot == null)
+                {
+                    m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
+                    return l_objFolder;
+                }
                 List<SearchFilter> searchFilterCollection = new List<SearchFilter>();
                 searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
                 SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
-                // A failure in the Bind itself leaves l_objFolderRoot null, and this lookup then
-                // throws out of the method.
                 FindFoldersResults findResults22 = p_objExchangeService.FindFolders(l_objFolderRoot.Id, sfFolderDisplayName, new FolderView(10));
                 if (findResults22 != null)
                 {
@@ -830,7 +842,10 @@ namespace Office365EWSWriter
                         }
                         catch (Exception exc)
                         {
+                            // A file that cannot be read gives no message, so the mail fails
+                            // instead of being saved empty.
                             m_objLogFile.LogError("Office365Engine", "ConvertGenericEmailToEWSEmail", exc);
+                            return null;
                         }
                     }
                     else
@@ -991,13 +1006,14 @@ namespace Office365EWSWriter
                         {
                             if ((p_tempMail.RTFBody != null) && (p_tempMail.RTFBody != "") && (l_objEWSMessage.Body == null))
                             {
-                                // The RTF is sent through a RichTextBox, and its Rtf output
-                                // becomes the body. The control is disposed right after.
+                                // The RTF is sent through a RichTextBox, and its plain text
+                                // becomes a text body. The control is disposed right after.
                                 RichTextBox myrich = new RichTextBox();
                                 myrich.Rtf = p_tempMail.RTFBody;
-                                if (!String.IsNullOrEmpty(myrich.Rtf))
+                                if (!String.IsNullOrEmpty(myrich.Text))
                                 {
-                                    l_objEWSMessage.Body = myrich.Rtf;
+                                    l_objEWSMessage.Body = myrich.Text;
+                                    l_objEWSMessage.Body.BodyType = BodyType.Text;
                                 }
                                 myrich.Dispose();
                             }
@@ -1140,7 +1156,12 @@ namespace Office365EWSWriter
                     }
                     else if (f_sysContactItem.RTFBody != null)
                     {
-                        l_objEWSContact.Body = f_sysContactItem.RTFBody;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = f_sysContactItem.RTFBody;
+                        l_objEWSContact.Body = myrich.Text;
+                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (f_sysContactItem.Body != null && f_sysContactItem.Body != "")
                     {
@@ -1255,7 +1276,8 @@ namespace Office365EWSWriter
                         l_objEWSContact.SpouseName = f_sysContactItem.Spouse;
                     }
                     //// Children
-                    if (!String.IsNullOrEmpty(f_sysContactItem.Children))
+                    // A single child is added here; a list of them is split further below.
+                    if (!String.IsNullOrEmpty(f_sysContactItem.Children) && f_sysContactItem.Children.IndexOfAny(new char[] { ';', ',' }) < 0)
                     {
                         //// Children
                         l_objEWSContact.Children.Add(f_sysContactItem.Children);
@@ -1451,7 +1473,7 @@ namespace Office365EWSWriter
                         l_objEWSContact.EmailAddresses[EmailAddressKey.EmailAddress3] = emailAdd3;
                     }
                     //// Children
-                    if (!String.IsNullOrEmpty(f_sysContactItem.Children))
+                    if (!String.IsNullOrEmpty(f_sysContactItem.Children) && f_sysContactItem.Children.IndexOfAny(new char[] { ';', ',' }) >= 0)
                     {
                         //// Children
                         char[] symbolsBetweenValues = { ';', ',' };
@@ -1518,8 +1540,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
                     {
-                        l_objEWSContact.Body = p_sysDistListItem.RTFBody;
-                        l_objEWSContact.Body.BodyType = BodyType.HTML;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysDistListItem.RTFBody;
+                        l_objEWSContact.Body = myrich.Text;
+                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysDistListItem.Body != null && p_sysDistListItem.Body != "")
                     {
@@ -1537,10 +1563,11 @@ namespace Office365EWSWriter
                         foreach (DistListEntry item in p_sysDistListItem.Members)
                         {
                             GroupMember l_objgroupMember = null;
-                            // A member is added only when both name and address are present.
+                            // A member is added only when both name and address are present,
+                            // with its name, its address and the SMTP routing type.
                             if (!String.IsNullOrEmpty(item.Name) && !String.IsNullOrEmpty(item.EmailID))
                             {
-                                l_objgroupMember = new GroupMember(item.Name, item.EmailID);
+                                l_objgroupMember = new GroupMember(item.Name, item.EmailID, "SMTP");
                                 l_objEWSContact.Members.Add(l_objgroupMember);
                             }
                         }
@@ -1582,8 +1609,8 @@ namespace Office365EWSWriter
             {
                 // An existing ICS file provides the whole appointment as MIME. The body, times,
                 // recurrence and attachments from the fields are then skipped, but the subject and
-                // the other fields below still override it.
-                if (!String.IsNullOrEmpty(p_sysAppointmentItem.ICSPath))
+                // the other fields below still override it. A path to a missing file counts as none.
+                if (!String.IsNullOrEmpty(p_sysAppointmentItem.ICSPath) && File.Exists(p_sysAppointmentItem.ICSPath))
                 {
                     if (File.Exists(p_sysAppointmentItem.ICSPath))
                     {
@@ -1606,7 +1633,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysAppointmentItem.RTFBody != null && p_sysAppointmentItem.RTFBody != "")
                     {
-                        l_objEWSAppointment.Body = p_sysAppointmentItem.RTFBody;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysAppointmentItem.RTFBody;
+                        l_objEWSAppointment.Body = myrich.Text;
+                        l_objEWSAppointment.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysAppointmentItem.Body != null && p_sysAppointmentItem.Body != "")
                     {
@@ -1890,8 +1922,12 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysTaskItem.RTFBody != null && p_sysTaskItem.RTFBody != "")
                     {
-                        l_objEWSTask.Body = p_sysTaskItem.RTFBody;
-                        l_objEWSTask.Body.BodyType = BodyType.HTML;
+                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
+                        RichTextBox myrich = new RichTextBox();
+                        myrich.Rtf = p_sysTaskItem.RTFBody;
+                        l_objEWSTask.Body = myrich.Text;
+                        l_objEWSTask.Body.BodyType = BodyType.Text;
+                        myrich.Dispose();
                     }
                     else if (p_sysTaskItem.Body != null && p_sysTaskItem.Body != "")
                     {

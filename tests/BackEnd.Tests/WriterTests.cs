@@ -110,6 +110,8 @@ namespace BackEnd.Tests
         [Fact]
         public void MailsArriveInTheFolderOfTheirPath()
         {
+            // Credentials of another kind make no writer, rather than one without connections.
+            Assert.Null(new Office365EWSFactory().CreateInstance(new CreateMailboxWriterParams { tempPath = m_temp, userInfo = new NetworkCredential(Mailboxes.Admin, Mailboxes.AdminPassword) }));
             ImailBoxWriter2 writer = CreateWriter();
             Folder inbox = SourceFolder("Inbox", FolderType.ecMail);
             Assert.True(writer.AddFolder(inbox));
@@ -123,7 +125,9 @@ namespace BackEnd.Tests
                 To = "bob@fabrikam.com",
                 ByteArrHtmlBody = System.Text.Encoding.UTF8.GetBytes("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" /></head><body>Caf\u00e9 cr\u00e8me</body></html>")
             };
-            Write(writer, inbox, fromEml, fromFields);
+            // Its body only as RTF, the mail keeps the text.
+            Mail fromRtf = new Mail { m_strEMLFilePath = Path.Combine(m_temp, "gone.eml"), m_strFolderPath = inbox.m_folderPath, Subject = "Minutes", RTFBody = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Minutes of the meeting.\par}" };
+            Write(writer, inbox, fromEml, fromFields, fromRtf);
 
             List<EmailMessage> mails = ItemsOf(Destination("Inbox")).Cast<EmailMessage>().ToList();
             EmailMessage figures = mails.Single(m => m.Subject == "Quarterly figures");
@@ -133,6 +137,9 @@ namespace BackEnd.Tests
             Assert.Equal(Importance.High, figures.Importance);
             Assert.False(File.Exists(fromEml.m_strEMLFilePath));
             Assert.Contains("Caf\u00e9 cr\u00e8me", mails.Single(m => m.Subject == "Menu").Body.Text);
+            MessageBody minutes = mails.Single(m => m.Subject == "Minutes").Body;
+            Assert.Equal("Minutes of the meeting.", minutes.Text.Trim());
+            Assert.Equal(BodyType.Text, minutes.BodyType);
             Assert.Contains(m_saved, i => i.Type == ItemType.Mail && i.Subject == "Quarterly figures" && i.FolderPath == inbox.m_folderPath);
         }
 
@@ -181,7 +188,7 @@ namespace BackEnd.Tests
             Assert.Equal(new DateTime(1980, 5, 17), saved.Birthday);
             ContactGroup group = items.OfType<ContactGroup>().Single();
             Assert.Equal("Project team", group.DisplayName);
-            Assert.Equal(new[] { "ann@fabrikam.com", "bob@fabrikam.com" }, group.Members.Select(m => m.AddressInformation.Address).OrderBy(a => a));
+            Assert.Equal(new[] { "Ann Lee <ann@fabrikam.com>", "Bob Ray <bob@fabrikam.com>" }, group.Members.Select(m => m.AddressInformation.Name + " <" + m.AddressInformation.Address + ">").OrderBy(a => a));
             Assert.Contains(m_saved, i => i.Type == ItemType.DistributionList && i.Subject == "Project team");
         }
 
@@ -255,32 +262,56 @@ namespace BackEnd.Tests
         {
             ImailBoxWriter2 writer = CreateWriter();
             Office365Engine engine = ((Office365EWSWriter.Office365EWSWriter)writer).m_objOffice365Engine;
-            // The folder is not made yet, so the mail has nowhere to go: the writer keeps it.
+            // Adds an item that fails, and waits until the writer has marked itself paused inside
+            // the lock it keeps the item under.
+            Action<Folder, GenericMessageItem> keep = (p_folder, p_item) =>
+            {
+                engine.m_IsPaused = false;
+                Assert.True(writer.AddItem(p_folder, new CreateParams { objGenericMsgItem = p_item }));
+                Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
+                lock (writer) { }
+            };
+            // The folder is not made yet, so the mails have nowhere to go: the writer keeps them,
+            // also the one whose .eml is gone.
             Folder later = SourceFolder("Later", FolderType.ecMail);
             Mail mail = MailFromEml(later, "Kept for later");
-            Assert.True(writer.AddItem(later, new CreateParams { objGenericMsgItem = mail }));
-            // The writer marks itself paused inside the lock it keeps the item under.
-            Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
-            lock (writer) { }
+            keep(later, mail);
+            keep(later, new Mail { m_strEMLFilePath = Path.Combine(m_temp, "gone.eml"), m_strFolderPath = later.m_folderPath, Subject = "Kept without its file", Body = "Plain." });
             // An appointment as the reader makes it has no ICS file.
             Folder calendar = SourceFolder("Calendar", FolderType.ecCalendar);
             AppointmentItem meeting = new AppointmentItem { FolderPath = calendar.m_folderPath, Subject = "Kept too", Start = new DateTime(2024, 5, 2, 14, 0, 0), End = new DateTime(2024, 5, 2, 15, 0, 0) };
-            engine.m_IsPaused = false;
-            Assert.True(writer.AddItem(calendar, new CreateParams { objGenericMsgItem = meeting }));
-            Assert.True(SpinWait.SpinUntil(() => engine.m_IsPaused, TimeSpan.FromSeconds(60)));
-            lock (writer) { }
+            keep(calendar, meeting);
+            // A mail whose .eml another program holds is kept, and its .eml stays.
+            Folder inbox = SourceFolder("Inbox", FolderType.ecMail);
+            Assert.True(writer.AddFolder(inbox));
+            Mail held = MailFromEml(inbox, "Held");
+            using (new FileStream(held.m_strEMLFilePath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                keep(inbox, held);
+            }
             Assert.Empty(m_saved);
             Assert.False(File.Exists(mail.m_strEMLFilePath));
+            Assert.True(File.Exists(held.m_strEMLFilePath));
 
             Assert.True(writer.AddFolder(later));
             Assert.True(writer.AddFolder(calendar));
             Assert.True(writer.Resume());
-            WaitSaved(2);
+            WaitSaved(4);
 
-            EmailMessage saved = ItemsOf(Destination("Later")).Cast<EmailMessage>().Single();
-            Assert.Equal("Kept for later", saved.Subject);
-            Assert.Contains("The figures are in.", saved.Body.Text);
+            List<EmailMessage> mails = ItemsOf(Destination("Later")).Cast<EmailMessage>().ToList();
+            Assert.Equal(new[] { "Kept for later", "Kept without its file" }, mails.Select(m => m.Subject).OrderBy(s => s));
+            Assert.Contains("The figures are in.", mails.Single(m => m.Subject == "Kept for later").Body.Text);
+            Assert.Contains("The figures are in.", ItemsOf(Destination("Inbox")).Cast<EmailMessage>().Single(m => m.Subject == "Held").Body.Text);
             Assert.Equal("Kept too", ItemsOf(Destination("Calendar")).Single().Subject);
+
+            // What fails after a Resume is kept too, and the next Resume saves it once.
+            Folder tasks = SourceFolder("Tasks", FolderType.ecTask);
+            keep(tasks, new TaskItem { FolderPath = tasks.m_folderPath, Subject = "Kept last" });
+            Assert.True(writer.AddFolder(tasks));
+            Assert.True(writer.Resume());
+            WaitSaved(5);
+            Assert.False(SpinWait.SpinUntil(() => { lock (m_saved) { return m_saved.Count > 5; } }, TimeSpan.FromSeconds(2)));
+            Assert.Equal("Kept last", ItemsOf(Destination("Tasks")).Single().Subject);
         }
     }
 }
