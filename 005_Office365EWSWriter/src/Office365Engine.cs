@@ -1156,12 +1156,9 @@ namespace Office365EWSWriter
                     }
                     else if (f_sysContactItem.RTFBody != null)
                     {
-                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
-                        RichTextBox myrich = new RichTextBox();
-                        myrich.Rtf = f_sysContactItem.RTFBody;
-                        l_objEWSContact.Body = myrich.Text;
+                        // The RTF's plain text becomes a text body.
+                        l_objEWSContact.Body = getRtfText(f_sysContactItem.RTFBody);
                         l_objEWSContact.Body.BodyType = BodyType.Text;
-                        myrich.Dispose();
                     }
                     else if (f_sysContactItem.Body != null && f_sysContactItem.Body != "")
                     {
@@ -1540,12 +1537,9 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
                     {
-                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
-                        RichTextBox myrich = new RichTextBox();
-                        myrich.Rtf = p_sysDistListItem.RTFBody;
-                        l_objEWSContact.Body = myrich.Text;
+                        // The RTF's plain text becomes a text body.
+                        l_objEWSContact.Body = getRtfText(p_sysDistListItem.RTFBody);
                         l_objEWSContact.Body.BodyType = BodyType.Text;
-                        myrich.Dispose();
                     }
                     else if (p_sysDistListItem.Body != null && p_sysDistListItem.Body != "")
                     {
@@ -1633,12 +1627,9 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysAppointmentItem.RTFBody != null && p_sysAppointmentItem.RTFBody != "")
                     {
-                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
-                        RichTextBox myrich = new RichTextBox();
-                        myrich.Rtf = p_sysAppointmentItem.RTFBody;
-                        l_objEWSAppointment.Body = myrich.Text;
+                        // The RTF's plain text becomes a text body.
+                        l_objEWSAppointment.Body = getRtfText(p_sysAppointmentItem.RTFBody);
                         l_objEWSAppointment.Body.BodyType = BodyType.Text;
-                        myrich.Dispose();
                     }
                     else if (p_sysAppointmentItem.Body != null && p_sysAppointmentItem.Body != "")
                     {
@@ -1922,12 +1913,9 @@ namespace Office365EWSWriter
                     }
                     else if (p_sysTaskItem.RTFBody != null && p_sysTaskItem.RTFBody != "")
                     {
-                        // The RTF's plain text, read through a RichTextBox, becomes a text body.
-                        RichTextBox myrich = new RichTextBox();
-                        myrich.Rtf = p_sysTaskItem.RTFBody;
-                        l_objEWSTask.Body = myrich.Text;
+                        // The RTF's plain text becomes a text body.
+                        l_objEWSTask.Body = getRtfText(p_sysTaskItem.RTFBody);
                         l_objEWSTask.Body.BodyType = BodyType.Text;
-                        myrich.Dispose();
                     }
                     else if (p_sysTaskItem.Body != null && p_sysTaskItem.Body != "")
                     {
@@ -2471,6 +2459,20 @@ namespace Office365EWSWriter
                 m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
             }
             return l_objEWSRecurrence;
+        }
+
+        /// <summary>
+        /// Gives the plain text of an RTF body, read through a RichTextBox
+        /// </summary>
+        /// <param name="p_Rtf">RTF body</param>
+        /// <returns>the body's plain text</returns>
+        private static string getRtfText(string p_Rtf)
+        {
+            using (RichTextBox myrich = new RichTextBox())
+            {
+                myrich.Rtf = p_Rtf;
+                return myrich.Text;
+            }
         }
 
         /// <summary>
