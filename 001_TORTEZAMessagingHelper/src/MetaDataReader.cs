@@ -37,7 +37,7 @@ namespace TORTEZA.MessagingHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MetaDataProperties ReadAttachmentMetaData(string FilePath)
         {
-            MetaDataProperties m_pmetaData = null;
+            MetaDataProperties metaData = null;
             FileType FileType = FileType.UnknownFileType;
 
             try
@@ -68,22 +68,22 @@ namespace TORTEZA.MessagingHelper
                 switch (FileType)
                 {
                     case FileType.OfficeFile:
-                        ReadOfficeFileMataData(FilePath, ref m_pmetaData);
+                        ReadOfficeFileMataData(FilePath, ref metaData);
                         break;
                     case FileType.ImageFile:
-                        ReadImageFileMataData(FilePath, ref m_pmetaData);
+                        ReadImageFileMataData(FilePath, ref metaData);
                         break;
                     case FileType.PDFFile:
-                        ReadPdfFileMataData(FilePath, ref m_pmetaData);
+                        ReadPdfFileMataData(FilePath, ref metaData);
                         break;
                     case FileType.JPEGImageFile:
-                        ReadJpegImageFileMataData(FilePath, ref m_pmetaData);
+                        ReadJpegImageFileMataData(FilePath, ref metaData);
                         break;
                     // Unknown extensions still get size, dates, attributes and the shell type
                     // name.
                     default:
-                        m_pmetaData = new MetaDataProperties();
-                        ReadBasicFileMetaData(FilePath, ref m_pmetaData);
+                        metaData = new MetaDataProperties();
+                        ReadBasicFileMetaData(FilePath, ref metaData);
                         break;
                 }
 
@@ -96,7 +96,7 @@ namespace TORTEZA.MessagingHelper
             }
             // For the typed readers this is the derived instance set through the ref parameter,
             // even when their later steps failed.
-            return m_pmetaData;
+            return metaData;
         }
         #endregion
         #region Private Methods
@@ -109,20 +109,20 @@ namespace TORTEZA.MessagingHelper
         {
             try
             {
-                FileInfo logfile = new FileInfo(p_Filepath);
+                FileInfo fileInfo = new FileInfo(p_Filepath);
 
                 // Always resets the type to unknown. Each specific reader calls this method first
                 // and sets its own AttchmentType afterwards, so that order must be kept or every
                 // attachment reports as unknown.
                 p_MetaDataProperties.AttchmentType = FileType.UnknownFileType;
-                p_MetaDataProperties.FileName = logfile.Name;
-                p_MetaDataProperties.Extension = logfile.Extension;
-                p_MetaDataProperties.Size = logfile.Length;
-                p_MetaDataProperties.IsReadOnly = logfile.IsReadOnly;
-                p_MetaDataProperties.Attributes = logfile.Attributes;
-                p_MetaDataProperties.CreationDate = logfile.CreationTime;
-                p_MetaDataProperties.LastModifiedDate = logfile.LastWriteTime;
-                p_MetaDataProperties.LastAccessTimeDate = logfile.LastAccessTime;
+                p_MetaDataProperties.FileName = fileInfo.Name;
+                p_MetaDataProperties.Extension = fileInfo.Extension;
+                p_MetaDataProperties.Size = fileInfo.Length;
+                p_MetaDataProperties.IsReadOnly = fileInfo.IsReadOnly;
+                p_MetaDataProperties.Attributes = fileInfo.Attributes;
+                p_MetaDataProperties.CreationDate = fileInfo.CreationTime;
+                p_MetaDataProperties.LastModifiedDate = fileInfo.LastWriteTime;
+                p_MetaDataProperties.LastAccessTimeDate = fileInfo.LastAccessTime;
 
                 p_MetaDataProperties.IsHidden = (File.GetAttributes(p_Filepath) & FileAttributes.Hidden) == FileAttributes.Hidden;
 
@@ -220,30 +220,30 @@ namespace TORTEZA.MessagingHelper
 
                 PdfReader reader = new PdfReader(p_Filepath);
 
-                PDFProperties m_pdfdata = p_MetaDataProperties as PDFProperties;
-                m_pdfdata.AttchmentType = FileType.PDFFile;
+                PDFProperties pdfData = p_MetaDataProperties as PDFProperties;
+                pdfData.AttchmentType = FileType.PDFFile;
 
                 // Info keys are PDF document-information names and are case sensitive. TryGetValue
                 // leaves a field null when the key is absent.
                 string strmoddate = null;
                 string strcredate = null;
-                reader.Info.TryGetValue("Author", out m_pdfdata.author);
+                reader.Info.TryGetValue("Author", out pdfData.author);
                 reader.Info.TryGetValue("CreationDate", out strcredate);
-                reader.Info.TryGetValue("Creator", out m_pdfdata.application);
-                reader.Info.TryGetValue("Keywords", out m_pdfdata.keywords);
+                reader.Info.TryGetValue("Creator", out pdfData.application);
+                reader.Info.TryGetValue("Keywords", out pdfData.keywords);
                 reader.Info.TryGetValue("ModDate", out strmoddate);
-                reader.Info.TryGetValue("Producer", out m_pdfdata.pdfProducer);
-                reader.Info.TryGetValue("Subject", out m_pdfdata.subject);
-                reader.Info.TryGetValue("Title", out m_pdfdata.title);
+                reader.Info.TryGetValue("Producer", out pdfData.pdfProducer);
+                reader.Info.TryGetValue("Subject", out pdfData.subject);
+                reader.Info.TryGetValue("Title", out pdfData.title);
 
 
                 // A missing date becomes DateTime.Now through the converter, not
                 // DateTime.MinValue.
-                m_pdfdata.pDFModificationDate = this.ConvertStringToDateTimeFormat(strmoddate);
-                m_pdfdata.pDFCreationDate = this.ConvertStringToDateTimeFormat(strcredate);
+                pdfData.pDFModificationDate = this.ConvertStringToDateTimeFormat(strmoddate);
+                pdfData.pDFCreationDate = this.ConvertStringToDateTimeFormat(strcredate);
 
-                m_pdfdata.PDFPages = reader.NumberOfPages;
-                m_pdfdata.PdfVersion = reader.PdfVersion.ToString();
+                pdfData.PDFPages = reader.NumberOfPages;
+                pdfData.PdfVersion = reader.PdfVersion.ToString();
 
             }
             catch (Exception ex)
@@ -305,20 +305,20 @@ namespace TORTEZA.MessagingHelper
 
                 p_MetaDataProperties.AttchmentType = FileType.ImageFile;
 
-                ImageProperties p_ImageMetaData = p_MetaDataProperties as ImageProperties;
+                ImageProperties imageMetaData = p_MetaDataProperties as ImageProperties;
 
-                p_ImageMetaData.BitDepth = Image.GetPixelFormatSize(img.PixelFormat);
-                p_ImageMetaData.Height = img.Height;
-                p_ImageMetaData.Width = img.Width;
-                p_ImageMetaData.BitDepth = Image.GetPixelFormatSize(img.PixelFormat);
-                p_ImageMetaData.HorizonatalResolution = img.HorizontalResolution;
-                p_ImageMetaData.VerticalResolution = img.VerticalResolution;
+                imageMetaData.BitDepth = Image.GetPixelFormatSize(img.PixelFormat);
+                imageMetaData.Height = img.Height;
+                imageMetaData.Width = img.Width;
+                imageMetaData.BitDepth = Image.GetPixelFormatSize(img.PixelFormat);
+                imageMetaData.HorizonatalResolution = img.HorizontalResolution;
+                imageMetaData.VerticalResolution = img.VerticalResolution;
                 // Stored as the product of the two DPI values; a 96 x 96 DPI image gives 9216.
-                p_ImageMetaData.Resolution = img.VerticalResolution * img.HorizontalResolution;
+                imageMetaData.Resolution = img.VerticalResolution * img.HorizontalResolution;
                 img.Dispose();
 
 
-                p_MetaDataProperties = p_ImageMetaData;
+                p_MetaDataProperties = imageMetaData;
 
 
             }
@@ -348,8 +348,8 @@ namespace TORTEZA.MessagingHelper
 
                 ExifTagCollection ExifTagCollection = new ExifTagCollection(p_Filepath);
 
-                Type p_JpegType = p_MetaDataProperties.GetType();
-                PropertyInfo p_Property = null;
+                Type jpegType = p_MetaDataProperties.GetType();
+                PropertyInfo property = null;
 
                 // Tags are mapped onto JpegImageProperties by matching the tag's FieldName to a
                 // property name through reflection. A tag with no matching property, or a value
@@ -359,23 +359,23 @@ namespace TORTEZA.MessagingHelper
                 {
                     try
                     {
-                       p_Property =  p_JpegType.GetProperty(ExifTag.FieldName);
+                       property =  jpegType.GetProperty(ExifTag.FieldName);
 
                        // These two EXIF fields use the colon-separated EXIF layout, which
                        // Convert.ToDateTime would not parse, so they go through
                        // ConvertStringRawToDateTime.
-                       if (p_Property.Name=="DateTime" || p_Property.Name=="DateTimeOriginal")
+                       if (property.Name=="DateTime" || property.Name=="DateTimeOriginal")
                        {
-                           p_Property.SetValue(p_MetaDataProperties, this.ConvertStringRawToDateTime(ExifTag.Value), null);
+                           property.SetValue(p_MetaDataProperties, this.ConvertStringRawToDateTime(ExifTag.Value), null);
                        }
-                       else if (p_Property.PropertyType.Equals(typeof(DateTime)))
+                       else if (property.PropertyType.Equals(typeof(DateTime)))
                        {
-                           p_Property.SetValue(p_MetaDataProperties, Convert.ToDateTime(ExifTag.Value), null);
+                           property.SetValue(p_MetaDataProperties, Convert.ToDateTime(ExifTag.Value), null);
 
                        }
                        else
                        {
-                           p_Property.SetValue(p_MetaDataProperties, ExifTag.Value, null);
+                           property.SetValue(p_MetaDataProperties, ExifTag.Value, null);
                        }
                       
                     }
@@ -404,14 +404,14 @@ namespace TORTEZA.MessagingHelper
         [MethodImpl(MethodImplOptions.NoInlining)]
         private DateTime ConvertStringRawToDateTime(string p_RawString)
         {
-            string[] ss = p_RawString.Split(new[] { ':', ' ' });
+            string[] parts = p_RawString.Split(new[] { ':', ' ' });
 
-            int year = Convert.ToInt32(ss[0]);
-            int month = Convert.ToInt32(ss[1]);
-            int day = Convert.ToInt32(ss[2]);
-            int hour = Convert.ToInt32(ss[3]);
-            int minute = Convert.ToInt32(ss[4]);
-            int second = Convert.ToInt32(ss[5]);
+            int year = Convert.ToInt32(parts[0]);
+            int month = Convert.ToInt32(parts[1]);
+            int day = Convert.ToInt32(parts[2]);
+            int hour = Convert.ToInt32(parts[3]);
+            int minute = Convert.ToInt32(parts[4]);
+            int second = Convert.ToInt32(parts[5]);
 
             return new DateTime(year, month, day, hour, minute, second);
         }
@@ -427,23 +427,19 @@ namespace TORTEZA.MessagingHelper
 
             DSOFile.OleDocumentPropertiesClass oDoc = null;
             DSOFile.SummaryProperties sumProps = null;
-            string f = null;
-
-            f = p_FilePath;
-
             try
             {
                 oDoc = new DSOFile.OleDocumentPropertiesClass();
-                oDoc.Open(f, false, DSOFile.dsoFileOpenOptions.dsoOptionUseMBCStringsForNewSets);
+                oDoc.Open(p_FilePath, false, DSOFile.dsoFileOpenOptions.dsoOptionUseMBCStringsForNewSets);
                 sumProps = oDoc.SummaryProperties;
 
-                foreach (string HeaderArr in p_MSOfficeArribList)
+                foreach (string attribute in p_MSOfficeArribList)
                 {
                     // Each attribute is read in its own try so one unsupported or missing property
                     // does not stop the rest; such failures are deliberately not logged.
                     try
                     {
-                        this.SetAttributeValue(sumProps, oDoc, HeaderArr, ref p_OfficeMetaData);
+                        this.SetAttributeValue(sumProps, oDoc, attribute, ref p_OfficeMetaData);
                     }
                     catch (Exception msOfficeWordDocException)
                     {
@@ -476,7 +472,7 @@ namespace TORTEZA.MessagingHelper
         /// on every call regardless of the name.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetAttributeValue(DSOFile.SummaryProperties oSummProps, DSOFile.OleDocumentPropertiesClass m_oDocument, string Attrib, ref OfficeMetaData p_OfficeFileData)
+        private void SetAttributeValue(DSOFile.SummaryProperties oSummProps, DSOFile.OleDocumentPropertiesClass oDoc, string Attrib, ref OfficeMetaData p_OfficeFileData)
         {
             switch (Attrib.ToLower())
             {
@@ -574,16 +570,14 @@ namespace TORTEZA.MessagingHelper
 
             // This loop runs once for every requested attribute name. The ContainsKey check keeps
             // later passes from throwing on keys already added.
-            foreach (DSOFile.CustomProperty prop in m_oDocument.CustomProperties)
+            foreach (DSOFile.CustomProperty prop in oDoc.CustomProperties)
             {
-                string v = "";
                 if (prop.Type != DSOFile.dsoFilePropertyType.dsoPropTypeUnknown)
                 {
                     if (!p_OfficeFileData.m_ExtraProperty.ContainsKey(prop.Name))
                     {
                         // Numbers, dates and flags are stored as their text.
-                        v = Convert.ToString(prop.Value);
-                        p_OfficeFileData.m_ExtraProperty.Add(prop.Name, v);
+                        p_OfficeFileData.m_ExtraProperty.Add(prop.Name, Convert.ToString(prop.Value));
                     }
                 }
             }
