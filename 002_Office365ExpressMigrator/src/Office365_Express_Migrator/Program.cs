@@ -43,7 +43,7 @@ namespace Office365_Express_Migrator
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool CheckIfAppRunning()
         {
-            bool flag = false;
+            bool isRunning = false;
             try
             {
                 string processName = Process.GetCurrentProcess().ProcessName;
@@ -53,14 +53,14 @@ namespace Office365_Express_Migrator
                 Process[] processesByName = Process.GetProcessesByName(processName);
                 if (processesByName.Length > 1)
                 {
-                    flag = true;
+                    isRunning = true;
                 }
             }
             catch (Exception)
             {
             }
             // If the process list cannot be read, this stays false and startup continues.
-            return flag;
+            return isRunning;
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Office365ExpressMigrator.Model
         string m_strTargetType = "";
         
         public event UpdateCountDelegate eUpdateCount;
-        public delegate void UpdateCountDelegate(int p_MailCount, string p_ItemColName, string p_UserID, long p_TimeInSeconds);
+        public delegate void UpdateCountDelegate(int p_ItemCount, string p_ItemColName, string p_UserID, long p_TimeInSeconds);
 
         public event UpdatePercentageDel eUpdatePercentage;
         public delegate void UpdatePercentageDel(int p_Percentage, string p_UserID,long p_TimeInSeconds);
@@ -378,7 +378,7 @@ namespace Office365ExpressMigrator.Model
 
 			try
 			{
-                objFolderID = objFolderCompletion.m_objFolderID as FolderID;
+                objFolderID = objFolderCompletion.m_objFolderID;
 
                 if (m_objFolderDictionary.ContainsKey(objFolderID.m_strFolderID))
                 {
@@ -571,14 +571,14 @@ namespace Office365ExpressMigrator.Model
 			}
 		}
 
-		private void UpdateCount(int p_MailCount, string p_ItemColName,string p_UserID,long p_TimeInSeconds)
+		private void UpdateCount(int p_ItemCount, string p_ItemColName,string p_UserID,long p_TimeInSeconds)
 		{
 			string functionName = "UpdateCount";
 			try
 			{
 				if ((this.eUpdateCount != null))
 				{
-					this.eUpdateCount(p_MailCount, p_ItemColName, p_UserID, p_TimeInSeconds);
+					this.eUpdateCount(p_ItemCount, p_ItemColName, p_UserID, p_TimeInSeconds);
 				}
 			}
 			catch (Exception ex)
@@ -883,9 +883,9 @@ namespace Office365ExpressMigrator.Model
             try
             {
                 string strFolder;
-                foreach (string strtemp in m_objThreadData.objFilterOptions.IncludeFolderList)
+                foreach (string strIncludeFolder in m_objThreadData.objFilterOptions.IncludeFolderList)
                 {
-                    strFolder = @"\\" + m_CurrentUserID + @"\Top of Information Store\" + strtemp + @"\";
+                    strFolder = @"\\" + m_CurrentUserID + @"\Top of Information Store\" + strIncludeFolder + @"\";
                     objarrFolder.Add(strFolder.ToUpper());
                 }
             }

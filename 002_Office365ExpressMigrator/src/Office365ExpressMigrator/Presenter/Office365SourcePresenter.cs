@@ -527,9 +527,9 @@ namespace Office365ExpressMigrator.Presenter
                         {
                             if (psObject.Properties["UserPrincipalName"].Value != null)
                             {
-                                ThreadParams o = new ThreadParams();
-                                o.m_objExchangeService = m_objOffice365SourceView.m_objSourceService;
-                                o.m_ImpersonatedUser = psObject.Properties["UserPrincipalName"].Value.ToString();
+                                ThreadParams objThreadParams = new ThreadParams();
+                                objThreadParams.m_objExchangeService = m_objOffice365SourceView.m_objSourceService;
+                                objThreadParams.m_ImpersonatedUser = psObject.Properties["UserPrincipalName"].Value.ToString();
 
                                 // Limits lookups in flight to two. The count is raised before the
                                 // work item is queued. When the limit is reached, this thread
@@ -545,7 +545,7 @@ namespace Office365ExpressMigrator.Presenter
                                 }
 
                                 //Invoke Callback method
-                                ThreadPool.QueueUserWorkItem(new WaitCallback(SourceThreadPoolCallBack), o);
+                                ThreadPool.QueueUserWorkItem(new WaitCallback(SourceThreadPoolCallBack), objThreadParams);
                             }
                         }
 
@@ -618,9 +618,9 @@ namespace Office365ExpressMigrator.Presenter
                         {
                             if (psObject.Properties["UserPrincipalName"].Value != null)
                             {
-                                ThreadParams o = new ThreadParams();
-                                o.m_objExchangeService = m_objOffice365SourceView.m_objTargetService;
-                                o.m_ImpersonatedUser = psObject.Properties["UserPrincipalName"].Value.ToString();
+                                ThreadParams objThreadParams = new ThreadParams();
+                                objThreadParams.m_objExchangeService = m_objOffice365SourceView.m_objTargetService;
+                                objThreadParams.m_ImpersonatedUser = psObject.Properties["UserPrincipalName"].Value.ToString();
 
                                 // Same throttle as the source side, but it allows up to five
                                 // lookups in flight.
@@ -634,7 +634,7 @@ namespace Office365ExpressMigrator.Presenter
                                 }
 
                                 //Invoke Callback method
-                                ThreadPool.QueueUserWorkItem(new WaitCallback(TargetThreadPoolCallBack), o);
+                                ThreadPool.QueueUserWorkItem(new WaitCallback(TargetThreadPoolCallBack), objThreadParams);
                             }
                         }
 
@@ -699,7 +699,7 @@ namespace Office365ExpressMigrator.Presenter
 
             try
             {
-                using (StreamReader streamReader = objStreamReader = new StreamReader(p_CSV_Path))
+                using (objStreamReader = new StreamReader(p_CSV_Path))
                 {
                     line = objStreamReader.ReadLine();
 
@@ -782,7 +782,7 @@ namespace Office365ExpressMigrator.Presenter
                 // When false, this overload reads nothing and leaves the grid unchanged.
                 if (p_WithImpersonation)
                 {
-                    using (StreamReader streamReader = objStreamReader = new StreamReader(p_CSV_Path))
+                    using (objStreamReader = new StreamReader(p_CSV_Path))
                     {
                         line = objStreamReader.ReadLine();
 
