@@ -12,7 +12,7 @@ namespace Office365ExpressMigrator.Classes
         /// <summary>
         /// Border colours of the panel.
         /// </summary>
-        public enum MyEnum
+        public enum BorderColor
         {
             Default
         }
@@ -22,7 +22,7 @@ namespace Office365ExpressMigrator.Classes
 
         public bool Movable { get; set; }
         public bool IsCurledEdge { get; set; }
-        public MyEnum PanelBorderColor { get; set; }
+        public BorderColor PanelBorderColor { get; set; }
 
         public bool DoubleBuffer
         {
