@@ -16,8 +16,9 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// J6-J8 from the main window, running on its own UI thread: Alice's mailbox is migrated to
-    /// Bob's, the report grid follows the run, and the destination is read back.
+    /// Choosing what to migrate, migrating, stopping and resuming, from the main window running on
+    /// its own UI thread: Alice's mailbox is migrated to Bob's, the report grid follows the run,
+    /// and the destination is read back.
     /// </summary>
     public sealed class MigrateTests : IDisposable
     {

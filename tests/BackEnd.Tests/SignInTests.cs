@@ -10,7 +10,8 @@ using Xunit;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// J2-J5 through the sign-in view as MainForm hosts it, on accounts of a fresh mailbox folder.
+    /// Signing in, listing users, loading and checking pairs through the sign-in view as MainForm
+    /// hosts it, on accounts of a fresh mailbox folder.
     /// </summary>
     public class SignInTests : IDisposable
     {
