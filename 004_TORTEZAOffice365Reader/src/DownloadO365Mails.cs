@@ -97,7 +97,7 @@ namespace TORTEZA.Office365Reader
             AppointmentItem o365Appointment = null;
             Recurrence objO365Recurrence = null;
             Appointment _appointment = null;
-            MailManipulator objMail = null;
+            MailManipulator objMailManipulator = null;
             try
             {
             PropertyDefinitionBase[] propertyset = {
@@ -408,19 +408,19 @@ namespace TORTEZA.Office365Reader
             // The hash is taken at this point, before attendees, body, importance, categories,
             // dates, recipients, organizer and recurrence are filled in. Moving this call changes
             // the MD5 of every appointment.
-            objMail = new MailManipulator();
-            o365Appointment.MD5 = objMail.GetMD5Value(o365Appointment);
+            objMailManipulator = new MailManipulator();
+            o365Appointment.MD5 = objMailManipulator.GetMD5Value(o365Appointment);
 
 
             try
             {
                 if (_appointment.RequiredAttendees != null)
                 {
-                    foreach (Attendee _optionalAttendee in _appointment.RequiredAttendees)
+                    foreach (Attendee _requiredAttendee in _appointment.RequiredAttendees)
                     {
                         try
                         {
-                            o365Appointment.RequiredAttendees += _optionalAttendee.Address + ";";
+                            o365Appointment.RequiredAttendees += _requiredAttendee.Address + ";";
                         }
                         catch (System.Exception) { }
                     }
@@ -713,11 +713,11 @@ namespace TORTEZA.Office365Reader
                                     }
                                     if (_objO365weeekly.DaysOfTheWeek != null && _objO365weeekly.DaysOfTheWeek.Count > 0)
                                     {
-                                        foreach (DayOfTheWeek week in _objO365weeekly.DaysOfTheWeek)
+                                        foreach (DayOfTheWeek day in _objO365weeekly.DaysOfTheWeek)
                                         {
                                             // Every day keeps a trailing separator. For example,
                                             // Monday and Wednesday give "Monday;Wednesday;".
-                                            objO365Weekly.WeekDays += week.ToString() + ";";
+                                            objO365Weekly.WeekDays += day.ToString() + ";";
                                         }
                                     }
 
@@ -1043,7 +1043,7 @@ namespace TORTEZA.Office365Reader
             bool isUpdate = false;
             Mail objEmailMessageValue = null;
             EmailMessage _emailmessage = null;
-            MailManipulator objMail = null;
+            MailManipulator objMailManipulator = null;
             PropertySet emailSet = null;
             MailID objMailID = null;
             PropertySet tempset1 = null;
@@ -1518,18 +1518,18 @@ namespace TORTEZA.Office365Reader
 
 
                 #region InternetMessageHeaders
-                InternetMessageHeaderCollection message = null;
+                InternetMessageHeaderCollection headers = null;
                 try
                 {
                     if (_emailmessage.InternetMessageHeaders != null)
                     {
-                        message = _emailmessage.InternetMessageHeaders;
+                        headers = _emailmessage.InternetMessageHeaders;
                         string _strInternetHeader = null;
-                        foreach (InternetMessageHeader object2 in message)
+                        foreach (InternetMessageHeader header in headers)
                         {
                             // Each header is written in its ToString form followed by CRLF, one
                             // per line, including the last one.
-                            _strInternetHeader += object2.ToString() + "\r\n";
+                            _strInternetHeader += header.ToString() + "\r\n";
                         }
                         if (!string.IsNullOrEmpty(_strInternetHeader))
                         {
@@ -1542,8 +1542,8 @@ namespace TORTEZA.Office365Reader
                 catch (System.Exception) { }
                 finally
                 {
-                    if (message != null)
-                    { message = null; }
+                    if (headers != null)
+                    { headers = null; }
                 }
                 #endregion
 
@@ -1640,8 +1640,8 @@ namespace TORTEZA.Office365Reader
 
                 // The mail hash is computed after every field is set, unlike the appointment path,
                 // so any field added above changes the mail MD5.
-                objMail = new MailManipulator();
-                objEmailMessageValue.MD5 = objMail.GetMD5Value(objEmailMessageValue);
+                objMailManipulator = new MailManipulator();
+                objEmailMessageValue.MD5 = objMailManipulator.GetMD5Value(objEmailMessageValue);
                 
                 // As with appointments, the id event fires only after a subscriber has received
                 // the mail.
@@ -1683,7 +1683,7 @@ namespace TORTEZA.Office365Reader
                 catch (System.Exception) { }
                 objEmailMessageValue = null;
                 _emailmessage = null;
-                objMail = null;
+                objMailManipulator = null;
                 emailSet = null;
                 objMailID = null;
                 p_obj_Item = null;
@@ -1812,12 +1812,12 @@ namespace TORTEZA.Office365Reader
         /// Function to check if the cause of connection is exceptions caused due to Service Reqeust Exception
         /// which causes the login to terminate
         /// </summary>
-        private  bool IsConnectionDisconnectedExcpetion(Exception p)
+        private  bool IsConnectionDisconnectedExcpetion(Exception ex)
         {
             // The match is on the runtime type's full name as text, so only exceptions whose full
             // type name contains the ServiceRequestException name count. Any match sets
             // m_ConnectionError, and nothing in this class ever resets it.
-            if (p.GetType().ToString().Contains("Microsoft.Exchange.WebServices.Data.ServiceRequestException"))
+            if (ex.GetType().ToString().Contains("Microsoft.Exchange.WebServices.Data.ServiceRequestException"))
             {
                 this.m_ConnectionError = true;
                 return true;
@@ -2085,18 +2085,18 @@ namespace TORTEZA.Office365Reader
                             {
                                 try
                                 {
-                                    DistListEntry _distributionlist = new DistListEntry();
+                                    DistListEntry _distListEntry = new DistListEntry();
                                     // The address takes priority. The name is stored only when
                                     // there is no address, so an entry holds one or the other.
                                     if (Member.AddressInformation != null && Member.AddressInformation.Address != null)
                                     {
-                                        _distributionlist.EmailID = Member.AddressInformation.Address;
+                                        _distListEntry.EmailID = Member.AddressInformation.Address;
                                     }
                                     else if (Member.AddressInformation != null && Member.AddressInformation.Name != null)
                                     {
-                                        _distributionlist.Name = Member.AddressInformation.Name;
+                                        _distListEntry.Name = Member.AddressInformation.Name;
                                     }
-                                    tempcontactGroup.Members.Add(_distributionlist);
+                                    tempcontactGroup.Members.Add(_distListEntry);
                                 }
                                 catch (System.Exception) { }
                             }
@@ -2194,18 +2194,18 @@ namespace TORTEZA.Office365Reader
             // These extended properties are added to the requested set so that TryGetProperty
             // below can find them. After a fallback load they are absent, and the tries return
             // false.
-            ExtendedPropertyDefinition m_Hobby = new ExtendedPropertyDefinition(0x3A43, MapiPropertyType.String);
-            ExtendedPropertyDefinition m_School = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x80E9, MapiPropertyType.String);
-            ExtendedPropertyDefinition m_Location = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8208, MapiPropertyType.String);
-            ExtendedPropertyDefinition m_PersonalHome = new ExtendedPropertyDefinition(0x3A50, MapiPropertyType.String);
-            ExtendedPropertyDefinition m_Title = new ExtendedPropertyDefinition(0x3A45, MapiPropertyType.String);
+            ExtendedPropertyDefinition extPropDefHobbies = new ExtendedPropertyDefinition(0x3A43, MapiPropertyType.String);
+            ExtendedPropertyDefinition extPropDefSchool = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Address, 0x80E9, MapiPropertyType.String);
+            ExtendedPropertyDefinition extPropDefLocation = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8208, MapiPropertyType.String);
+            ExtendedPropertyDefinition extPropDefPersonalHomePage = new ExtendedPropertyDefinition(0x3A50, MapiPropertyType.String);
+            ExtendedPropertyDefinition extPropDefTitle = new ExtendedPropertyDefinition(0x3A45, MapiPropertyType.String);
 
 	   PropertySet _propset=new Microsoft.Exchange.WebServices.Data.PropertySet ( BasePropertySet.FirstClassProperties, ItemSchema.MimeContent, ServiceObjectSchema.ExtendedProperties, Microsoft.Exchange.WebServices.Data.ContactSchema.ContactSource, Microsoft.Exchange.WebServices.Data.ContactSchema.Profession );
-	   _propset.Add(m_Hobby);
-	   _propset.Add(m_School);
-	   _propset.Add(m_Location);
-	   _propset.Add(m_PersonalHome);
-	   _propset.Add(m_Title);
+	   _propset.Add(extPropDefHobbies);
+	   _propset.Add(extPropDefSchool);
+	   _propset.Add(extPropDefLocation);
+	   _propset.Add(extPropDefPersonalHomePage);
+	   _propset.Add(extPropDefTitle);
 
 
                 // A non-Contact item fails the cast, and the outer catch returns false.
@@ -2402,31 +2402,31 @@ namespace TORTEZA.Office365Reader
                     object obj_Hobby = null;
                     // TryGetProperty returns false for a property that was not loaded or has no
                     // value, so the field keeps its default.
-                    if (contact.TryGetProperty(m_Hobby, out obj_Hobby))
+                    if (contact.TryGetProperty(extPropDefHobbies, out obj_Hobby))
                     {
                         tempcontact.Hobby = (string)obj_Hobby;
                     }
                     object obj_School = null;
 
-                    if (contact.TryGetProperty(m_School, out obj_School))
+                    if (contact.TryGetProperty(extPropDefSchool, out obj_School))
                     {
                         tempcontact.School = (string)obj_School;
                     }
 
                     object obj_Location = null;
-                    if (contact.TryGetProperty(m_Location, out obj_Location))
+                    if (contact.TryGetProperty(extPropDefLocation, out obj_Location))
                     {
                         tempcontact.Location = (string)obj_Location;
                     }
 
                     object obj_PersonalHome = null;
-                    if (contact.TryGetProperty(m_PersonalHome, out obj_PersonalHome))
+                    if (contact.TryGetProperty(extPropDefPersonalHomePage, out obj_PersonalHome))
                     {
                         tempcontact.PersonalHomePage = (string)obj_PersonalHome;
                     }
 
                     object obj_Title = null;
-                    if (contact.TryGetProperty(m_Title, out obj_Title))
+                    if (contact.TryGetProperty(extPropDefTitle, out obj_Title))
                     {
                         // Title from the extended property may be replaced by CompleteName.Title
                         // below, which runs later.
@@ -2544,7 +2544,7 @@ namespace TORTEZA.Office365Reader
                 {
                     if (contact.PhysicalAddresses != null)
                     {
-                        PhysicalAddressEntry _phyaddKey = null;
+                        PhysicalAddressEntry _physicalAddressEntry = null;
                         PhysicalAddressDictionary _dictionaryPhy = contact.PhysicalAddresses;
 
                         // Each address kind is read only when the dictionary has that key, because
@@ -2553,45 +2553,45 @@ namespace TORTEZA.Office365Reader
                         {
                             if (_dictionaryPhy[PhysicalAddressKey.Business] != null)
                             {
-                                _phyaddKey = _dictionaryPhy[PhysicalAddressKey.Business];
+                                _physicalAddressEntry = _dictionaryPhy[PhysicalAddressKey.Business];
 
-                                tempcontact.BusinessAddressCity = _phyaddKey.City;
-                                tempcontact.BusinessAddressCountry = _phyaddKey.CountryOrRegion;
-                                tempcontact.BusinessAddressPostalCode = _phyaddKey.PostalCode;
-                                tempcontact.BusinessAddressState = _phyaddKey.State;
-                                tempcontact.BusinessAddressStreet = _phyaddKey.Street;
+                                tempcontact.BusinessAddressCity = _physicalAddressEntry.City;
+                                tempcontact.BusinessAddressCountry = _physicalAddressEntry.CountryOrRegion;
+                                tempcontact.BusinessAddressPostalCode = _physicalAddressEntry.PostalCode;
+                                tempcontact.BusinessAddressState = _physicalAddressEntry.State;
+                                tempcontact.BusinessAddressStreet = _physicalAddressEntry.Street;
 
                             }
                         }
-                        _phyaddKey = null;
+                        _physicalAddressEntry = null;
                         if (_dictionaryPhy.Contains(PhysicalAddressKey.Home))
                         {
                             if (_dictionaryPhy[PhysicalAddressKey.Home] != null)
                             {
-                                _phyaddKey = _dictionaryPhy[PhysicalAddressKey.Home];
-                                tempcontact.HomeAddressCity = _phyaddKey.City;
-                                tempcontact.HomeAddressCountry = _phyaddKey.CountryOrRegion;
-                                tempcontact.HomeAddressPostalCode = _phyaddKey.PostalCode;
-                                tempcontact.HomeAddressState = _phyaddKey.State;
-                                tempcontact.HomeAddressStreet = _phyaddKey.Street;
+                                _physicalAddressEntry = _dictionaryPhy[PhysicalAddressKey.Home];
+                                tempcontact.HomeAddressCity = _physicalAddressEntry.City;
+                                tempcontact.HomeAddressCountry = _physicalAddressEntry.CountryOrRegion;
+                                tempcontact.HomeAddressPostalCode = _physicalAddressEntry.PostalCode;
+                                tempcontact.HomeAddressState = _physicalAddressEntry.State;
+                                tempcontact.HomeAddressStreet = _physicalAddressEntry.Street;
                             }
                         }
 
-                        _phyaddKey = null;
+                        _physicalAddressEntry = null;
                         if (_dictionaryPhy.Contains(PhysicalAddressKey.Other))
                         {
                             if (_dictionaryPhy[PhysicalAddressKey.Other] != null)
                             {
-                                _phyaddKey = _dictionaryPhy[PhysicalAddressKey.Other];
-                                tempcontact.OtherAddressCity = _phyaddKey.City;
-                                tempcontact.OtherAddressCountry = _phyaddKey.CountryOrRegion;
-                                tempcontact.OtherAddressPostalCode = _phyaddKey.PostalCode;
-                                tempcontact.OtherAddressState = _phyaddKey.State;
-                                tempcontact.OtherAddressStreet = _phyaddKey.Street;
+                                _physicalAddressEntry = _dictionaryPhy[PhysicalAddressKey.Other];
+                                tempcontact.OtherAddressCity = _physicalAddressEntry.City;
+                                tempcontact.OtherAddressCountry = _physicalAddressEntry.CountryOrRegion;
+                                tempcontact.OtherAddressPostalCode = _physicalAddressEntry.PostalCode;
+                                tempcontact.OtherAddressState = _physicalAddressEntry.State;
+                                tempcontact.OtherAddressStreet = _physicalAddressEntry.Street;
 
                             }
                         }
-                        _phyaddKey = null;
+                        _physicalAddressEntry = null;
                     }
 
 
@@ -3448,9 +3448,9 @@ namespace TORTEZA.Office365Reader
                                         }
                                         if (_objO365weeekly.DaysOfTheWeek != null && _objO365weeekly.DaysOfTheWeek.Count > 0)
                                         {
-                                            foreach (DayOfTheWeek week in _objO365weeekly.DaysOfTheWeek)
+                                            foreach (DayOfTheWeek day in _objO365weeekly.DaysOfTheWeek)
                                             {
-                                                objO365Weekly.WeekDays += week.ToString() + ";";
+                                                objO365Weekly.WeekDays += day.ToString() + ";";
                                             }
                                         }
 

@@ -78,10 +78,10 @@ namespace TORTEZA.Office365Reader
         /// <param name="p_impersonatedUser">impersone another users</param>
         /// <param name="p_AdminUserID">impersone user id</param>
         /// <param name="p_AdminPSW">impersone user password</param>
-        /// <param name="p_ImpersonatedUser">To check impersonated is enabled</param>
+        /// <param name="p_isImpersonation">To check impersonated is enabled</param>
         /// <returns>Returns exchange service object</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public ExchangeService Authenticate(string p_impersonatedUser, string p_AdminUserID, string p_AdminPSW, ExchangeServerVersion serverVersion, bool p_ImpersonatedUser)
+        public ExchangeService Authenticate(string p_impersonatedUser, string p_AdminUserID, string p_AdminPSW, ExchangeServerVersion serverVersion, bool p_isImpersonation)
         {
             ExchangeService exchangeService = null;
             try
@@ -104,7 +104,7 @@ namespace TORTEZA.Office365Reader
                     // When the flag is true, the admin credentials act for p_impersonatedUser.
                     // When it is false, they sign in as the admin's own mailbox and
                     // p_impersonatedUser is ignored.
-                    if (p_ImpersonatedUser == true)
+                    if (p_isImpersonation == true)
                         exchangeService = objInitiate.AuthenticateUserImpersonation(p_impersonatedUser, p_AdminUserID, p_AdminPSW, serverVersion);
                     else
                         exchangeService = objInitiate.Authenticate(p_AdminUserID, p_AdminPSW, serverVersion);

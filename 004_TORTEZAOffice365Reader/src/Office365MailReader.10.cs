@@ -62,7 +62,7 @@ namespace TORTEZA.Office365Reader
             try
             {
                 ExceptionLogger.logError("----In DeSerialize ", null);
-                BinaryFormatter pof_Formatter1 = null;
+                BinaryFormatter formatter = null;
 
                 if (string.IsNullOrEmpty(p_strDeSerialiseFilePath))
                 {
@@ -78,28 +78,28 @@ namespace TORTEZA.Office365Reader
 
                 if (fileStream != null)
                 {
-                    pof_Formatter1 = new BinaryFormatter();
-                    m_GUID = (Guid)pof_Formatter1.Deserialize(fileStream);
-                    m_AdminUser = (string)pof_Formatter1.Deserialize(fileStream);
+                    formatter = new BinaryFormatter();
+                    m_GUID = (Guid)formatter.Deserialize(fileStream);
+                    m_AdminUser = (string)formatter.Deserialize(fileStream);
                     // The password was saved protected for the current user (DPAPI).
-                    m_AdminPass = Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])pof_Formatter1.Deserialize(fileStream), null, DataProtectionScope.CurrentUser));
-                    m_UserName = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_isImpersonation = (bool)pof_Formatter1.Deserialize(fileStream);
-                    m_CurrentFolderPath = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_objMailbox = pof_Formatter1.Deserialize(fileStream) as TORTEZA.SysMessagingItems.Mailbox;
-                    m_downloadParams = pof_Formatter1.Deserialize(fileStream) as DownloadParams;
-                    m_O365UserList = (List<string>)pof_Formatter1.Deserialize(fileStream);
-                    m_Foldercount = (float)pof_Formatter1.Deserialize(fileStream);
-                    m_FolderID = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_FolderCompltedCNT = (float)pof_Formatter1.Deserialize(fileStream);
-                    m_DestinationTempPath = (string)pof_Formatter1.Deserialize(fileStream);
-                    m_SysMsgFolderID = (FolderID)pof_Formatter1.Deserialize(fileStream);
-                    m_UserList = (Dictionary<string, MailBoxrEntry>)pof_Formatter1.Deserialize(fileStream);
-                    m_ItemIdList_To_Resume = (Dictionary<string, List<string>>)pof_Formatter1.Deserialize(fileStream);
-                    m_Calendar = (bool)pof_Formatter1.Deserialize(fileStream);
-                    m_Contacts = (bool)pof_Formatter1.Deserialize(fileStream);
-                    m_Mails = (bool)pof_Formatter1.Deserialize(fileStream);
-                    m_O365CompltedUsersList = (List<string>)pof_Formatter1.Deserialize(fileStream);                    
+                    m_AdminPass = Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])formatter.Deserialize(fileStream), null, DataProtectionScope.CurrentUser));
+                    m_UserName = (string)formatter.Deserialize(fileStream);
+                    m_isImpersonation = (bool)formatter.Deserialize(fileStream);
+                    m_CurrentFolderPath = (string)formatter.Deserialize(fileStream);
+                    m_objMailbox = formatter.Deserialize(fileStream) as TORTEZA.SysMessagingItems.Mailbox;
+                    m_downloadParams = formatter.Deserialize(fileStream) as DownloadParams;
+                    m_O365UserList = (List<string>)formatter.Deserialize(fileStream);
+                    m_Foldercount = (float)formatter.Deserialize(fileStream);
+                    m_FolderID = (string)formatter.Deserialize(fileStream);
+                    m_FolderCompltedCNT = (float)formatter.Deserialize(fileStream);
+                    m_DestinationTempPath = (string)formatter.Deserialize(fileStream);
+                    m_SysMsgFolderID = (FolderID)formatter.Deserialize(fileStream);
+                    m_UserList = (Dictionary<string, MailBoxrEntry>)formatter.Deserialize(fileStream);
+                    m_ItemIdList_To_Resume = (Dictionary<string, List<string>>)formatter.Deserialize(fileStream);
+                    m_Calendar = (bool)formatter.Deserialize(fileStream);
+                    m_Contacts = (bool)formatter.Deserialize(fileStream);
+                    m_Mails = (bool)formatter.Deserialize(fileStream);
+                    m_O365CompltedUsersList = (List<string>)formatter.Deserialize(fileStream);                    
                 }
 
                 return true;

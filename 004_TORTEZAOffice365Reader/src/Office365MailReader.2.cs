@@ -148,7 +148,7 @@ namespace TORTEZA.Office365Reader
                         break;
                     }
 
-                    FolderEntry o = null;
+                    FolderEntry objFolderEntry = null;
                     ClsFolderCompletion varfoldercompletion = new ClsFolderCompletion();
                     int varSFolderTotalItems = 0;
                     try
@@ -241,11 +241,11 @@ namespace TORTEZA.Office365Reader
                                             }
 
                                         }
-                                        o = new FolderEntry();
-                                        o.Folder_id = f.Id.ToString();
-                                        o.FolderPath = folderCompletePath;
-                                        o.Folder_ID = fID;
-                                        m_UserList[m_objMailbox.m_strMailboxName].FolderList.Add(f.Id.ToString(), o);
+                                        objFolderEntry = new FolderEntry();
+                                        objFolderEntry.Folder_id = f.Id.ToString();
+                                        objFolderEntry.FolderPath = folderCompletePath;
+                                        objFolderEntry.Folder_ID = fID;
+                                        m_UserList[m_objMailbox.m_strMailboxName].FolderList.Add(f.Id.ToString(), objFolderEntry);
                                     }
                                 }
                                 else
@@ -688,7 +688,7 @@ namespace TORTEZA.Office365Reader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private SearchFilter.SearchFilterCollection GetDateFilter(Folder p_objFolder, ref bool p_ApplyDateFilter)
         {
-            SearchFilter.SearchFilterCollection str = null;
+            SearchFilter.SearchFilterCollection filterCollection = null;
             PropertyDefinitionBase ToGreaterThanOrEqualDateTime = null;
             PropertyDefinitionBase ToLassThanDateTime = null;
             try
@@ -718,7 +718,7 @@ namespace TORTEZA.Office365Reader
                                 depFilterColl = new SearchFilter.SearchFilterCollection(
                                               LogicalOperator.And,
                                               new SearchFilter[] { objDateGreaterFrom, objDateLesserTo });
-                                str = depFilterColl;
+                                filterCollection = depFilterColl;
                                 p_ApplyDateFilter = true;
                             }
                             break;
@@ -738,7 +738,7 @@ namespace TORTEZA.Office365Reader
                                               LogicalOperator.And,
                                               new SearchFilter[] { objDateGreaterFrom, objDateLesserTo });
 
-                                str = depFilterColl;
+                                filterCollection = depFilterColl;
                                 p_ApplyDateFilter = true;
                             }
                             break;
@@ -761,10 +761,10 @@ namespace TORTEZA.Office365Reader
                                     SearchFilter.IsLessThan depDateLesserTo = new SearchFilter.IsLessThan(
                                             ToLassThanDateTime,
                                             Convert.ToDateTime(m_downloadParams.ToFilterDate).AddDays(1).ToString("yyyy-MM-ddT00:00:00"));
-                                    str = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
+                                    filterCollection = new SearchFilter.SearchFilterCollection(LogicalOperator.And);
 
-                                    str.Add(depDateGreatherFrom);
-                                    str.Add(depDateLesserTo);
+                                    filterCollection.Add(depDateGreatherFrom);
+                                    filterCollection.Add(depDateLesserTo);
                                     p_ApplyDateFilter = true;
 
                                 }
@@ -785,7 +785,7 @@ namespace TORTEZA.Office365Reader
                 ExceptionLogger.logError("Class-> " + m_ClassName + "->GetDateFilter()::  ", exp);
             }
 
-            return str;
+            return filterCollection;
 
         }
 

@@ -337,10 +337,10 @@ namespace TORTEZA.Office365Reader
                     // The percentage rounds to the nearest whole number. For example, 3 of 7
                     // folders gives 42.86, which becomes 43. Nothing is reported while no folder
                     // has completed.
-                    int i = Convert.ToInt32(((float)m_FolderCompltedCNT / m_Foldercount) * 100);
+                    int percentage = Convert.ToInt32(((float)m_FolderCompltedCNT / m_Foldercount) * 100);
 
                     if (updatePercentageHandler != null)
-                        updatePercentageHandler(i);
+                        updatePercentageHandler(percentage);
                 }
             }
             catch (Exception ex)
@@ -379,7 +379,7 @@ namespace TORTEZA.Office365Reader
         public int GetLastErrorCode(out string ErrorMsg)
         {
             ErrorMsg = null;
-            int s = 0;
+            int intErrorCode = 0;
             try
             {
                 // The returned codes are DOWNLOAD_SUCESSFULL 2, USERNAME_PASSWORD_WRONG 4,
@@ -389,27 +389,27 @@ namespace TORTEZA.Office365Reader
                 {
                     case ErrorCode_Messages.DOWNLOAD_SUCESSFULL:
                         ErrorMsg = " Download completed successfully.";
-                        s = 2;
+                        intErrorCode = 2;
                         break;
                     case ErrorCode_Messages.USERNAME_PASSWORD_WRONG:
                         ErrorMsg = " Incorrect password or Username entered. Please try again.";
-                        s = 4;
+                        intErrorCode = 4;
                         break;
                     case ErrorCode_Messages.EXTRACTION_FORCESTOP:
                         ErrorMsg = " Downloading stopped forcefully.";
-                        s = 5;
+                        intErrorCode = 5;
                         break;
                     case ErrorCode_Messages.NETWORK_NOT_AVAILABLE:
                         ErrorMsg = " Network not available.";
-                        s = 1;
+                        intErrorCode = 1;
                         break;
                     case ErrorCode_Messages.NETWORK_DISCONNECTED_EXCPETION:
                         ErrorMsg = " Network disconnected.";
-                        s = 3;
+                        intErrorCode = 3;
                         break;
                     case ErrorCode_Messages.UNKNOWN_ERROR:
                         ErrorMsg = " Unknown error.";
-                        s = 0;
+                        intErrorCode = 0;
                         break;
                 }
 
@@ -419,15 +419,15 @@ namespace TORTEZA.Office365Reader
                 ExceptionLogger.logError("Class-> " + m_ClassName + "->GetLastErrorCode()", exp);
                 ExceptionLogger.logError("Stack Trace :: " + exp.StackTrace, null);
             }
-            return s;
+            return intErrorCode;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsConnectionDisconnectedExcpetion(Exception p)
+        private bool IsConnectionDisconnectedExcpetion(Exception ex)
         {
             // The type is matched by its full name as text, so only that exact type counts as a
             // disconnect. Derived types do not match.
-            if (p.GetType().ToString().Contains("Microsoft.Exchange.WebServices.Data.ServiceRequestException"))
+            if (ex.GetType().ToString().Contains("Microsoft.Exchange.WebServices.Data.ServiceRequestException"))
             {
                 m_ConnectionError = true;
                 return true;

@@ -27,14 +27,14 @@ namespace TORTEZA.Office365Reader
             // Returns true only once the built record has been handed to
             // f_objDownloadMail_eGetMail and the status event raised; any stop request or a
             // connection-drop error returns false first.
-            bool flag = false;
+            bool isRetrieved = false;
             Mail item = null;
             EmailMessage message = null;
             MailManipulator manipulator = null;
             PropertySet properties = null;
             MailID mID = null;
-            PropertySet set5 = null;
-            PropertySet set6 = null;
+            PropertySet mimeContentPropertySet = null;
+            PropertySet firstClassPropertySet = null;
             try
             {
                 // First-class properties plus MimeContent are loaded in one call, so the raw
@@ -61,47 +61,47 @@ namespace TORTEZA.Office365Reader
                     ExceptionLogger.logError("::::::::Error while loading property set. :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
                     try
                     {
-                        set6 = new PropertySet(BasePropertySet.FirstClassProperties);
+                        firstClassPropertySet = new PropertySet(BasePropertySet.FirstClassProperties);
                         if (this.m_IsStop)
                         {
                             return false;
                         }
                         ExceptionLogger.logError("::::::::Error while loading property set.:: Before Load :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
-                        message.Load(set6);
+                        message.Load(firstClassPropertySet);
                         ExceptionLogger.logError("::::::::Error while loading property set.:: After Load :" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
                     }
-                    catch (Exception exception)
+                    catch (Exception exFirstClass)
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving FirstClassProperties:" + Thread.CurrentThread.ManagedThreadId.ToString(), exception);
-                        ExceptionLogger.logError("Stack Trace :: " + exception.StackTrace, null);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving FirstClassProperties:" + Thread.CurrentThread.ManagedThreadId.ToString(), exFirstClass);
+                        ExceptionLogger.logError("Stack Trace :: " + exFirstClass.StackTrace, null);
                     }
                     try
                     {
-                        set5 = new PropertySet(new PropertyDefinitionBase[] { ItemSchema.MimeContent });
+                        mimeContentPropertySet = new PropertySet(new PropertyDefinitionBase[] { ItemSchema.MimeContent });
                         if (this.m_IsStop)
                         {
                             return false;
                         }
                         ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent:: Before load:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
-                        message.Load(set5);
+                        message.Load(mimeContentPropertySet);
                         ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent:: After load:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
                     }
-                    catch (Exception exception2)
+                    catch (Exception exMime)
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent", exception2);
-                        ExceptionLogger.logError("Stack Trace :: " + exception2.StackTrace, null);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: Retriving MimeContent", exMime);
+                        ExceptionLogger.logError("Stack Trace :: " + exMime.StackTrace, null);
                     }
                 }
-                catch (ServiceRequestException exception3)
+                catch (ServiceRequestException exRequest)
                 {
                     try
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException", exception3);
-                        ExceptionLogger.logError("Stack Trace :: " + exception3.StackTrace, null);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException", exRequest);
+                        ExceptionLogger.logError("Stack Trace :: " + exRequest.StackTrace, null);
                         // A retry happens only when the lowercased message matches this exact
                         // transport-closed text; any other ServiceRequestException is logged and
                         // processing goes on with whatever properties the message already holds.
-                        if (exception3.Message.ToLower() == "the request failed. unable to read data from the transport connection: an existing connection was forcibly closed by the remote host.")
+                        if (exRequest.Message.ToLower() == "the request failed. unable to read data from the transport connection: an existing connection was forcibly closed by the remote host.")
                         {
                             if (this.m_IsStop)
                             {
@@ -115,38 +115,38 @@ namespace TORTEZA.Office365Reader
                             ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: ==== After Load====:" + Thread.CurrentThread.ManagedThreadId.ToString(), null);
                         }
                     }
-                    catch (Exception exception4)
+                    catch (Exception exRetry)
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: Inner Catch block ::", exception4);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues:: _ServiceRequestException :: Inner Catch block ::", exRetry);
                         // A dropped connection stops this item with false rather than producing a
                         // record from properties that may be partly loaded.
-                        if (this.IsConnectionDisconnectedExcpetion(exception4))
+                        if (this.IsConnectionDisconnectedExcpetion(exRetry))
                         {
                             return false;
                         }
                     }
                 }
-                catch (ServerBusyException exception5)
+                catch (ServerBusyException exBusy)
                 {
                     // The wait follows the server's back-off hint, and the load is retried once.
                     // With no hint (zero), no retry is made. The cast to int truncates hints above
                     // int.MaxValue milliseconds. A failure of this retry is not caught here and
                     // reaches the outer catch, so the method returns false.
-                    if (exception5.BackOffMilliseconds > 0L)
+                    if (exBusy.BackOffMilliseconds > 0L)
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues : " + exception5.BackOffMilliseconds.ToString(), null);
-                        Thread.Sleep((int)exception5.BackOffMilliseconds);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues : " + exBusy.BackOffMilliseconds.ToString(), null);
+                        Thread.Sleep((int)exBusy.BackOffMilliseconds);
                         message.Load(properties);
                     }
                 }
-                catch (Exception exception6)
+                catch (Exception exLoad)
                 {
-                    ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues", exception6);
-                    ExceptionLogger.logError("Stack Trace :: " + exception6.StackTrace, null);
+                    ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues", exLoad);
+                    ExceptionLogger.logError("Stack Trace :: " + exLoad.StackTrace, null);
                     // Other load errors are logged and only a disconnected connection aborts.
                     // Otherwise the record is still built, and each property read below sits in
                     // its own try so that unloaded properties are skipped.
-                    if (this.IsConnectionDisconnectedExcpetion(exception6))
+                    if (this.IsConnectionDisconnectedExcpetion(exLoad))
                     {
                         return false;
                     }
@@ -177,10 +177,10 @@ namespace TORTEZA.Office365Reader
                             stream.Close();
                         }
                     }
-                    catch (Exception exception7)
+                    catch (Exception exEml)
                     {
-                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->RetriveO365MailValues():: ", exception7);
-                        ExceptionLogger.logError("Stack Trace :: " + exception7.StackTrace, null);
+                        ExceptionLogger.logError("Class-> " + this.m_ClassName + "->RetriveO365MailValues():: ", exEml);
+                        ExceptionLogger.logError("Stack Trace :: " + exEml.StackTrace, null);
                     }
                 }
                 if (this.m_IsStop)
@@ -193,9 +193,9 @@ namespace TORTEZA.Office365Reader
                 {
                     item.Attachments = new ArrayList();
                     TORTEZA.SysMessagingItems.Attachment attachment = null;
-                    AttachmentID iD = null;
-                    FileAttachment file = null;
-                    foreach (Microsoft.Exchange.WebServices.Data.Attachment attachment2 in message.Attachments)
+                    AttachmentID attachmentID = null;
+                    FileAttachment fileAttachment = null;
+                    foreach (Microsoft.Exchange.WebServices.Data.Attachment ewsAttachment in message.Attachments)
                     {
                         if (this.m_IsStop)
                         {
@@ -207,21 +207,21 @@ namespace TORTEZA.Office365Reader
                         {
                             string p_strFilePath = null;
                             attachment = new TORTEZA.SysMessagingItems.Attachment();
-                            iD = new AttachmentID(folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID, mID.m_strMailID, Guid.NewGuid().ToString());
+                            attachmentID = new AttachmentID(folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID, mID.m_strMailID, Guid.NewGuid().ToString());
                             if (attachment != null)
                             {
-                                attachment.Hidden = attachment2.IsInline;
-                                attachment.LastModificationTime = attachment2.LastModifiedTime;
-                                attachment.PathName = attachment2.ContentLocation;
-                                attachment.FileName = attachment2.Name;
-                                attachment.DisplayName = attachment2.Name;
-                                attachment.FileSize = attachment2.Size;
-                                attachment.Extension = Path.GetExtension(attachment2.Name);
+                                attachment.Hidden = ewsAttachment.IsInline;
+                                attachment.LastModificationTime = ewsAttachment.LastModifiedTime;
+                                attachment.PathName = ewsAttachment.ContentLocation;
+                                attachment.FileName = ewsAttachment.Name;
+                                attachment.DisplayName = ewsAttachment.Name;
+                                attachment.FileSize = ewsAttachment.Size;
+                                attachment.Extension = Path.GetExtension(ewsAttachment.Name);
                                 try
                                 {
                                     // An attachment with no file extension whose content type
                                     // mentions "message" is marked .msg.
-                                    if ((string.IsNullOrEmpty(attachment.Extension) && !string.IsNullOrEmpty(attachment2.ContentType)) && attachment2.ContentType.ToLower().Contains("message"))
+                                    if ((string.IsNullOrEmpty(attachment.Extension) && !string.IsNullOrEmpty(ewsAttachment.ContentType)) && ewsAttachment.ContentType.ToLower().Contains("message"))
                                     {
                                         attachment.Extension = ".msg";
                                     }
@@ -229,13 +229,13 @@ namespace TORTEZA.Office365Reader
                                 catch (Exception)
                                 {
                                 }
-                                attachment.Attachment_ID = iD;
+                                attachment.Attachment_ID = attachmentID;
                                 // The result is null for item attachments, which are not
                                 // FileAttachment. saveattachment receives that null, and any
                                 // exception it throws is caught per attachment, so one bad
                                 // attachment never ends the loop.
-                                file = attachment2 as FileAttachment;
-                                this.saveattachment(attachment2.Name, this.m_DestinationTempPath, file, iD, attachment, p_username, ref p_strFilePath);
+                                fileAttachment = ewsAttachment as FileAttachment;
+                                this.saveattachment(ewsAttachment.Name, this.m_DestinationTempPath, fileAttachment, attachmentID, attachment, p_username, ref p_strFilePath);
                                 // The bytes are kept in memory only when an attachment filter
                                 // exists and is not ExcludeAll. In every case the temporary file
                                 // is deleted below, so nothing stays on disk.
@@ -257,21 +257,21 @@ namespace TORTEZA.Office365Reader
                                 {
                                     File.Delete(p_strFilePath);
                                 }
-                                file = null;
+                                fileAttachment = null;
                                 attachment = null;
-                                iD = null;
+                                attachmentID = null;
                             }
                         }
-                        catch (Exception exception8)
+                        catch (Exception exAttachment)
                         {
-                            ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues():: InsideForeach  Attachments :: ", exception8);
-                            ExceptionLogger.logError("Stack Trace :: " + exception8.StackTrace, null);
+                            ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues():: InsideForeach  Attachments :: ", exAttachment);
+                            ExceptionLogger.logError("Stack Trace :: " + exAttachment.StackTrace, null);
                         }
                         finally
                         {
-                            file = null;
+                            fileAttachment = null;
                             attachment = null;
-                            iD = null;
+                            attachmentID = null;
                         }
                     }
                 }
@@ -358,27 +358,27 @@ namespace TORTEZA.Office365Reader
                 catch (Exception)
                 {
                 }
-                string str2 = null;
+                string strCategories = null;
                 try
                 {
                     if ((message.Categories != null) && (message.Categories.Count > 0))
                     {
-                        foreach (string str3 in message.Categories)
+                        foreach (string strCategory in message.Categories)
                         {
                             // Categories are joined with ";", so "A" and "B" become "A;B".
-                            str2 = (str2 == null) ? str3 : str2 + ";" + str3;
+                            strCategories = (strCategories == null) ? strCategory : strCategories + ";" + strCategory;
                         }
-                        if (!string.IsNullOrEmpty(str2))
+                        if (!string.IsNullOrEmpty(strCategories))
                         {
-                            item.Categories = str2;
+                            item.Categories = strCategories;
                         }
-                        str2 = null;
+                        strCategories = null;
                     }
                 }
                 catch (Exception)
                 {
                 }
-                str2 = null;
+                strCategories = null;
                 try
                 {
                     if (message.ConversationId != null)
@@ -530,16 +530,16 @@ namespace TORTEZA.Office365Reader
                     if (message.InternetMessageHeaders != null)
                     {
                         headers = message.InternetMessageHeaders;
-                        string str4 = null;
+                        string strHeaders = null;
                         foreach (InternetMessageHeader header in headers)
                         {
                             // Each header goes on its own CRLF-terminated line, and the result is
                             // kept only when there was at least one header.
-                            str4 = str4 + header.ToString() + "\r\n";
+                            strHeaders = strHeaders + header.ToString() + "\r\n";
                         }
-                        if (!string.IsNullOrEmpty(str4))
+                        if (!string.IsNullOrEmpty(strHeaders))
                         {
-                            item.TransportMessageHeader = str4;
+                            item.TransportMessageHeader = strHeaders;
                         }
                     }
                 }
@@ -640,17 +640,17 @@ namespace TORTEZA.Office365Reader
                 if (item != null)
                 {
                     // The record goes to the download handler before the status event is raised.
-                    // If the handler throws, flag is already true but no event is raised, and the
+                    // If the handler throws, isRetrieved is already true but no event is raised, and the
                     // outer catch leaves the result as true.
                     this.f_objDownloadMail_eGetMail(item);
-                    flag = true;
-                    this._eventO365ItemStatus(flag, message.Id.ToString());
+                    isRetrieved = true;
+                    this._eventO365ItemStatus(isRetrieved, message.Id.ToString());
                 }
             }
-            catch (Exception exception9)
+            catch (Exception ex)
             {
-                ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues()::", exception9);
-                ExceptionLogger.logError("Stack Trace :: " + exception9.StackTrace, null);
+                ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues()::", ex);
+                ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace, null);
             }
             finally
             {
@@ -671,10 +671,10 @@ namespace TORTEZA.Office365Reader
                 folderId = null;
                 p_FolderPath = null;
                 p_username = null;
-                set5 = null;
-                set6 = null;
+                mimeContentPropertySet = null;
+                firstClassPropertySet = null;
             }
-            return flag;
+            return isRetrieved;
         }
 	}
 }

@@ -549,14 +549,14 @@ namespace TORTEZA.Office365Reader
                 {
                     if (o365Item.Companies != null)
                     {
-                        foreach (var Companies in o365Item.Companies)
+                        foreach (var company in o365Item.Companies)
                         {
                             try
                             {
                                 // Entries are joined with a trailing comma. For example, the
                                 // companies "A" and "B" give "A,B,". The comma is not trimmed
                                 // here, unlike the IM addresses below.
-                                obj_Con.Companies = obj_Con.Companies + Companies + ",";
+                                obj_Con.Companies = obj_Con.Companies + company + ",";
                             }
                             catch (Exception)
                             {

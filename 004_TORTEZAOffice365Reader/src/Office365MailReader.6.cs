@@ -28,11 +28,11 @@ namespace TORTEZA.Office365Reader
             // These are declared outside the try so that they stay in scope for the whole method.
             DistListItem objDistItem = null;
 
-            ContactGroup objContact = null;
+            ContactGroup objContactGroup = null;
 
             try
             {
-                PropertySet attribute = new PropertySet(
+                PropertySet groupPropertySet = new PropertySet(
                    BasePropertySet.FirstClassProperties,
                    ItemSchema.MimeContent,
                    ItemSchema.Body,
@@ -58,10 +58,10 @@ namespace TORTEZA.Office365Reader
 
                 // The cast throws if the item is not a ContactGroup. The outer catch then logs it,
                 // and nothing is handed on or reported for this item.
-                objContact = (ContactGroup)p_obj_Item;
+                objContactGroup = (ContactGroup)p_obj_Item;
                 // Load() fetches the group's properties from the server before any field is read.
                 // Without it, reading properties that were not loaded raises exceptions.
-                objContact.Load();
+                objContactGroup.Load();
                 // A new Guid is made on every call, so reading the same group twice gives two
                 // different list IDs. Each attachment ID below carries this list ID as its parent.
                 DistributionListID objDistID = new DistributionListID(folderId.m_objMailboxId.m_strReaderID,
@@ -73,7 +73,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.DLName = objContact.DisplayName;
+                    objDistItem.DLName = objContactGroup.DisplayName;
                 }
                 catch
                 {
@@ -87,12 +87,12 @@ namespace TORTEZA.Office365Reader
                 // Begin Attachments
                 try
                 {
-                    if (objContact.HasAttachments == true && objContact.Attachments != null)
+                    if (objContactGroup.HasAttachments == true && objContactGroup.Attachments != null)
                     {
                         // The list is created only when the group has attachments. Otherwise
                         // Attachments keeps whatever DistListItem starts with.
                         objDistItem.Attachments = new System.Collections.ArrayList();
-                        foreach (Microsoft.Exchange.WebServices.Data.Attachment objAttachment in objContact.Attachments)
+                        foreach (Microsoft.Exchange.WebServices.Data.Attachment objAttachment in objContactGroup.Attachments)
                         {
                             if (m_IsStop)
                             {
@@ -149,13 +149,13 @@ namespace TORTEZA.Office365Reader
                                     fileAttachment = objAttachment as Microsoft.Exchange.WebServices.Data.FileAttachment;
 
                                     objAtt.Attachment_ID = objAttachmentID;
-                                    TheradAttachmentData d = new TheradAttachmentData();
-                                    d.attachmentName = objAttachment.Name;
-                                    d.tmppath = m_DestinationTempPath;
-                                    d.objFileAttach = fileAttachment;
-                                    d.objAttachID = objAttachmentID;
-                                    d.attachment = objAtt;
-                                    d.username = p_username;
+                                    TheradAttachmentData attachmentData = new TheradAttachmentData();
+                                    attachmentData.attachmentName = objAttachment.Name;
+                                    attachmentData.tmppath = m_DestinationTempPath;
+                                    attachmentData.objFileAttach = fileAttachment;
+                                    attachmentData.objAttachID = objAttachmentID;
+                                    attachmentData.attachment = objAtt;
+                                    attachmentData.username = p_username;
 
                                     string fileAttachPath = null;
 
@@ -238,22 +238,22 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    if (objContact.Body != null)
+                    if (objContactGroup.Body != null)
                     {
-                        if (objContact.Body != null && objContact.Body.BodyType.ToString().ToUpper() == "HTML")
+                        if (objContactGroup.Body != null && objContactGroup.Body.BodyType.ToString().ToUpper() == "HTML")
                         {
-                            if (objContact.Body != null)
+                            if (objContactGroup.Body != null)
                             {
                                 // An HTML body goes to HTMLBody with leading whitespace removed.
                                 // Any other body type goes to Body as plain text.
-                                objDistItem.HTMLBody = objContact.Body.ToString().TrimStart();
+                                objDistItem.HTMLBody = objContactGroup.Body.ToString().TrimStart();
                             }
                         }
                         else
                         {
-                            if (objContact.Body != null)
+                            if (objContactGroup.Body != null)
                             {
-                                objDistItem.Body = objContact.Body.Text;
+                                objDistItem.Body = objContactGroup.Body.Text;
                             }
                         }
                     }
@@ -265,24 +265,24 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    if (objContact.Categories != null)
+                    if (objContactGroup.Categories != null)
                     {
-                        if (objContact.Categories.Count > 0)
+                        if (objContactGroup.Categories.Count > 0)
                         {
-                            string emailCategories = null;
+                            string groupCategories = null;
 
-                            foreach (var val in objContact.Categories)
+                            foreach (var val in objContactGroup.Categories)
                             {
                                 // Categories are joined with ";", so "Red" and "Blue" give
                                 // "Red;Blue".
-                                emailCategories = (emailCategories == null) ? val : emailCategories + ";" + val;
+                                groupCategories = (groupCategories == null) ? val : groupCategories + ";" + val;
                             }
 
-                            if (!string.IsNullOrEmpty(emailCategories))
+                            if (!string.IsNullOrEmpty(groupCategories))
                             {
-                                objDistItem.Categories = emailCategories;
+                                objDistItem.Categories = groupCategories;
                             }
-                            emailCategories = null;
+                            groupCategories = null;
                         }
                     }
                 }
@@ -296,7 +296,7 @@ namespace TORTEZA.Office365Reader
                 // in.
                 try
                 {
-                    objDistItem.CreationTime = objContact.DateTimeCreated;
+                    objDistItem.CreationTime = objContactGroup.DateTimeCreated;
                 }
                 catch (Exception ex)
                 {
@@ -308,7 +308,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.EntryID = objContact.Id.UniqueId;
+                    objDistItem.EntryID = objContactGroup.Id.UniqueId;
                 }
                 catch (Exception ex)
                 {
@@ -317,7 +317,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.FileAs = objContact.FileAs;
+                    objDistItem.FileAs = objContactGroup.FileAs;
                 }
                 catch (Exception ex)
                 {
@@ -328,7 +328,7 @@ namespace TORTEZA.Office365Reader
                 {
                     // If the group has no flag, reading DueDate throws, and FlagDueBy keeps its
                     // default.
-                    objDistItem.FlagDueBy = objContact.Flag.DueDate;
+                    objDistItem.FlagDueBy = objContactGroup.Flag.DueDate;
                 }
                 catch (Exception ex)
                 {
@@ -338,7 +338,7 @@ namespace TORTEZA.Office365Reader
                 try
                 {
                     // The flag status enum is stored as its integer value.
-                    objDistItem.FlagStatus = (int)objContact.Flag.FlagStatus;
+                    objDistItem.FlagStatus = (int)objContactGroup.Flag.FlagStatus;
                 }
                 catch (Exception ex)
                 {
@@ -356,7 +356,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.Importance = (int)objContact.Importance;
+                    objDistItem.Importance = (int)objContactGroup.Importance;
                 }
                 catch (Exception ex)
                 {
@@ -365,7 +365,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.IPMClass = objContact.ItemClass;
+                    objDistItem.IPMClass = objContactGroup.ItemClass;
                 }
                 catch (Exception ex)
                 {
@@ -375,16 +375,16 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    if (objContact.Members != null)
+                    if (objContactGroup.Members != null)
                     {
                         // MemberCount counts every member, including those with neither an address
                         // nor a name. Such members are still added as empty entries, so the count
                         // matches the entries added unless one of them throws.
-                        objDistItem.MemberCount = objContact.Members.Count;
-                        if (objContact.Members.Count > 0)
+                        objDistItem.MemberCount = objContactGroup.Members.Count;
+                        if (objContactGroup.Members.Count > 0)
                         {
                             objDistItem.Members = new System.Collections.ArrayList();
-                            foreach (GroupMember objGroupMem in objContact.Members)
+                            foreach (GroupMember objGroupMem in objContactGroup.Members)
                             {
                                 try
                                 {
@@ -418,7 +418,7 @@ namespace TORTEZA.Office365Reader
                 }
                 try
                 {
-                    objDistItem.CC = objContact.DisplayCc;
+                    objDistItem.CC = objContactGroup.DisplayCc;
                 }
                 catch (Exception ex)
                 {
@@ -429,13 +429,13 @@ namespace TORTEZA.Office365Reader
                 {
                     // To takes InReplyTo when one is present and falls back to DisplayTo
                     // otherwise.
-                    if (objContact.InReplyTo != null)
+                    if (objContactGroup.InReplyTo != null)
                     {
-                        objDistItem.To = objContact.InReplyTo;
+                        objDistItem.To = objContactGroup.InReplyTo;
                     }
                     else
                     {
-                        objDistItem.To = objContact.DisplayTo;
+                        objDistItem.To = objContactGroup.DisplayTo;
                     }
                 }
                 catch (Exception ex)
@@ -445,7 +445,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.ReceivedTime = objContact.DateTimeReceived;
+                    objDistItem.ReceivedTime = objContactGroup.DateTimeReceived;
                 }
                 catch (Exception ex)
                 {
@@ -454,7 +454,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.Subject = objContact.Subject;
+                    objDistItem.Subject = objContactGroup.Subject;
                 }
                 catch (Exception ex)
                 {
@@ -463,7 +463,7 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    objDistItem.Size = objContact.Size;
+                    objDistItem.Size = objContactGroup.Size;
                 }
                 catch (Exception ex)
                 {
@@ -491,7 +491,7 @@ namespace TORTEZA.Office365Reader
 
                     // The item is reported by its server UniqueId, not by the Guid-based list ID
                     // made above.
-                    _eventO365ItemStatus(true, objContact.Id.UniqueId.ToString());
+                    _eventO365ItemStatus(true, objContactGroup.Id.UniqueId.ToString());
                 }
 
             }

@@ -693,32 +693,32 @@ namespace TORTEZA.Office365Reader
                             {
                                 appreccurance.RecurrenceEndDate = (DateTime)CalendarItem.Recurrence.EndDate;
                             }
-                            var dailyd = new Daily();
+                            var daily = new Daily();
                             try
                             {
-                                    var d = (Microsoft.Exchange.WebServices.Data.Recurrence.DailyPattern)CalendarItem.Recurrence;
-                                    if (d != null)
+                                    var dailyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.DailyPattern)CalendarItem.Recurrence;
+                                    if (dailyPattern != null)
                                     {
-                                        dailyd.Interval = d.Interval;
-                                        if (d.NumberOfOccurrences != null)
+                                        daily.Interval = dailyPattern.Interval;
+                                        if (dailyPattern.NumberOfOccurrences != null)
                                         {
-                                            dailyd.Occurrence = (int) d.NumberOfOccurrences;
+                                            daily.Occurrence = (int) dailyPattern.NumberOfOccurrences;
                                         }
                                         // The end kind is decided in priority order: an end date
                                         // first, then an occurrence count, and otherwise no end.
-                                        if (d.HasEnd && d.EndDate != null)
+                                        if (dailyPattern.HasEnd && dailyPattern.EndDate != null)
                                         {
-                                            dailyd.EndBy = true;
+                                            daily.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (d.NumberOfOccurrences != null)
+                                            if (dailyPattern.NumberOfOccurrences != null)
                                             {
-                                                dailyd.EndAfter = true;
+                                                daily.EndAfter = true;
                                             }
                                             else
                                             {
-                                                dailyd.NoEndDate = true;
+                                                daily.NoEndDate = true;
                                             }
                                         }
                                     }
@@ -728,7 +728,7 @@ namespace TORTEZA.Office365Reader
                             {
                             }
 
-                            appreccurance.DailyRecurrence = dailyd;
+                            appreccurance.DailyRecurrence = daily;
 
                             // RecurrenceType codes are daily 0, weekly 1, monthly 2 and yearly 3.
                             // Relative monthly and relative yearly share the codes of the plain
@@ -747,21 +747,21 @@ namespace TORTEZA.Office365Reader
                             var weekly = new Weekly();
                             try
                             {
-                                    var w = (Microsoft.Exchange.WebServices.Data.Recurrence.WeeklyPattern)CalendarItem.Recurrence;
-                                    if (w != null)
+                                    var weeklyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.WeeklyPattern)CalendarItem.Recurrence;
+                                    if (weeklyPattern != null)
                                     {
-                                        weekly.Interval = w.Interval;
-                                        if (w.NumberOfOccurrences != null)
+                                        weekly.Interval = weeklyPattern.Interval;
+                                        if (weeklyPattern.NumberOfOccurrences != null)
                                         {
-                                            weekly.Occurrence = (int) w.NumberOfOccurrences;
+                                            weekly.Occurrence = (int) weeklyPattern.NumberOfOccurrences;
                                         }
-                                        if (w.HasEnd && w.EndDate != null)
+                                        if (weeklyPattern.HasEnd && weeklyPattern.EndDate != null)
                                         {
                                             weekly.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (w.NumberOfOccurrences != null)
+                                            if (weeklyPattern.NumberOfOccurrences != null)
                                             {
                                                 weekly.EndAfter = true;
                                             }
@@ -770,14 +770,14 @@ namespace TORTEZA.Office365Reader
                                                 weekly.NoEndDate = true;
                                             }
                                         }
-                                        if (w.DaysOfTheWeek != null && w.DaysOfTheWeek.Count > 0)
+                                        if (weeklyPattern.DaysOfTheWeek != null && weeklyPattern.DaysOfTheWeek.Count > 0)
                                         {
-                                            foreach (DayOfTheWeek d in w.DaysOfTheWeek)
+                                            foreach (DayOfTheWeek day in weeklyPattern.DaysOfTheWeek)
                                             {
                                                 // The weekdays are stored as names separated by ';'
                                                 // with a trailing ';'. For example, Monday and
                                                 // Friday give "Monday;Friday;".
-                                                weekly.WeekDays += d.ToString() + ";";
+                                                weekly.WeekDays += day.ToString() + ";";
                                             }
                                         }
                                     }
@@ -802,21 +802,21 @@ namespace TORTEZA.Office365Reader
                             var monthly = new Monthly();
                             try
                             {
-                                    var m = (Microsoft.Exchange.WebServices.Data.Recurrence.MonthlyPattern)CalendarItem.Recurrence;
-                                    if (m != null)
+                                    var monthlyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.MonthlyPattern)CalendarItem.Recurrence;
+                                    if (monthlyPattern != null)
                                     {
-                                        monthly.Interval = m.Interval;
-                                        if (m.NumberOfOccurrences != null)
+                                        monthly.Interval = monthlyPattern.Interval;
+                                        if (monthlyPattern.NumberOfOccurrences != null)
                                         {
-                                            monthly.Occurrence = (int) m.NumberOfOccurrences;
+                                            monthly.Occurrence = (int) monthlyPattern.NumberOfOccurrences;
                                         }
-                                        if (m.HasEnd && m.EndDate != null)
+                                        if (monthlyPattern.HasEnd && monthlyPattern.EndDate != null)
                                         {
                                             monthly.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (m.NumberOfOccurrences != null)
+                                            if (monthlyPattern.NumberOfOccurrences != null)
                                             {
                                                 monthly.EndAfter = true;
                                             }
@@ -825,7 +825,7 @@ namespace TORTEZA.Office365Reader
                                                 monthly.NoEndDate = true;
                                             }
                                         }
-                                        monthly.DayOfMonth = m.DayOfMonth.ToString();
+                                        monthly.DayOfMonth = monthlyPattern.DayOfMonth.ToString();
                                         monthly.RecSubType = RecSubType.Day;
                                     }
                                 
@@ -849,21 +849,21 @@ namespace TORTEZA.Office365Reader
                             var monthlyr = new Monthly();
                             try
                             {
-                                    var m = (Microsoft.Exchange.WebServices.Data.Recurrence.RelativeMonthlyPattern)CalendarItem.Recurrence;
-                                    if (m != null)
+                                    var relativeMonthlyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.RelativeMonthlyPattern)CalendarItem.Recurrence;
+                                    if (relativeMonthlyPattern != null)
                                     {
-                                        monthlyr.Interval = m.Interval;
-                                        if (m.NumberOfOccurrences != null)
+                                        monthlyr.Interval = relativeMonthlyPattern.Interval;
+                                        if (relativeMonthlyPattern.NumberOfOccurrences != null)
                                         {
-                                            monthlyr.Occurrence = (int) m.NumberOfOccurrences;
+                                            monthlyr.Occurrence = (int) relativeMonthlyPattern.NumberOfOccurrences;
                                         }
-                                        if (m.HasEnd && m.EndDate != null)
+                                        if (relativeMonthlyPattern.HasEnd && relativeMonthlyPattern.EndDate != null)
                                         {
                                             monthlyr.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (m.NumberOfOccurrences != null)
+                                            if (relativeMonthlyPattern.NumberOfOccurrences != null)
                                             {
                                                 monthlyr.EndAfter = true;
                                             }
@@ -872,10 +872,10 @@ namespace TORTEZA.Office365Reader
                                                 monthlyr.NoEndDate = true;
                                             }
                                         }
-                                        monthlyr.Week_Day = m.DayOfTheWeek.ToString();
+                                        monthlyr.Week_Day = relativeMonthlyPattern.DayOfTheWeek.ToString();
                                         // This is the integer value of the week-of-month index
                                         // enum.
-                                        monthlyr.Week = (int)m.DayOfTheWeekIndex;
+                                        monthlyr.Week = (int)relativeMonthlyPattern.DayOfTheWeekIndex;
                                         monthlyr.RecSubType = RecSubType.Week_Day;
                                     }
                                 
@@ -900,20 +900,20 @@ namespace TORTEZA.Office365Reader
                             try
                             {
                                     // The yearly patterns copy no interval.
-                                    var y = (Microsoft.Exchange.WebServices.Data.Recurrence.YearlyPattern)CalendarItem.Recurrence;
-                                    if (y != null)
+                                    var yearlyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.YearlyPattern)CalendarItem.Recurrence;
+                                    if (yearlyPattern != null)
                                     {
-                                        if (y.NumberOfOccurrences != null)
+                                        if (yearlyPattern.NumberOfOccurrences != null)
                                         {
-                                            yearly.Occurrence = (int) y.NumberOfOccurrences;
+                                            yearly.Occurrence = (int) yearlyPattern.NumberOfOccurrences;
                                         }
-                                        if (y.HasEnd && y.EndDate != null)
+                                        if (yearlyPattern.HasEnd && yearlyPattern.EndDate != null)
                                         {
                                             yearly.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (y.NumberOfOccurrences != null)
+                                            if (yearlyPattern.NumberOfOccurrences != null)
                                             {
                                                 yearly.EndAfter = true;
                                             }
@@ -922,8 +922,8 @@ namespace TORTEZA.Office365Reader
                                                 yearly.NoEndDate = true;
                                             }
                                         }
-                                        yearly.DayOfMonth = y.DayOfMonth.ToString();
-                                        yearly.MonthOfYearEnum = y.Month;
+                                        yearly.DayOfMonth = yearlyPattern.DayOfMonth.ToString();
+                                        yearly.MonthOfYearEnum = yearlyPattern.Month;
                                         yearly.RecSubType = RecSubType.Day;
                                     }
                                 
@@ -947,20 +947,20 @@ namespace TORTEZA.Office365Reader
                             var yearlyr = new Yearly();
                             try
                             {
-                                    var y = (Microsoft.Exchange.WebServices.Data.Recurrence.RelativeYearlyPattern)CalendarItem.Recurrence;
-                                    if (y != null)
+                                    var relativeYearlyPattern = (Microsoft.Exchange.WebServices.Data.Recurrence.RelativeYearlyPattern)CalendarItem.Recurrence;
+                                    if (relativeYearlyPattern != null)
                                     {
-                                        if (y.NumberOfOccurrences != null)
+                                        if (relativeYearlyPattern.NumberOfOccurrences != null)
                                         {
-                                            yearlyr.Occurrence = (int) y.NumberOfOccurrences;
+                                            yearlyr.Occurrence = (int) relativeYearlyPattern.NumberOfOccurrences;
                                         }
-                                        if (y.HasEnd && y.EndDate != null)
+                                        if (relativeYearlyPattern.HasEnd && relativeYearlyPattern.EndDate != null)
                                         {
                                             yearlyr.EndBy = true;
                                         }
                                         else
                                         {
-                                            if (y.NumberOfOccurrences != null)
+                                            if (relativeYearlyPattern.NumberOfOccurrences != null)
                                             {
                                                 yearlyr.EndAfter = true;
                                             }
@@ -972,9 +972,9 @@ namespace TORTEZA.Office365Reader
                                         // The relative yearly day is converted through
                                         // getWeekDays. The relative monthly case instead stores
                                         // the day name as a string.
-                                        yearlyr.WeekDaysEnum = getWeekDays(y.DayOfTheWeek);
-                                        yearlyr.WeekEnum = y.DayOfTheWeekIndex;
-                                        yearlyr.MonthOfYearEnum = y.Month;
+                                        yearlyr.WeekDaysEnum = getWeekDays(relativeYearlyPattern.DayOfTheWeek);
+                                        yearlyr.WeekEnum = relativeYearlyPattern.DayOfTheWeekIndex;
+                                        yearlyr.MonthOfYearEnum = relativeYearlyPattern.Month;
                                         yearlyr.RecSubType = RecSubType.Week_Day;
                                     }
                                 
@@ -1052,13 +1052,13 @@ namespace TORTEZA.Office365Reader
 
                                 // This object is filled in but never used. saveattachment is
                                 // called directly with the same values.
-                                TheradAttachmentData trd = new TheradAttachmentData();
-                                trd.attachmentName = att.Name;
-                                trd.tmppath = m_DestinationTempPath;
-                                trd.objFileAttach = fileAtt;
-                                trd.objAttachID = attid;
-                                trd.attachment = attachment;
-                                trd.username = p_username;
+                                TheradAttachmentData attachmentData = new TheradAttachmentData();
+                                attachmentData.attachmentName = att.Name;
+                                attachmentData.tmppath = m_DestinationTempPath;
+                                attachmentData.objFileAttach = fileAtt;
+                                attachmentData.objAttachID = attid;
+                                attachmentData.attachment = attachment;
+                                attachmentData.username = p_username;
 
                                 string attachFileName = null;
                                 saveattachment(att.Name, m_DestinationTempPath, fileAtt, attid, attachment, p_username, ref attachFileName);

@@ -465,12 +465,12 @@ namespace TORTEZA.Office365Reader
 
                                         if (objWeeklyPattern.DaysOfTheWeek != null && objWeeklyPattern.DaysOfTheWeek.Count > 0)
                                         {
-                                            foreach (Exch.DayOfTheWeek strDayOfWeek in objWeeklyPattern.DaysOfTheWeek)
+                                            foreach (Exch.DayOfTheWeek dayOfWeek in objWeeklyPattern.DaysOfTheWeek)
                                             {
                                                 // The weekday names are joined with the trailing ';'
                                                 // kept. For example, Monday and Wednesday give
                                                 // "Monday;Wednesday;".
-                                                objWeekly.WeekDays += strDayOfWeek.ToString() + ";";
+                                                objWeekly.WeekDays += dayOfWeek.ToString() + ";";
                                             }
                                         }
                                     }

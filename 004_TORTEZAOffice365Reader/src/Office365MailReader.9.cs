@@ -233,7 +233,7 @@ namespace TORTEZA.Office365Reader
 
             Microsoft.Exchange.WebServices.Data.Folder objRootFolder = null;
 
-            string strFolderID = null;
+            string strParentFolderID = null;
             string strFolderName = null;
             string strFolderNameWithCommon = null;
             string strFolderPath = null;
@@ -363,19 +363,19 @@ namespace TORTEZA.Office365Reader
                             // reported again.
                             if (m_UserList[m_objMailbox.m_strMailboxName].FolderList.ContainsKey(objRootFolder.Id.ToString()) == false)
                             {
-                                string Application = this.m_GUID.ToString();
+                                string strReaderID = this.m_GUID.ToString();
                                 string MailboxID = m_objMailbox.m_objMailboxID.m_strMailboxID;
                                 Guid FolderGUID = Guid.NewGuid();
-                                objFolderId = new TORTEZA.SysMessagingItems.FolderID(Application, MailboxID, FolderGUID.ToString());
+                                objFolderId = new TORTEZA.SysMessagingItems.FolderID(strReaderID, MailboxID, FolderGUID.ToString());
 
-                                strFolderID = m_objMailbox.m_objMailboxID.m_strMailboxID;
+                                strParentFolderID = m_objMailbox.m_objMailboxID.m_strMailboxID;
                                 strFolderName = objRootFolder.DisplayName;
                                 strFolderNameWithCommon = objRootFolder.DisplayName;
                                 strFolderPath = "\\\\" + m_objMailbox.m_strMailboxName + "\\" + objRootFolder.DisplayName + "\\";
 
-                                if (objFolderId != null && !string.IsNullOrEmpty(strFolderID) && !string.IsNullOrEmpty(strFolderName))
+                                if (objFolderId != null && !string.IsNullOrEmpty(strParentFolderID) && !string.IsNullOrEmpty(strFolderName))
                                 {
-                                    TORTEZA.SysMessagingItems.Folder FolderObj = new TORTEZA.SysMessagingItems.Folder(objFolderId, this.m_AdminUser, strFolderID, strFolderName);
+                                    TORTEZA.SysMessagingItems.Folder FolderObj = new TORTEZA.SysMessagingItems.Folder(objFolderId, this.m_AdminUser, strParentFolderID, strFolderName);
                                     FolderObj.m_folderPath = strFolderPath;
 
                                     objFolderEntry = new FolderEntry();

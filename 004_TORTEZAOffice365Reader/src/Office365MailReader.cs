@@ -197,7 +197,7 @@ namespace TORTEZA.Office365Reader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GenerateReaderAndMailboxId(string p_O365UserID)
         {
-            SysMessagingItems.MailboxID o = null;
+            SysMessagingItems.MailboxID objMailboxID = null;
             try
             {
                 // With an empty user id or no admin password, the method returns and m_objMailbox
@@ -210,13 +210,13 @@ namespace TORTEZA.Office365Reader
                 {
                     return;
                 }
-                o = new SysMessagingItems.MailboxID(m_GUID.ToString(), Guid.NewGuid().ToString());
-                m_objMailbox = new SysMessagingItems.Mailbox(o, p_O365UserID);
+                objMailboxID = new SysMessagingItems.MailboxID(m_GUID.ToString(), Guid.NewGuid().ToString());
+                m_objMailbox = new SysMessagingItems.Mailbox(objMailboxID, p_O365UserID);
             }
-            catch (Exception p)
+            catch (Exception ex)
             {
-                ExceptionLogger.logError("Class-> " + m_ClassName + "->GenerateReaderAndMailboxId()", p);
-                ExceptionLogger.logError("Stack Trace :: " + p.StackTrace);
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->GenerateReaderAndMailboxId()", ex);
+                ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace);
             }
         }
 
@@ -269,10 +269,10 @@ namespace TORTEZA.Office365Reader
                 }
                 return m_isLogin = false;
             }
-            catch (Exception o)
+            catch (Exception ex)
             {
-                ExceptionLogger.logError("Class-> " + m_ClassName + "->AuthenticateUser()", o);
-                ExceptionLogger.logError("Stack Trace :: " + o.StackTrace);
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->AuthenticateUser()", ex);
+                ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace);
                 return false;
             }
         }
@@ -282,12 +282,12 @@ namespace TORTEZA.Office365Reader
         {
             // Stays false unless both folder binds fail. A false return tells AuthenticateUser to
             // stop trying older versions.
-            var o = false;
+            var tryOlderVersion = false;
             p_result = false;
             try
             {
                 // AuthenticateUserOfGivenVersion catches its own exceptions and returns false. A
-                // rejected login therefore reaches the caller as p_result false with o false, and
+                // rejected login therefore reaches the caller as p_result false with tryOlderVersion false, and
                 // the chain stops there.
                 p_result = AuthenticateUserOfGivenVersion(p_version);
                 if (p_result && m_objExchangeService != null)
@@ -298,75 +298,75 @@ namespace TORTEZA.Office365Reader
                     Folder.Bind(m_objExchangeService, WellKnownFolderName.MsgFolderRoot);
                 }
             }
-            catch (Exception p)
+            catch (Exception ex)
             {
-                ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication() :: ", p);
-                ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication()Stack Trace :: " + p.StackTrace);
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication() :: ", ex);
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication()Stack Trace :: " + ex.StackTrace);
                 try
                 {
                     // This is a second probe against the plain root folder. If it succeeds, the
-                    // connection works for this version and the search stops. If it fails, o
+                    // connection works for this version and the search stops. If it fails, tryOlderVersion
                     // becomes true and an older version is tried.
                     Folder.Bind(m_objExchangeService, WellKnownFolderName.Root);
-                    o = false;
+                    tryOlderVersion = false;
                 }
-                catch (Exception q)
+                catch (Exception exRoot)
                 {
-                    ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication() ::====WellKnownFolderName.Root==== ", q);
-                    ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication()Stack Trace :: " + q.StackTrace);
-                    o = true;
+                    ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication() ::====WellKnownFolderName.Root==== ", exRoot);
+                    ExceptionLogger.logError("Class-> " + m_ClassName + "->tryAuthentication()Stack Trace :: " + exRoot.StackTrace);
+                    tryOlderVersion = true;
                 }
             }
-            return o;
+            return tryOlderVersion;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AuthenticateUser()
         {
-            var o = false;
-            var p = false;
+            var isLoggedIn = false;
+            var tryOlderVersion = false;
             try
             {
                 // Versions are tried from newest to oldest. tryAuthentication returns true only
                 // when neither the message root nor the root folder could be bound, which means
-                // "try the next version". Any other outcome stops the chain, and o keeps the login
+                // "try the next version". Any other outcome stops the chain, and isLoggedIn keeps the login
                 // result of the last version tried.
-                p = tryAuthentication(Office365Engine.ExchangeServerVersion.Exchange2013, out o);
-                if (p)
+                tryOlderVersion = tryAuthentication(Office365Engine.ExchangeServerVersion.Exchange2013, out isLoggedIn);
+                if (tryOlderVersion)
                 {
                     ExceptionLogger.logError(":::::::::Authenticating with ExchangeServerVersion.Exchange2010_SP2::::::::");
-                    p = tryAuthentication(Office365Engine.ExchangeServerVersion.Exchange2010_SP2, out o);
-                    if (p)
+                    tryOlderVersion = tryAuthentication(Office365Engine.ExchangeServerVersion.Exchange2010_SP2, out isLoggedIn);
+                    if (tryOlderVersion)
                     {
                         ExceptionLogger.logError(":::::::::Authenticating with ExchangeServerVersion.Exchange2010_SP1::::::::");
-                        p = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2010SP1, out o);
-                        if (p)
+                        tryOlderVersion = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2010SP1, out isLoggedIn);
+                        if (tryOlderVersion)
                         {
                             ExceptionLogger.logError(":::::::::Authenticating with ExchangeServerVersion.Exchange2010::::::::");
-                            p = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2010, out o);
+                            tryOlderVersion = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2010, out isLoggedIn);
                         }
-                        // This check runs on p after the EXCHANGE2010 attempt. 2007 SP1 is reached
+                        // This check runs on tryOlderVersion after the EXCHANGE2010 attempt. 2007 SP1 is reached
                         // only when every newer version failed both binds.
-                        if (p)
+                        if (tryOlderVersion)
                         {
                             ExceptionLogger.logError(":::::::::Authenticating with ExchangeServerVersion.EXCHANGE2007SP1::::::::");
-                            p = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2007SP1, out o);
+                            tryOlderVersion = tryAuthentication(Office365Engine.ExchangeServerVersion.EXCHANGE2007SP1, out isLoggedIn);
                         }
                     }
                 }
             }
-            catch (ServiceVersionException q)
+            catch (ServiceVersionException ex)
             {
-                ExceptionLogger.logError("Class-> " + m_ClassName, q);
+                ExceptionLogger.logError("Class-> " + m_ClassName, ex);
             }
-            // o reports whether the last login attempt succeeded, not which version was kept.
+            // isLoggedIn reports whether the last login attempt succeeded, not which version was kept.
             // m_objExchangeService holds the service from the last successful Authenticate call.
-            if (!o)
+            if (!isLoggedIn)
             {
                 ExceptionLogger.logError("Class-> " + m_ClassName +
                                          " :::: Final authentication failed.tried all exchange versions.");
             }
-            return o;
+            return isLoggedIn;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -382,10 +382,10 @@ namespace TORTEZA.Office365Reader
                     m_userNotFoundList.Add(office365UserId);
                 }
             }
-            catch (Exception o)
+            catch (Exception ex)
             {
-                ExceptionLogger.logError("Class-> " + m_ClassName + "->m_ObjOffice365Engine_UserNotFoundEvent()", o);
-                ExceptionLogger.logError("Stack Trace :: " + o.StackTrace);
+                ExceptionLogger.logError("Class-> " + m_ClassName + "->m_ObjOffice365Engine_UserNotFoundEvent()", ex);
+                ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace);
             }
         }
 
@@ -399,11 +399,11 @@ namespace TORTEZA.Office365Reader
                     m_wrongUserPasswordList.Add(office365UserId);
                 }
             }
-            catch (Exception o)
+            catch (Exception ex)
             {
                 ExceptionLogger.logError("Class-> " + m_ClassName + "->m_ObjOffice365Engine_InvalidCredentialsEvent()",
-                    o);
-                ExceptionLogger.logError("Stack Trace :: " + o.StackTrace);
+                    ex);
+                ExceptionLogger.logError("Stack Trace :: " + ex.StackTrace);
             }
         }
     }
