@@ -234,7 +234,6 @@ namespace TORTEZA.Office365Reader
 
 
                
-            o365Appointment = null;
             o365Appointment = new AppointmentItem();
             // A new GUID is generated on every call, so reading the same item twice yields two
             // different AppointmentIDs. Attachment IDs below are built from this ID.
@@ -295,9 +294,8 @@ namespace TORTEZA.Office365Reader
 
             try
             {
-                // Reading the value first makes a property that was never loaded throw before
-                // anything is assigned, so the field keeps its default.
-                TimeSpan trySpan = _appointment.Duration;
+                // A property that was never loaded throws before anything is assigned, so the
+                // field keeps its default.
                 // TotalMinutes includes days, and Convert.ToInt32 rounds to the nearest integer,
                 // with halves going to even. For example, 90.5 minutes gives 90, and 1 day 2:30
                 // gives 1590.
@@ -313,9 +311,8 @@ namespace TORTEZA.Office365Reader
             catch (System.Exception) { }
             try
             {
-                // The read-first pattern again: if AppointmentReplyTime was not loaded, the getter
-                // throws here and ReplyTime stays unset.
-                DateTime dt = _appointment.AppointmentReplyTime;
+                // If AppointmentReplyTime was not loaded, the getter throws here and ReplyTime
+                // stays unset.
                 o365Appointment.ReplyTime = _appointment.AppointmentReplyTime;
             }
             catch (System.Exception) { }
@@ -323,7 +320,6 @@ namespace TORTEZA.Office365Reader
 
             try
             {
-                DateTime dt = _appointment.Flag.DueDate;
                 if (_appointment.Flag.DueDate != DateTime.MinValue)
                 { o365Appointment.FlagDueBy = _appointment.Flag.DueDate; }
             }
@@ -333,16 +329,14 @@ namespace TORTEZA.Office365Reader
             
             try
             {
-                ItemFlagStatus fl = _appointment.Flag.FlagStatus;
                 // GetHashCode on an enum returns its underlying integer value, so FlagStatus holds
                 // the numeric ItemFlagStatus value.
-                o365Appointment.FlagStatus = fl.GetHashCode();
+                o365Appointment.FlagStatus = _appointment.Flag.FlagStatus.GetHashCode();
             }
             catch (System.Exception) { }
 
             try
             {
-                Boolean value = _appointment.IsAllDayEvent;
                 o365Appointment.AllDayEvent = _appointment.IsAllDayEvent;
             }
             catch (System.Exception) { }
@@ -387,9 +381,7 @@ namespace TORTEZA.Office365Reader
 
             try
             {
-                // The discarded call exists only to touch LegacyFreeBusyStatus, so an unloaded
-                // property throws before BusyStatus is written.
-                _appointment.LegacyFreeBusyStatus.GetHashCode();
+                // An unloaded LegacyFreeBusyStatus throws before BusyStatus is written.
                 o365Appointment.BusyStatus = (int)_appointment.LegacyFreeBusyStatus;
             }
             catch (System.Exception) { }
@@ -535,14 +527,12 @@ namespace TORTEZA.Office365Reader
             catch (System.Exception) { }
             try
             {
-                DateTime dt = _appointment.Start;
                 o365Appointment.Start = _appointment.Start;
             }
             catch (System.Exception) { }
 
             try
             {
-                DateTime dt = _appointment.End;
                 o365Appointment.End = _appointment.End;
             }
             catch (System.Exception) { }
@@ -941,10 +931,9 @@ namespace TORTEZA.Office365Reader
                                 }
                                 catch (Exception) { }
 
-                                FileAttachment objFileAttach = null;
 
 
-                                objFileAttach = attachment as FileAttachment;
+                                FileAttachment objFileAttach = attachment as FileAttachment;
 
                                 objAttachment.Attachment_ID = objAttachID;
 
@@ -1046,8 +1035,6 @@ namespace TORTEZA.Office365Reader
             MailManipulator objMailManipulator = null;
             PropertySet emailSet = null;
             MailID objMailID = null;
-            PropertySet tempset1 = null;
-            PropertySet tempset2 = null;
             try
             {
                 #region retrieve/read a MAIL item from MS Exchange Folder
@@ -1139,7 +1126,6 @@ namespace TORTEZA.Office365Reader
                     { return false; }
                 }
 
-                objEmailMessageValue = null;
                 objEmailMessageValue = new Mail();
                 objMailID = new MailID(folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID, Guid.NewGuid().ToString());
 
@@ -1690,8 +1676,6 @@ namespace TORTEZA.Office365Reader
                 folderId = null;
                 p_FolderPath = null;
                 p_username = null;
-                tempset1 = null;
-                tempset2 = null;
             }
 
             return isUpdate;
@@ -1894,10 +1878,9 @@ namespace TORTEZA.Office365Reader
                                         }
                                     }
                                     catch (Exception) { } 
-                                    FileAttachment objFileAttach = null;
 
 
-                                    objFileAttach = attachment as FileAttachment;
+                                    FileAttachment objFileAttach = attachment as FileAttachment;
 
                                     objAttachment.Attachment_ID = objAttachID;
 
@@ -2075,7 +2058,7 @@ namespace TORTEZA.Office365Reader
                     {
                         // MemberCount counts all members, including ones with neither an address
                         // nor a name, which are still added as empty entries.
-                        tempcontactGroup.MemberCount = (int)contactGroup.Members.Count;
+                        tempcontactGroup.MemberCount = contactGroup.Members.Count;
                         if (contactGroup.Members.Count > 0)
                         {
 
@@ -2285,7 +2268,6 @@ namespace TORTEZA.Office365Reader
                 }
 
                 #region Attachments
-                tempcontact = null;
                 tempcontact = new ContactItem();
                 ContactID objContactId = new ContactID( folderId.m_objMailboxId.m_strReaderID, folderId.m_objMailboxId.m_strMailboxID, folderId.m_strFolderID,Guid.NewGuid().ToString());
 
@@ -2328,10 +2310,9 @@ namespace TORTEZA.Office365Reader
                                     }
                                 }
                                 catch (Exception) { } 
-                                FileAttachment objFileAttach = null;
 
 
-                                objFileAttach = attachment as FileAttachment;
+                                FileAttachment objFileAttach = attachment as FileAttachment;
 
                                 objAttachment.Attachment_ID = objAttachID;
 
@@ -3647,10 +3628,9 @@ namespace TORTEZA.Office365Reader
                                     }
                                 }
                                 catch (Exception) { }
-                                FileAttachment objFileAttach = null;
 
 
-                                objFileAttach = attachment as FileAttachment;
+                                FileAttachment objFileAttach = attachment as FileAttachment;
                                 objAttachment.Attachment_ID = objAttachID;
 
 

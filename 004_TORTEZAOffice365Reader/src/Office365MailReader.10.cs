@@ -447,8 +447,7 @@ namespace TORTEZA.Office365Reader
         #region interface functions
         bool IReader.DeSerialize(string p_strDeSerialiseFilePath)
         {
-            bool boolRetVal = this.DeSerialize(p_strDeSerialiseFilePath);
-            return boolRetVal;
+            return this.DeSerialize(p_strDeSerialiseFilePath);
         }
 
         TORTEZA.SysMessagingItems.Attachment IReader.GetAttachment(AttachmentID p_objAttachmentID)

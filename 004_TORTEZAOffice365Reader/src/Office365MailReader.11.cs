@@ -50,7 +50,6 @@ namespace TORTEZA.Office365Reader
                             // finished, and it also skips a user listed twice.
                             if (m_O365CompltedUsersList.Contains(o365User))
                                 continue;
-                            isConnect = false;
                             m_UserName = o365User;
                             isConnect = ConnectToO365UserMailbox(o365User);
 
@@ -348,8 +347,7 @@ namespace TORTEZA.Office365Reader
         [MethodImpl(MethodImplOptions.NoInlining)]
         bool IReader.Serialize(String p_strSerialiseFilePath)
         {
-            bool isSuccess = Serialize(p_strSerialiseFilePath);
-            return isSuccess;
+            return Serialize(p_strSerialiseFilePath);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

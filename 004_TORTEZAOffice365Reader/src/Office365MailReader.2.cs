@@ -32,7 +32,6 @@ namespace TORTEZA.Office365Reader
         {
             FolderView objview = null;
             Folder currfold = null;
-            FindFoldersResults fres = null;
 
 
             ItemView iview = null;
@@ -68,7 +67,6 @@ namespace TORTEZA.Office365Reader
                 bool MorefoldersAvailable = true;
                 List<Folder> lstFolders = new List<Folder>();
                 currfold = p_objFolder;
-                fres = null;
                 if (m_IsDemo && m_IsAllDemoLimitCompleted)
                 {
                     return;
@@ -91,9 +89,8 @@ namespace TORTEZA.Office365Reader
                             fresInner = currfold.FindFolders(objview);
                             if (fresInner != null)
                             {
-                                // fres keeps the last page that came back non-null. The folders
-                                // of every page are gathered in lstFolders and walked below.
-                                fres = fresInner;
+                                // The folders of every page are gathered in lstFolders and
+                                // walked below.
                                 lstFolders.AddRange(fresInner);
                             }
                             MorefoldersAvailable = fresInner.MoreAvailable;
@@ -703,22 +700,20 @@ namespace TORTEZA.Office365Reader
                             ToLassThanDateTime = TaskSchema.StartDate;
                             if (DateTime.MinValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskFrom && DateTime.MaxValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskFrom && DateTime.MinValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskTo && DateTime.MaxValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskTo)
                             {
-                                DateTime ldtfrom = Convert.ToDateTime(m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskFrom.Date);
+                                DateTime ldtfrom = m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskFrom.Date;
 
                                 DateTime ldtto = m_downloadParams.m_objGetParams.ObjectFilter.ObjDateTaskTo.Date;
                                 // The upper bound is the start of the day after the "to" date,
                                 // used with less-than. For example, a "to" date of 10 March
                                 // includes everything before 11 March 00:00.
-                                DateTime ldto = Convert.ToDateTime(ldtto.AddDays(1));
+                                DateTime ldto = ldtto.AddDays(1);
 
 
-                                SearchFilter.SearchFilterCollection depFilterColl = null;
                                 SearchFilter.IsGreaterThanOrEqualTo objDateGreaterFrom = new SearchFilter.IsGreaterThanOrEqualTo(ToGreaterThanOrEqualDateTime, ldtfrom);
                                 SearchFilter.IsLessThan objDateLesserTo = new SearchFilter.IsLessThan(ToLassThanDateTime, ldto);
-                                depFilterColl = new SearchFilter.SearchFilterCollection(
+                                filterCollection = new SearchFilter.SearchFilterCollection(
                                               LogicalOperator.And,
                                               new SearchFilter[] { objDateGreaterFrom, objDateLesserTo });
-                                filterCollection = depFilterColl;
                                 p_ApplyDateFilter = true;
                             }
                             break;
@@ -728,17 +723,15 @@ namespace TORTEZA.Office365Reader
                             ToLassThanDateTime = AppointmentSchema.Start;
                             if (DateTime.MinValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalFrom && DateTime.MaxValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalFrom && DateTime.MinValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalTo && DateTime.MaxValue != m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalTo)
                             {
-                                DateTime ldtfrom = Convert.ToDateTime(m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalFrom.Date);
+                                DateTime ldtfrom = m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalFrom.Date;
                                 DateTime ldtto = m_downloadParams.m_objGetParams.ObjectFilter.ObjDateCalTo.Date;
-                                DateTime ldto = Convert.ToDateTime(ldtto.AddDays(1));
-                                SearchFilter.SearchFilterCollection depFilterColl = null;
+                                DateTime ldto = ldtto.AddDays(1);
                                 SearchFilter.IsGreaterThanOrEqualTo objDateGreaterFrom = new SearchFilter.IsGreaterThanOrEqualTo(ToGreaterThanOrEqualDateTime, ldtfrom);
                                 SearchFilter.IsLessThan objDateLesserTo = new SearchFilter.IsLessThan(ToLassThanDateTime, ldto);
-                                depFilterColl = new SearchFilter.SearchFilterCollection(
+                                filterCollection = new SearchFilter.SearchFilterCollection(
                                               LogicalOperator.And,
                                               new SearchFilter[] { objDateGreaterFrom, objDateLesserTo });
 
-                                filterCollection = depFilterColl;
                                 p_ApplyDateFilter = true;
                             }
                             break;

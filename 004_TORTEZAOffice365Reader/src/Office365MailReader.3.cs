@@ -202,7 +202,6 @@ namespace TORTEZA.Office365Reader
                 Exch.SearchFilter.SearchFilterCollection objfilter = new Exch.SearchFilter.SearchFilterCollection(Exch.LogicalOperator.And);
                 Exch.SearchFilter isGreater_than_filter_by_ReceiveDate = null;
                 Exch.SearchFilter isLess_than_filter_by_ReceiveDate = null;
-                objfilter = new Exch.SearchFilter.SearchFilterCollection(Microsoft.Exchange.WebServices.Data.LogicalOperator.And);
                 if (m_downloadParams != null && !string.IsNullOrEmpty(m_downloadParams.FromFilterDate) && !string.IsNullOrEmpty(m_downloadParams.ToFilterDate) && (DateTime.MinValue.ToString() != m_downloadParams.FromFilterDate
                 && (DateTime.MaxValue.ToString() != m_downloadParams.FromFilterDate
                 && (DateTime.MinValue.ToString() != m_downloadParams.ToFilterDate
@@ -337,7 +336,7 @@ namespace TORTEZA.Office365Reader
                     // The percentage rounds to the nearest whole number. For example, 3 of 7
                     // folders gives 42.86, which becomes 43. Nothing is reported while no folder
                     // has completed.
-                    int percentage = Convert.ToInt32(((float)m_FolderCompltedCNT / m_Foldercount) * 100);
+                    int percentage = Convert.ToInt32((m_FolderCompltedCNT / m_Foldercount) * 100);
 
                     if (updatePercentageHandler != null)
                         updatePercentageHandler(percentage);

@@ -129,13 +129,12 @@ namespace TORTEZA.Office365Reader
                 catch (ServerBusyException exBusy)
                 {
                     // The wait follows the server's back-off hint, and the load is retried once.
-                    // With no hint (zero), no retry is made. The cast to int truncates hints above
-                    // int.MaxValue milliseconds. A failure of this retry is not caught here and
-                    // reaches the outer catch, so the method returns false.
-                    if (exBusy.BackOffMilliseconds > 0L)
+                    // With no hint (zero), no retry is made. A failure of this retry is not caught
+                    // here and reaches the outer catch, so the method returns false.
+                    if (exBusy.BackOffMilliseconds > 0)
                     {
                         ExceptionLogger.logError("Class-> " + this.m_ClassName + "->retriveO365MailValues : " + exBusy.BackOffMilliseconds.ToString(), null);
-                        Thread.Sleep((int)exBusy.BackOffMilliseconds);
+                        Thread.Sleep(exBusy.BackOffMilliseconds);
                         message.Load(properties);
                     }
                 }
@@ -151,7 +150,6 @@ namespace TORTEZA.Office365Reader
                         return false;
                     }
                 }
-                item = null;
                 item = new Mail();
                 // A fresh GUID becomes the mail ID on every call. Reading the same message twice
                 // therefore gives two distinct IDs, and the attachment IDs below are tied to this
@@ -655,11 +653,11 @@ namespace TORTEZA.Office365Reader
             finally
             {
                 // The record is disposed after the handler returns, so the handler has to finish
-                // with it, or copy what it needs, during the call. When item is null the cast
+                // with it, or copy what it needs, during the call. When item is null the call
                 // throws and the empty catch absorbs it.
                 try
                 {
-                    ((IDisposable)item).Dispose();
+                    item.Dispose();
                 }
                 catch (Exception) { }
                 item = null;

@@ -165,7 +165,6 @@ namespace TORTEZA.Office365Reader
                 #region Save Generic Properties
 
                 //Saving generic property 
-                obj_Con = null;
                 obj_Con = new ContactItem();
                 // The record's identity is a fresh GUID, not the server item id. Reading the same
                 // contact twice gives two different ContactIDs. The server id is stored separately
@@ -229,10 +228,9 @@ namespace TORTEZA.Office365Reader
 
                                 }
 
-                                FileAttachment objFile = null;
                                 // Item attachments are not FileAttachments, so objFile is null for
                                 // them. saveattachment receives null in that case.
-                                objFile = attach as FileAttachment;
+                                FileAttachment objFile = attach as FileAttachment;
 
                                 attachItem.Attachment_ID = id_attach;
 
@@ -604,7 +602,7 @@ namespace TORTEZA.Office365Reader
                 // Empty slots leave stray commas behind, and trimming removes them at both ends.
                 // For example, only slot 2 set gives ",x," before the trim and "x" after it. A
                 // comma left between two set slots stays.
-                try { obj_Con.IMAddress = obj_Con.IMAddress.Trim(',') as string; } catch { }
+                try { obj_Con.IMAddress = obj_Con.IMAddress.Trim(','); } catch { }
                 try { obj_Con.FileAs = o365Item.FileAs; } catch { }
                 try { obj_Con.Profession = o365Item.Profession; } catch { }
                 try { obj_Con.Spouse = o365Item.SpouseName; } catch { }
@@ -666,7 +664,7 @@ namespace TORTEZA.Office365Reader
                 {
                     if (o365Item.Categories != null && o365Item.Categories.Count > 0)
                     {
-                        string userCategories = (string)null;
+                        string userCategories = null;
 
                         foreach (string category in o365Item.Categories)
                         {

@@ -141,12 +141,11 @@ namespace TORTEZA.Office365Reader
                                     catch (Exception ex)
                                     {
                                     }
-                                    FileAttachment fileAttachment = null;
 
                                     // Attachments that are not file attachments, such as item
                                     // attachments, give null here, and that null is what
                                     // saveattachment receives.
-                                    fileAttachment = objAttachment as Microsoft.Exchange.WebServices.Data.FileAttachment;
+                                    FileAttachment fileAttachment = objAttachment as Microsoft.Exchange.WebServices.Data.FileAttachment;
 
                                     objAtt.Attachment_ID = objAttachmentID;
                                     TheradAttachmentData attachmentData = new TheradAttachmentData();

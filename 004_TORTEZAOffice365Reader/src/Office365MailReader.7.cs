@@ -199,7 +199,6 @@ namespace TORTEZA.Office365Reader
                     }
                 }
 
-                appitem = null;
                 appitem = new AppointmentItem();
                 // The last part of the ID is a new GUID on every call. Reading the same
                 // appointment twice therefore gives two distinct IDs.
@@ -243,7 +242,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    TimeSpan structDuration1 = CalendarItem.Duration;
                     // The duration is rounded to whole minutes. For example, 90.5 minutes becomes
                     // 90 and 90.6 becomes 91.
                     appitem.Duration = Convert.ToInt32(CalendarItem.Duration.TotalMinutes);
@@ -265,7 +263,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    DateTime dt = CalendarItem.AppointmentReplyTime;
                     appitem.ReplyTime = CalendarItem.AppointmentReplyTime;
                 }
                 catch (Exception)
@@ -274,7 +271,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    DateTime dtDue = p_obj_Item.Flag.DueDate;
                     if (p_obj_Item.Flag.DueDate != DateTime.MinValue)
                     {
                         appitem.FlagDueBy = p_obj_Item.Flag.DueDate;
@@ -286,9 +282,8 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    var FlagStatus = p_obj_Item.Flag.FlagStatus;
                     // The enum's hash code is stored, which is its underlying integer value.
-                    appitem.FlagStatus = FlagStatus.GetHashCode();
+                    appitem.FlagStatus = p_obj_Item.Flag.FlagStatus.GetHashCode();
                 }
                 catch (Exception)
                 {
@@ -296,7 +291,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    bool blnAll = CalendarItem.IsAllDayEvent;
                     appitem.AllDayEvent = CalendarItem.IsAllDayEvent;
                 }
                 catch (Exception)
@@ -356,7 +350,6 @@ namespace TORTEZA.Office365Reader
                 }
                 try
                 {
-                    var isReminderResponseRequired = CalendarItem.LegacyFreeBusyStatus;
                     // The free/busy status is stored as the raw integer of the EWS enum.
                     appitem.BusyStatus = (int) CalendarItem.LegacyFreeBusyStatus;
                 }
@@ -547,7 +540,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    DateTime dtStart = CalendarItem.Start;
                     appitem.Start = CalendarItem.Start;
 
                 }
@@ -557,7 +549,6 @@ namespace TORTEZA.Office365Reader
 
                 try
                 {
-                    DateTime dtEnd = CalendarItem.End;
                     appitem.End = CalendarItem.End;
 
                 }
@@ -1044,10 +1035,9 @@ namespace TORTEZA.Office365Reader
                                 {
                                 }
 
-                                FileAttachment fileAtt = null;
                                 // This is null for non-file attachments such as item attachments,
                                 // and that null value is passed to saveattachment.
-                                fileAtt = att as FileAttachment;
+                                FileAttachment fileAtt = att as FileAttachment;
                                 attachment.Attachment_ID = attid;
 
                                 // This object is filled in but never used. saveattachment is

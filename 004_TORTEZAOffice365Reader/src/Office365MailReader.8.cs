@@ -241,9 +241,7 @@ namespace TORTEZA.Office365Reader
                 #region Importance(Enum)
 
                 // Stores the numeric value of the service enum, not its name.
-                int importance = (int)objTask.Importance;
-
-                objTaskItem.Importance = importance;
+                objTaskItem.Importance = (int)objTask.Importance;
                 #endregion
 
                 #region Percent Complete
@@ -289,16 +287,10 @@ namespace TORTEZA.Office365Reader
 
                 #region Sensitivity
 
-                Exch.Sensitivity? sensitivity = objTask.Sensitivity;
-
-                // Casting the nullable value to int throws when it is null. That goes to the outer
-                // catch, and the task is not reported.
-                objTaskItem.Sensitivity = (int)sensitivity;
+                objTaskItem.Sensitivity = (int)objTask.Sensitivity;
                 #endregion
 
                 #region Status
-
-                Exch.TaskStatus? status = objTask.Status;
 
                 if (!string.IsNullOrEmpty(objTask.Status.ToString()))
                 {
@@ -709,10 +701,9 @@ namespace TORTEZA.Office365Reader
 
                             }
 
-                            Exch.FileAttachment objFileAttach  = null;
                             // Item attachments are not FileAttachment, so this is null for them.
                             // saveattachment receives that null.
-                            objFileAttach =  objLsAttach as Exch.FileAttachment;
+                            Exch.FileAttachment objFileAttach = objLsAttach as Exch.FileAttachment;
 
                             objAttach.Attachment_ID = objAttachId;
 

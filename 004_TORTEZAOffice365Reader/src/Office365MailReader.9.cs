@@ -159,7 +159,7 @@ namespace TORTEZA.Office365Reader
             {
                 try
                 {
-                    ((GenericMessageItem)p_obj).Dispose();
+                    p_obj.Dispose();
                 }
                 catch
                 {
@@ -235,7 +235,6 @@ namespace TORTEZA.Office365Reader
 
             string strParentFolderID = null;
             string strFolderName = null;
-            string strFolderNameWithCommon = null;
             string strFolderPath = null;
             MailBoxrEntry objMailBoxrEntry = null;
             FolderEntry objFolderEntry = null;
@@ -273,7 +272,7 @@ namespace TORTEZA.Office365Reader
                     // mailboxFoundHandler once, and then cached under the user id.
                     if (m_UserList.ContainsKey(p_O365UserID))
                     {
-                        m_objMailbox = (Mailbox)m_UserList[p_O365UserID].mailbox;
+                        m_objMailbox = m_UserList[p_O365UserID].mailbox;
                     }
                     else
                     {
@@ -370,7 +369,6 @@ namespace TORTEZA.Office365Reader
 
                                 strParentFolderID = m_objMailbox.m_objMailboxID.m_strMailboxID;
                                 strFolderName = objRootFolder.DisplayName;
-                                strFolderNameWithCommon = objRootFolder.DisplayName;
                                 strFolderPath = "\\\\" + m_objMailbox.m_strMailboxName + "\\" + objRootFolder.DisplayName + "\\";
 
                                 if (objFolderId != null && !string.IsNullOrEmpty(strParentFolderID) && !string.IsNullOrEmpty(strFolderName))
@@ -441,8 +439,6 @@ namespace TORTEZA.Office365Reader
 
             try
             {
-                Microsoft.Exchange.WebServices.Data.Folder objParentFolder = f_ParentFolder;
-
                 //Set the folderview
                 Microsoft.Exchange.WebServices.Data.FolderView objView = new Microsoft.Exchange.WebServices.Data.FolderView(int.MaxValue);
 
@@ -453,7 +449,7 @@ namespace TORTEZA.Office365Reader
 
                 // The view size of int.MaxValue asks for all direct subfolders in one call instead
                 // of paging.
-                Microsoft.Exchange.WebServices.Data.FindFoldersResults objSubFolders = objParentFolder.FindFolders(objView);
+                Microsoft.Exchange.WebServices.Data.FindFoldersResults objSubFolders = f_ParentFolder.FindFolders(objView);
 
 
                 foreach (Microsoft.Exchange.WebServices.Data.Folder objSubfolder in objSubFolders)
@@ -507,8 +503,7 @@ namespace TORTEZA.Office365Reader
             m_IsStop = false;
             try
             {
-                bool bSucceeded = false;
-                bSucceeded = AuthenticateUser();
+                bool bSucceeded = AuthenticateUser();
                 if (bSucceeded == true && m_O365UserList != null && m_O365UserList.Count > 0)
                 {
                     // The restart flag is set before reading so the folder count from the stopped
