@@ -671,7 +671,7 @@ namespace TORTEZA.Office365Reader
                             objO365Recurrence.DailyRecurrence = objDaily;
                             // RecurrenceType codes used here: 0 = daily, 1 = weekly, 2 = monthly
                             // (both absolute and relative), 3 = yearly (both kinds).
-                            o365Appointment.RecurrenceType = 0;
+                            o365Appointment.RecurrenceType = (int)RecType.Daily;
                         }
                         break;
                     case "WeeklyPattern":
@@ -716,7 +716,7 @@ namespace TORTEZA.Office365Reader
                             catch (System.Exception) { }
 
                             objO365Recurrence.WeeklyRecurrence = objO365Weekly;
-                            o365Appointment.RecurrenceType = 1;
+                            o365Appointment.RecurrenceType = (int)RecType.Weekly;
                         }
                         break;
                     case "MonthlyPattern":
@@ -756,7 +756,7 @@ namespace TORTEZA.Office365Reader
                             catch (System.Exception) { }
 
                             objO365Recurrence.MonthlyRecurrence = objMonthly;
-                            o365Appointment.RecurrenceType = 2;
+                            o365Appointment.RecurrenceType = (int)RecType.Monthly;
                         }
                         break;
                     case "RelativeMonthlyPattern":
@@ -795,7 +795,7 @@ namespace TORTEZA.Office365Reader
                             catch (System.Exception) { }
 
                             objO365Recurrence.MonthlyRecurrence = objMonthly;
-                            o365Appointment.RecurrenceType = 2;
+                            o365Appointment.RecurrenceType = (int)RecType.Monthly;
                         }
                         break;
                     case "YearlyPattern":
@@ -835,7 +835,7 @@ namespace TORTEZA.Office365Reader
                             catch (System.Exception) { }
 
                             objO365Recurrence.YearlyRecurrence = objYealy;
-                            o365Appointment.RecurrenceType = 3;
+                            o365Appointment.RecurrenceType = (int)RecType.Yearly;
                         }
                         break;
                     case "RelativeYearlyPattern":
@@ -875,7 +875,7 @@ namespace TORTEZA.Office365Reader
                             }
                             catch (System.Exception) { }
                             objO365Recurrence.YearlyRecurrence = objYearly;
-                            o365Appointment.RecurrenceType = 3;
+                            o365Appointment.RecurrenceType = (int)RecType.Yearly;
                         }
                         break;
                 }

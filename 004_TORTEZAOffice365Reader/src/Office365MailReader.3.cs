@@ -388,27 +388,27 @@ namespace TORTEZA.Office365Reader
                 {
                     case ErrorCode_Messages.DOWNLOAD_SUCESSFULL:
                         ErrorMsg = " Download completed successfully.";
-                        intErrorCode = 2;
+                        intErrorCode = (int)ErrorCode_Messages.DOWNLOAD_SUCESSFULL;
                         break;
                     case ErrorCode_Messages.USERNAME_PASSWORD_WRONG:
                         ErrorMsg = " Incorrect password or Username entered. Please try again.";
-                        intErrorCode = 4;
+                        intErrorCode = (int)ErrorCode_Messages.USERNAME_PASSWORD_WRONG;
                         break;
                     case ErrorCode_Messages.EXTRACTION_FORCESTOP:
                         ErrorMsg = " Downloading stopped forcefully.";
-                        intErrorCode = 5;
+                        intErrorCode = (int)ErrorCode_Messages.EXTRACTION_FORCESTOP;
                         break;
                     case ErrorCode_Messages.NETWORK_NOT_AVAILABLE:
                         ErrorMsg = " Network not available.";
-                        intErrorCode = 1;
+                        intErrorCode = (int)ErrorCode_Messages.NETWORK_NOT_AVAILABLE;
                         break;
                     case ErrorCode_Messages.NETWORK_DISCONNECTED_EXCPETION:
                         ErrorMsg = " Network disconnected.";
-                        intErrorCode = 3;
+                        intErrorCode = (int)ErrorCode_Messages.NETWORK_DISCONNECTED_EXCPETION;
                         break;
                     case ErrorCode_Messages.UNKNOWN_ERROR:
                         ErrorMsg = " Unknown error.";
-                        intErrorCode = 0;
+                        intErrorCode = (int)ErrorCode_Messages.UNKNOWN_ERROR;
                         break;
                 }
 

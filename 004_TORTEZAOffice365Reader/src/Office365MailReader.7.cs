@@ -724,7 +724,7 @@ namespace TORTEZA.Office365Reader
                             // RecurrenceType codes are daily 0, weekly 1, monthly 2 and yearly 3.
                             // Relative monthly and relative yearly share the codes of the plain
                             // forms.
-                            appitem.RecurrenceType = 0;
+                            appitem.RecurrenceType = (int)RecType.Daily;
 
                             break;
                         case "WeeklyPattern" :
@@ -780,7 +780,7 @@ namespace TORTEZA.Office365Reader
 
                             appreccurance.WeeklyRecurrence = weekly;
 
-                            appitem.RecurrenceType = 1;
+                            appitem.RecurrenceType = (int)RecType.Weekly;
                             break;
                         case "MonthlyPattern" :
                             appreccurance.RecurrencePattern = RecType.Month;
@@ -827,7 +827,7 @@ namespace TORTEZA.Office365Reader
 
                             appreccurance.MonthlyRecurrence = monthly;
 
-                            appitem.RecurrenceType = 2;
+                            appitem.RecurrenceType = (int)RecType.Monthly;
                             break;
                         case "RelativeMonthlyPattern" :
                             appreccurance.RecurrencePattern = RecType.Month;
@@ -877,7 +877,7 @@ namespace TORTEZA.Office365Reader
 
                             appreccurance.MonthlyRecurrence = monthlyr;
 
-                            appitem.RecurrenceType = 2;
+                            appitem.RecurrenceType = (int)RecType.Monthly;
                             break;
                         case "YearlyPattern" :
                             appreccurance.RecurrencePattern = RecType.Year;
@@ -925,7 +925,7 @@ namespace TORTEZA.Office365Reader
 
                             appreccurance.YearlyRecurrence = yearly;
 
-                            appitem.RecurrenceType = 3;
+                            appitem.RecurrenceType = (int)RecType.Yearly;
                             break;
                         case "RelativeYearlyPattern" :
                             appreccurance.RecurrencePattern = RecType.Year;
@@ -976,7 +976,7 @@ namespace TORTEZA.Office365Reader
 
                             appreccurance.YearlyRecurrence = yearlyr;
 
-                            appitem.RecurrenceType = 3;
+                            appitem.RecurrenceType = (int)RecType.Yearly;
                             break;
 
                     }
