@@ -14,7 +14,7 @@ using Folder = TORTEZA.SysMessagingItems.Folder;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// The reader (004) as the program drives it: made by Office365Factory with the reader key,
+    /// The reader (TORTEZAOffice365Reader) as the program drives it: made by Office365Factory with the reader key,
     /// scanning a mailbox of the stand-in in SELECTED_ITEMS mode behind the demo limits.
     /// </summary>
     public class ReaderTests
