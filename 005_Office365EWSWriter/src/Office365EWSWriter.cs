@@ -45,7 +45,7 @@ namespace Office365EWSWriter
         /// Tells AddItem which of the two m_objArrParams slots takes the next item: 0 picks slot 0,
         /// anything else picks slot 1.
         /// </summary>
-        private int m_intFlag;
+        private int m_intNextSlot;
          #region writer events
 
         public new event UserAuthentication eve_UserAuthentication;
@@ -155,9 +155,7 @@ namespace Office365EWSWriter
 
         public bool Serialize(string SerializeobjPath)
         {
-            string strMethodName = "Serialize";
-            bool isRetval = false;
-            return isRetval;
+            return false;
         }
         public bool DeSerialize(string SerializeobjPath)
         {
@@ -204,15 +202,15 @@ namespace Office365EWSWriter
                 if (!this.m_objOffice365Engine.isExportStopped)
                 {
                     TORTEZA.SysMessagingItems.GenericMessageItem objGenericMessageItem = p_objSerializeParams.GenericMessageItem;
-                    TORTEZA.SysMessagingItems.Folder pFolder = p_objSerializeParams.SysFolderObj;
-                    string ItemType;
+                    TORTEZA.SysMessagingItems.Folder objFolder = p_objSerializeParams.SysFolderObj;
+                    string strItemType;
                     try
                     {
                         // Item kinds are matched on the upper-cased full type name. Only Mail and
                         // AppointmentItem have a file written back, and only when their record
                         // holds its bytes; other items are requeued without one.
-                        ItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
-                        switch (ItemType)
+                        strItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
+                        switch (strItemType)
                         {
                             case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                                 // FileMode.Create overwrites any file still present at that path.
@@ -253,9 +251,9 @@ namespace Office365EWSWriter
                     }
                     // The item is requeued even when rewriting its file failed; that error is only
                     // logged.
-                    CreateParams p_objCreateParam = new CreateParams();
-                    p_objCreateParam.objGenericMsgItem = objGenericMessageItem;
-                    AddItem(pFolder,p_objCreateParam);                    
+                    CreateParams objCreateParams = new CreateParams();
+                    objCreateParams.objGenericMsgItem = objGenericMessageItem;
+                    AddItem(objFolder,objCreateParams);                    
                 }
             }
             catch (Exception ex)
@@ -375,7 +373,6 @@ namespace Office365EWSWriter
                 if (p_objFolder != null && p_objParams != null)
                 {
 
-                    CreateParams objParams = p_objParams;
                     // Each call raises the in-flight count. Once the count reaches
                     // m_MaxThreadCount, the caller takes its count back and blocks until a worker
                     // signals in its finally block, then tries again: a signal left by a worker
@@ -390,19 +387,19 @@ namespace Office365EWSWriter
                     // an earlier worker is still reading.
                     lock (this)
                     {
-                        if (m_intFlag == 0)
+                        if (m_intNextSlot == 0)
                         {
                             m_objArrParams[0].f_Folder = p_objFolder;
-                            m_objArrParams[0].f_objCreateParams = objParams;
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[0].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = objParams });
-                            m_intFlag = 1;
+                            m_objArrParams[0].f_objCreateParams = p_objParams;
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[0].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = p_objParams });
+                            m_intNextSlot = 1;
                         }
                         else
                         {
                             m_objArrParams[1].f_Folder = p_objFolder;
-                            m_objArrParams[1].f_objCreateParams = objParams;
-                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[1].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = objParams });
-                            m_intFlag = 0;
+                            m_objArrParams[1].f_objCreateParams = p_objParams;
+                            ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadPoolCallBack), new ThreadParams { f_objExchangeService = m_objArrParams[1].f_objExchangeService, f_Folder = p_objFolder, f_objCreateParams = p_objParams });
+                            m_intNextSlot = 0;
                         }
                     }
                 }
@@ -422,7 +419,7 @@ namespace Office365EWSWriter
         {
             string strMethodName = "ThreadPoolCallBack";
             ThreadParams objThreadPrm = (ThreadParams)p_objThreadParams;
-            bool Status = false;
+            bool isSaved = false;
             try
             {
                 // A null id, meaning the path has no cache entry, skips the upload and sends the
@@ -437,7 +434,7 @@ namespace Office365EWSWriter
                 TORTEZA.SysMessagingItems.GenericMessageItem objGenericMessageItem = objThreadPrm.f_objCreateParams.objGenericMsgItem;
                 if (objFolderID != null)
                 {
-                    Status = this.m_objOffice365Engine.addItem(objFolderID, objGenericMessageItem, ref pInfo, objThreadPrm.f_objExchangeService);
+                    isSaved = this.m_objOffice365Engine.addItem(objFolderID, objGenericMessageItem, ref pInfo, objThreadPrm.f_objExchangeService);
                     // Every attempted upload counts toward the replay total while replaying,
                     // whether it succeeded or not.
                     if (m_objOffice365Engine.m_isItemDeSerialised == true)
@@ -447,7 +444,7 @@ namespace Office365EWSWriter
                 }
 
 
-                if (Status)
+                if (isSaved)
                 {
                     RaiseOnExportSuccess(pInfo);
                     //if status is true then check weather deserialized export is complete or not
@@ -460,12 +457,12 @@ namespace Office365EWSWriter
                 }
                 else
                 {
-                    SerializeParams p_objParams = new SerializeParams();
-                    p_objParams.SysFolderObj = objThreadPrm.f_Folder;
-                    p_objParams.GenericMessageItem = objGenericMessageItem;
-                    p_objParams.TempEmlBytes = null;
-                    string ItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
-                    switch (ItemType)
+                    SerializeParams objSerializeParams = new SerializeParams();
+                    objSerializeParams.SysFolderObj = objThreadPrm.f_Folder;
+                    objSerializeParams.GenericMessageItem = objGenericMessageItem;
+                    objSerializeParams.TempEmlBytes = null;
+                    string strItemType = objGenericMessageItem.GetType().ToString().ToUpperInvariant();
+                    switch (strItemType)
                     {
                         case "TORTEZA.SYSMESSAGINGITEMS.MAIL":
                             // The file bytes are kept in the saved record, and the temporary file
@@ -474,7 +471,7 @@ namespace Office365EWSWriter
                             // that could not be read stays.
                             try
                             {
-                                p_objParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
+                                objSerializeParams.TempEmlBytes = System.IO.File.ReadAllBytes(((Mail)objGenericMessageItem).m_strEMLFilePath);
                                 if (File.Exists(((Mail)objGenericMessageItem).m_strEMLFilePath))
                                     File.Delete(((Mail)objGenericMessageItem).m_strEMLFilePath);
                             }
@@ -484,7 +481,7 @@ namespace Office365EWSWriter
                             }
                             break;
                         case "TORTEZA.SYSMESSAGINGITEMS.APPOINTMENTITEM":
-                            p_objParams.TempEmlBytes = File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath) ? System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath) : null;
+                            objSerializeParams.TempEmlBytes = File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath) ? System.IO.File.ReadAllBytes(((AppointmentItem)objGenericMessageItem).ICSPath) : null;
                             if (File.Exists(((AppointmentItem)objGenericMessageItem).ICSPath))
                                 File.Delete(((AppointmentItem)objGenericMessageItem).ICSPath);
                             break;
@@ -506,7 +503,7 @@ namespace Office365EWSWriter
                     lock (this)
                     {
                         //to serialise error items
-                        m_isItemSerialised = m_objOffice365Engine.SeriliazeFailedObject(SerializeobjPath, p_objParams);
+                        m_isItemSerialised = m_objOffice365Engine.SeriliazeFailedObject(SerializeobjPath, objSerializeParams);
                         // Any failure pauses the engine.
                         m_objOffice365Engine.m_IsPaused = true;
                         // Failure is reported only when the item could not be saved. A saved item

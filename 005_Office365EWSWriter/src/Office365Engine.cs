@@ -43,7 +43,7 @@ namespace Office365EWSWriter
 
         public bool m_IsPaused;
 
-        public delegate void ExportDeserialisedObj(SerializeParams m_objSerializeParams);
+        public delegate void ExportDeserialisedObj(SerializeParams p_objSerializeParams);
 
         public event ExportDeserialisedObj eve_ExportDeserialisedObj;
 
@@ -144,7 +144,7 @@ namespace Office365EWSWriter
                             }
                             // Binding the root folder checks the credentials and the URL. Any
                             // failure here, or in Autodiscover, returns null.
-                            Folder RootFolder = Folder.Bind(l_objExService, WellKnownFolderName.MsgFolderRoot);
+                            Folder.Bind(l_objExService, WellKnownFolderName.MsgFolderRoot);
 
                         }
                     }
@@ -168,7 +168,6 @@ namespace Office365EWSWriter
         internal ExchangeService Authenticate(string p_office365UserId, string p_office365UserPassword, Microsoft.Exchange.WebServices.Data.ExchangeVersion p_serverVersion, string p_ImpersonatedUserID)
         {
             ExchangeService l_objExService = null;
-            ImpersonatedUserId _imp;
             try
             {
                 // certificate validation for the auto discover service
@@ -211,8 +210,7 @@ namespace Office365EWSWriter
                     // Impersonation is set after the first Autodiscover. The second Autodiscover
                     // for the impersonated address replaces the URL, so the service targets that
                     // user's mailbox.
-                    _imp = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUserID);
-                    l_objExService.ImpersonatedUserId = _imp;
+                    l_objExService.ImpersonatedUserId = new ImpersonatedUserId(ConnectingIdType.SmtpAddress, p_ImpersonatedUserID);
                     l_objExService.AutodiscoverUrl(p_ImpersonatedUserID, this.RedirectionUrlValidationCallback);
 
                     if (l_objExService != null)
@@ -229,7 +227,7 @@ namespace Office365EWSWriter
                                 l_objExService.Timeout = int.MaxValue;
                                 l_objExService.TraceEnabled = false;
                             }
-                            Folder RootFolder = Folder.Bind(l_objExService, WellKnownFolderName.MsgFolderRoot);
+                            Folder.Bind(l_objExService, WellKnownFolderName.MsgFolderRoot);
 
                         }
                     }
@@ -254,7 +252,7 @@ namespace Office365EWSWriter
         /// </summary>
         /// <param name="f_tempFolderID">FolderID of the folder to which the item will be added.</param>
         /// <param name="f_genMsgItem">Instance of the GenericMessageItem class</param>
-        /// <param name="f_itemInfo">ploiref</param>
+        /// <param name="f_itemInfo">Filled in with the item's type, subject and folder path.</param>
         /// <param name="p_ObjExchangeService">ExchangeService instance.</param>
         /// <returns>returns true if the operation is successfull else returns false</returns>
         internal bool addItem(FolderId f_tempFolderID, GenericMessageItem f_genMsgItem, ref ItemInfo f_itemInfo, ExchangeService p_ObjExchangeService)
@@ -566,10 +564,10 @@ namespace Office365EWSWriter
         internal Folder AddFolder(TORTEZA.SysMessagingItems.Folder p_objFolder, ExchangeService p_objExchangeService)
         {
             string sourceRoutine = "AddFolder";
-            string[] temp = null;
+            string[] strFolderNames = null;
             char[] spliter = { '\\' };
             Folder l_objFolder = null;
-            Folder l_objFolder1 = null;
+            Folder l_objParentFolder = null;
             try
             {
                 if (String.IsNullOrEmpty(p_objFolder.m_folderPath))
@@ -577,17 +575,17 @@ namespace Office365EWSWriter
 
                 // Empty segments are dropped, so "\\Inbox\\\\Sub" becomes ["Inbox","Sub"]. Each
                 // segment is created under the previous one, starting at the message folder root.
-                temp = p_objFolder.m_folderPath.Split(spliter, StringSplitOptions.RemoveEmptyEntries);
-                l_objFolder1 = Folder.Bind(p_objExchangeService, WellKnownFolderName.MsgFolderRoot);               
+                strFolderNames = p_objFolder.m_folderPath.Split(spliter, StringSplitOptions.RemoveEmptyEntries);
+                l_objParentFolder = Folder.Bind(p_objExchangeService, WellKnownFolderName.MsgFolderRoot);               
 
-                if (temp != null)
+                if (strFolderNames != null)
                 {
-                    for (int l_i = 0; l_i < temp.Length; l_i++)
+                    for (int l_i = 0; l_i < strFolderNames.Length; l_i++)
                     {
-                        string l_str = temp[l_i];
+                        string l_strFolderName = strFolderNames[l_i];
                         try
                         {
-                            if (!String.IsNullOrEmpty(l_str))
+                            if (!String.IsNullOrEmpty(l_strFolderName))
                             {
                                 l_objFolder = new Folder(p_objExchangeService);
                                 // The enum's ToString is never empty, so the folder class is
@@ -596,12 +594,12 @@ namespace Office365EWSWriter
                                 {
                                     l_objFolder.FolderClass = this.GetFolderType(p_objFolder.m_FolderType.ToString());
                                 }
-                                l_objFolder.DisplayName = l_str;
+                                l_objFolder.DisplayName = l_strFolderName;
                                 // Saving a name that already exists throws. The catch then looks
                                 // the folder up instead, which makes rerunning over an existing
                                 // tree reuse its folders.
-                                l_objFolder.Save(l_objFolder1.Id);
-                                l_objFolder1 = l_objFolder;
+                                l_objFolder.Save(l_objParentFolder.Id);
+                                l_objParentFolder = l_objFolder;
                             }
                         }
                         catch (Exception)
@@ -610,23 +608,23 @@ namespace Office365EWSWriter
                             // below is.
                             l_objFolder = null;
                             List<SearchFilter> searchFilterCollection = new List<SearchFilter>();                                   
-                            searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, l_str));
+                            searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, l_strFolderName));
                             SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
                             // The search uses a substring match with only the first 10 results.
                             // The exact, case-insensitive name comparison below picks the real
-                            // folder. If none of the 10 matches, l_objFolder1 stays on the parent,
-                            // and later segments are created one level higher.
-                            FindFoldersResults findResults22 = p_objExchangeService.FindFolders(l_objFolder1.Id, sfFolderDisplayName, new FolderView(10));
-                            if (findResults22 != null)
+                            // folder. If none of the 10 matches, l_objParentFolder stays on the
+                            // parent, and later segments are created one level higher.
+                            FindFoldersResults findResults = p_objExchangeService.FindFolders(l_objParentFolder.Id, sfFolderDisplayName, new FolderView(10));
+                            if (findResults != null)
                             {
-                                foreach (Folder item in findResults22.Folders)
+                                foreach (Folder item in findResults.Folders)
                                 {
                                     try
                                     {
-                                        if (item.DisplayName.ToUpper() == temp[l_i].ToUpper())
+                                        if (item.DisplayName.ToUpper() == strFolderNames[l_i].ToUpper())
                                         {
                                             l_objFolder = item;
-                                            l_objFolder1 = item;
+                                            l_objParentFolder = item;
                                             break;
                                         }
                                     }
@@ -702,10 +700,10 @@ namespace Office365EWSWriter
                 List<SearchFilter> searchFilterCollection = new List<SearchFilter>();
                 searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
                 SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
-                FindFoldersResults findResults22 = p_objExchangeService.FindFolders(p_ParentFolderID, sfFolderDisplayName, new FolderView(10));
-                if (findResults22 != null)
+                FindFoldersResults findResults = p_objExchangeService.FindFolders(p_ParentFolderID, sfFolderDisplayName, new FolderView(10));
+                if (findResults != null)
                 {
-                    foreach (Folder item in findResults22.Folders)
+                    foreach (Folder item in findResults.Folders)
                     {
                         try
                         {
@@ -781,10 +779,10 @@ namespace Office365EWSWriter
                 List<SearchFilter> searchFilterCollection = new List<SearchFilter>();
                 searchFilterCollection.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
                 SearchFilter sfFolderDisplayName = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, searchFilterCollection.ToArray());
-                FindFoldersResults findResults22 = p_objExchangeService.FindFolders(l_objFolderRoot.Id, sfFolderDisplayName, new FolderView(10));
-                if (findResults22 != null)
+                FindFoldersResults findResults = p_objExchangeService.FindFolders(l_objFolderRoot.Id, sfFolderDisplayName, new FolderView(10));
+                if (findResults != null)
                 {
-                    foreach (Folder item in findResults22.Folders)
+                    foreach (Folder item in findResults.Folders)
                     {
                         try
                         {
@@ -944,26 +942,26 @@ namespace Office365EWSWriter
                                 // falls back to the machine's ANSI default encoding.
                                 if (p_tempMail.InternetCodepage > 0)
                                 {
-                                    strBody = Encoding.GetEncoding((int)p_tempMail.InternetCodepage).GetString(htmlBody);
+                                    strBody = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(htmlBody);
                                 }
                                 else
                                 {
                                     strBody = Encoding.Default.GetString(htmlBody);
                                 }
                                 // A charset declared in the HTML overrides the codepage decode.
-                                // For example, if temp is "charset=\"utf-8\" />", then in1 moves 8
-                                // characters past "charset=", the text up to the '>' is
-                                // "\"utf-8\" /", and the name is its first piece between quotes,
-                                // spaces, '/' and ';': utf-8. The raw bytes are decoded again with
-                                // that encoding.
+                                // For example, if strFromCharset is "charset=\"utf-8\" />", then
+                                // charsetStart moves 8 characters past "charset=", the text up to
+                                // the '>' is "\"utf-8\" /", and the name is its first piece between
+                                // quotes, spaces, '/' and ';': utf-8. The raw bytes are decoded
+                                // again with that encoding.
                                 if (strBody.Contains("charset="))
                                 {
-                                    int in1 = strBody.IndexOf("charset=");
-                                    string temp = strBody.Substring(in1, strBody.Length - in1);
-                                    in1 = in1 + 8;
-                                    int in2 = temp.IndexOf(">");
-                                    in2 = in2 - 8;
-                                    string strCharSet = strBody.Substring(in1, in2).Split(new char[] { '"', '\'', ' ', '/', ';' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                                    int charsetStart = strBody.IndexOf("charset=");
+                                    string strFromCharset = strBody.Substring(charsetStart, strBody.Length - charsetStart);
+                                    charsetStart = charsetStart + 8;
+                                    int charsetLength = strFromCharset.IndexOf(">");
+                                    charsetLength = charsetLength - 8;
+                                    string strCharSet = strBody.Substring(charsetStart, charsetLength).Split(new char[] { '"', '\'', ' ', '/', ';' }, StringSplitOptions.RemoveEmptyEntries)[0];
                                     if (strCharSet.Contains("\""))
                                     {
                                         strCharSet = strCharSet.Replace("\"", "");
@@ -987,7 +985,7 @@ namespace Office365EWSWriter
                                     byte[] htmlBody = p_tempMail.ByteArrHtmlBody;
                                     if (p_tempMail.InternetCodepage > 0)
                                     {
-                                        strBody = Encoding.GetEncoding((int)p_tempMail.InternetCodepage).GetString(htmlBody);
+                                        strBody = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(htmlBody);
                                     }
                                     else
                                     {
@@ -1165,24 +1163,23 @@ namespace Office365EWSWriter
                         l_objEWSContact.Body = f_sysContactItem.Body;
                     }
 
-                    // Business address fields go to the Business key and home fields to the Home
-                    // key. The variable names are the other way round.
-                    PhysicalAddressEntry objHomeAddress = new PhysicalAddressEntry();
-                    objHomeAddress.City = f_sysContactItem.BusinessAddressCity;
-                    objHomeAddress.State = f_sysContactItem.BusinessAddressState;
-                    objHomeAddress.Street = f_sysContactItem.BusinessAddressStreet;
-                    objHomeAddress.PostalCode = f_sysContactItem.BusinessAddressPostalCode;
-                    objHomeAddress.CountryOrRegion = f_sysContactItem.BusinessAddressCountry;
+                    // Business address fields go to the Business key and home fields to the Home key.
+                    PhysicalAddressEntry objBusinessAddress = new PhysicalAddressEntry();
+                    objBusinessAddress.City = f_sysContactItem.BusinessAddressCity;
+                    objBusinessAddress.State = f_sysContactItem.BusinessAddressState;
+                    objBusinessAddress.Street = f_sysContactItem.BusinessAddressStreet;
+                    objBusinessAddress.PostalCode = f_sysContactItem.BusinessAddressPostalCode;
+                    objBusinessAddress.CountryOrRegion = f_sysContactItem.BusinessAddressCountry;
                     l_objEWSContact.BusinessHomePage = f_sysContactItem.BusinessHomePage;
-                    l_objEWSContact.PhysicalAddresses[PhysicalAddressKey.Business] = objHomeAddress;
+                    l_objEWSContact.PhysicalAddresses[PhysicalAddressKey.Business] = objBusinessAddress;
 
-                    PhysicalAddressEntry objWorkAddress = new PhysicalAddressEntry();
-                    objWorkAddress.City = f_sysContactItem.HomeAddressCity;
-                    objWorkAddress.State = f_sysContactItem.HomeAddressState;
-                    objWorkAddress.Street = f_sysContactItem.HomeAddressStreet;
-                    objWorkAddress.PostalCode = f_sysContactItem.HomeAddressPostalCode;
-                    objWorkAddress.CountryOrRegion = f_sysContactItem.HomeAddressCountry;
-                    l_objEWSContact.PhysicalAddresses[PhysicalAddressKey.Home] = objWorkAddress;
+                    PhysicalAddressEntry objHomeAddress = new PhysicalAddressEntry();
+                    objHomeAddress.City = f_sysContactItem.HomeAddressCity;
+                    objHomeAddress.State = f_sysContactItem.HomeAddressState;
+                    objHomeAddress.Street = f_sysContactItem.HomeAddressStreet;
+                    objHomeAddress.PostalCode = f_sysContactItem.HomeAddressPostalCode;
+                    objHomeAddress.CountryOrRegion = f_sysContactItem.HomeAddressCountry;
+                    l_objEWSContact.PhysicalAddresses[PhysicalAddressKey.Home] = objHomeAddress;
 
                     PhysicalAddressEntry objOtherAddress = new PhysicalAddressEntry();
                     objOtherAddress.City = f_sysContactItem.OtherAddressCity;
@@ -1519,7 +1516,7 @@ namespace Office365EWSWriter
         internal ContactGroup ConvertDistListToEWSContactGroup(TORTEZA.SysMessagingItems.DistListItem p_sysDistListItem, ExchangeService p_objExchangeService)
         {
             string sourceRoutine = "ConvertContactToEWSContact";
-            ContactGroup l_objEWSContact = new ContactGroup(p_objExchangeService);
+            ContactGroup l_objEWSContactGroup = new ContactGroup(p_objExchangeService);
             try
             {
                 if (p_sysDistListItem != null)
@@ -1527,29 +1524,29 @@ namespace Office365EWSWriter
                     //// DisplayName
                     if (!String.IsNullOrEmpty(p_sysDistListItem.DLName))
                     {
-                        l_objEWSContact.DisplayName = p_sysDistListItem.DLName;
+                        l_objEWSContactGroup.DisplayName = p_sysDistListItem.DLName;
                     }
                     //// Body Type
                     if (p_sysDistListItem.HTMLBody != null && p_sysDistListItem.HTMLBody != "")
                     {
-                        l_objEWSContact.Body = p_sysDistListItem.HTMLBody;
-                        l_objEWSContact.Body.BodyType = BodyType.HTML;
+                        l_objEWSContactGroup.Body = p_sysDistListItem.HTMLBody;
+                        l_objEWSContactGroup.Body.BodyType = BodyType.HTML;
                     }
                     else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
                     {
                         // The RTF's plain text becomes a text body.
-                        l_objEWSContact.Body = getRtfText(p_sysDistListItem.RTFBody);
-                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        l_objEWSContactGroup.Body = getRtfText(p_sysDistListItem.RTFBody);
+                        l_objEWSContactGroup.Body.BodyType = BodyType.Text;
                     }
                     else if (p_sysDistListItem.Body != null && p_sysDistListItem.Body != "")
                     {
-                        l_objEWSContact.Body = p_sysDistListItem.Body;
-                        l_objEWSContact.Body.BodyType = BodyType.Text;
+                        l_objEWSContactGroup.Body = p_sysDistListItem.Body;
+                        l_objEWSContactGroup.Body.BodyType = BodyType.Text;
                     }
                     //// Subject
                     if(p_sysDistListItem.Subject != null && p_sysDistListItem.Subject != "")
                     {
-                        l_objEWSContact.Subject = p_sysDistListItem.DLName;
+                        l_objEWSContactGroup.Subject = p_sysDistListItem.DLName;
                     }
                     //// members
                     if (p_sysDistListItem.Members != null)
@@ -1562,7 +1559,7 @@ namespace Office365EWSWriter
                             if (!String.IsNullOrEmpty(item.Name) && !String.IsNullOrEmpty(item.EmailID))
                             {
                                 l_objgroupMember = new GroupMember(item.Name, item.EmailID, "SMTP");
-                                l_objEWSContact.Members.Add(l_objgroupMember);
+                                l_objEWSContactGroup.Members.Add(l_objgroupMember);
                             }
                         }
                     }
@@ -1575,7 +1572,7 @@ namespace Office365EWSWriter
                             if (!String.IsNullOrEmpty(strCategory))
                             {
                             var categoryTemp = strCategory.Trim();
-                            l_objEWSContact.Categories.Add(categoryTemp);
+                            l_objEWSContactGroup.Categories.Add(categoryTemp);
                             }
                         }                        
                     }
@@ -1585,7 +1582,7 @@ namespace Office365EWSWriter
             {
                 m_objLogFile.LogError("Office365Engine", sourceRoutine, Exp);
             }
-            return l_objEWSContact;
+            return l_objEWSContactGroup;
         }
 
 
@@ -2025,8 +2022,8 @@ namespace Office365EWSWriter
                     if (p_sysTaskItem.Categories != null)
                     {
                         char[] charArr = { ',', ';' };
-                        string[] charArr1 = (p_sysTaskItem.Categories).Split(charArr);
-                        foreach (string str in charArr1)
+                        string[] arrTemp = (p_sysTaskItem.Categories).Split(charArr);
+                        foreach (string str in arrTemp)
                         {
                             var categoryTemp = str.Trim();
                             if (categoryTemp != "")
@@ -2226,8 +2223,7 @@ namespace Office365EWSWriter
                             }
                             break;
                         case RecType.Yearly:
-                            Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment((Months)p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
+                            Month monthEnum = setMonthForAppointment((Months)p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysAppointmentItem.RecurrenceObject.YearlyRecurrence.DayOfMonth));
@@ -2408,8 +2404,7 @@ namespace Office365EWSWriter
                             }
                             break;
                         case RecType.Yearly:
-                            Month monthEnum = 0;
-                            monthEnum = setMonthForAppointment((Months)p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
+                            Month monthEnum = setMonthForAppointment((Months)p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.MonthOfYearEnum);
                             if (p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.RecSubType == RecSubType.Absolute)
                             {
                                 l_objEWSRecurrence = new Recurrence.YearlyPattern(p_sysTaskItem.ObjectRecurrence.RecurrenceStartDate, monthEnum, Int32.Parse(p_sysTaskItem.ObjectRecurrence.YearlyRecurrence.DayOfMonth));
@@ -2587,7 +2582,7 @@ namespace Office365EWSWriter
         private DayOfTheWeek[] getWeekDays(string p_WeekDays)
         {
             DayOfTheWeek[] l_objDayOfTheWeek = null;
-            int l_i = 0;
+            int l_intDayCount = 0;
             try
             {
                 if (String.IsNullOrEmpty(p_WeekDays))
@@ -2596,11 +2591,11 @@ namespace Office365EWSWriter
                 string[] splitTypeString = new string[] { ";" };
                 //// Splitting the string
                 string[] strDayOfWeek = p_WeekDays.Split(splitTypeString, StringSplitOptions.RemoveEmptyEntries);
-                l_i = strDayOfWeek.Length;
-                l_objDayOfTheWeek = new DayOfTheWeek[l_i];
-                for (int i = 0; i < l_i; i++)
+                l_intDayCount = strDayOfWeek.Length;
+                l_objDayOfTheWeek = new DayOfTheWeek[l_intDayCount];
+                for (int i = 0; i < l_intDayCount; i++)
                 {
-                    switch (strDayOfWeek[i].ToString())
+                    switch (strDayOfWeek[i])
                     {
                         case "1":
                         case "Monday":
@@ -2782,9 +2777,8 @@ namespace Office365EWSWriter
             // Setting the paused state is the first step, before any file work, and it stays set
             // even when writing fails.
             m_IsPaused = true;
-            BinaryFormatter bf;
+            BinaryFormatter bf = null;
             Stream ms = null;
-            bf = null;
             try
             {
                 bf = new BinaryFormatter();
